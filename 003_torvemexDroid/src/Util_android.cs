@@ -1,0 +1,126 @@
+using System;
+
+using Android.Content;
+using Android.Graphics;
+using Android.Media;
+using Android.Net;
+using Android.App;
+using Java.Util.Zip;
+using Android.OS;
+using System.IO;
+using Android.Locations;
+using Android.Database;
+using Android.Support.V4.Graphics.Drawable;
+using Android.Util;
+using Xamarin.Forms;
+using Java.IO;
+
+namespace torvemex.Droid
+{
+    /// <summary>
+    /// Android implementation of IUtil covering network type, Base64, sharing and app version.
+    /// </summary>
+    public class Util_android : IUtil
+    {
+        /// <summary>
+        /// Returns 1 for a WIFI connection, 2 for mobile, 3 for no network or not connected, and 0
+        /// for any other connected type.
+        /// </summary>
+        public int NetworkStateType()
+        {
+            ConnectivityManager cm = (ConnectivityManager)Android.App.Application.Context.GetSystemService(Context.ConnectivityService);
+            NetworkInfo ni = cm.ActiveNetworkInfo;
+            if (ni == null)
+            {
+                //ERR
+                return 3;
+            } else
+            {
+                if (ni.IsConnected)
+                {
+                    // The type name test is case-sensitive: "WIFI" in upper case and "mobile" in
+                    // lower case.
+                    if (ni.TypeName.Contains("WIFI")) {
+                        return 1;
+                    } else if (ni.TypeName.Contains("mobile"))
+                    {
+                        return 2;
+                    }
+                }
+                else
+                {
+                    return 3;
+                }
+            }
+            return 0;
+        }
+        public string Buffer2Base64(byte[] buffer)
+        {
+            // The Default flag inserts line breaks every 76 characters and appends a trailing
+            // newline.
+            string str = Android.Util.Base64.EncodeToString(buffer, Android.Util.Base64Flags.Default);
+            return str;
+        }
+
+        public byte[] Base642Buffer(string base64)
+        {
+            byte[] buffer = Android.Util.Base64.Decode(base64, Android.Util.Base64Flags.Default);
+            return buffer;
+        }
+
+        /// <summary>
+        /// The intent is sent as text/plain with the image Uri attached as an extra; the NewTask
+        /// flag allows starting it from a non-activity context.
+        /// </summary>
+        public void ShareImage(string text, string path)
+        {
+            ConnectivityManager cm = (ConnectivityManager)Android.App.Application.Context.GetSystemService(Context.ConnectivityService);
+
+            Android.Net.Uri uri = Android.Net.Uri.FromFile(new Java.IO.File(path));
+            Intent intt = new Intent();
+            intt.SetAction(Intent.ActionSend);
+            var packageName = Xamarin.Forms.Forms.Context.PackageManager.QueryIntentActivities(intt, 0);
+            foreach(var v in packageName)
+            {
+            }
+            intt.SetType("text/plain");
+            intt.PutExtra(Intent.ExtraText, text);
+            intt.PutExtra(Intent.ExtraStream, uri);
+            intt.AddFlags(ActivityFlags.NewTask);
+            global::Xamarin.Forms.Forms.Context.StartActivity(Intent.CreateChooser(intt, ""));
+        }
+
+        public string AppVersionName()
+        {
+            Android.Content.Context context = Xamarin.Forms.Forms.Context;
+            return context.PackageManager.GetPackageInfo(context.PackageName, 0).VersionName;
+        }
+        public string AppVersionCode()
+        {
+            Android.Content.Context context = Xamarin.Forms.Forms.Context;
+            // VersionCode is the integer build number, returned as a string.
+            return context.PackageManager.GetPackageInfo(context.PackageName, 0).VersionCode.ToString();
+        }
+
+        /// <summary>
+        /// The URL scheme sharers always report false.
+        /// </summary>
+        public bool UrlSchemeLine(string text, string path)
+        {
+            return false;
+        }
+
+        public bool UrlSchemeFB(string text, string path)
+        {
+            return false;
+        }
+        public bool UrlSchemeTW(string text, string path)
+        {
+            return false;
+        }
+        public bool UrlSchemeIG(string text, string path)
+        {
+            return false;
+        }
+    }
+}
