@@ -1,4 +1,6 @@
 using torvemex.page.loading;
+using torvemex.page.main;
+using torvemex.page.login;
 using torvemex.page.tutorial;
 using torvemex.src.main.debug.factory.bt;
 using torvemex.src.main.debug.factory.usb;

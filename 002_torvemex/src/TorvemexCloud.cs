@@ -234,6 +234,16 @@ namespace torvemex
 		}
 
         /// <summary>
+        /// 接続中の TORVEMEX の状態. ["Battery"] は電池残量 (%)、届かなければ null.
+        /// </summary>
+        public static async Task<Dictionary<string, int>> HasTorvemexStatus()
+        {
+            if (!Bluetooth.IsConnectClassic()) return null;
+            int battery = await UtilBt.GetBattery();
+            return battery < 0 ? null : new Dictionary<string, int> { { "Battery", battery } };
+        }
+
+        /// <summary>
         /// Parses the device's text replies and stores uid and version under "torvemex_fw"; returns
         /// null and stores nothing if either key is missing.
         /// </summary>

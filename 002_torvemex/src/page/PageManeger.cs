@@ -4,6 +4,8 @@ using Xamarin.Forms;
 
 using torvemex.page.loading;
 using torvemex.page.tutorial;
+using torvemex.page.main;
+using torvemex.page.login;
 
 namespace torvemex.page
 {

@@ -40,12 +40,12 @@ namespace torvemex.page.loading
 
 				try{
 					if( await FirebaseConfig.InitializeAsync() ){
-						PageManeger.NextPage( this, pushPage_Reset: false );
+						PageManeger.NextPage( this, main: false );
 					}else{
-						PageManeger.NextPage( this, pushPage_Reset: false );
+						PageManeger.NextPage( this, main: false );
 					}
 				}catch( Exception ){
-					PageManeger.NextPage( this, pushPage_Reset: false );
+					PageManeger.NextPage( this, main: false );
 				}
 			} );
 		}

@@ -12,6 +12,7 @@ using System.Net.Http.Headers;
 using System.Threading;
 using torvemex.libs.view;
 using torvemex.src.main.views.overlay.help;
+using torvemex.src.main.views.overlay;
 
 namespace torvemex.page.main
 {
@@ -1272,11 +1273,11 @@ namespace torvemex.page.main
                         var lcomment = json.comment + " " + lpath + "   #Torvemex";
                         if(json.fb)
                         {
-                            var res = await loginFBView.PostFeidText(lcomment);
+                            await loginFBView.PostFeidText(lcomment);
                         }
                         if(json.tw)
                         {
-                            var res2 = await loginFBView.PostFeidText(lcomment);
+                            await loginFBView.PostFeidText(lcomment);
 
                         }
                     }

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using torvemex.libs.view;
-using torvemex.libs.analyzer;
 
 namespace torvemex.page.tutorial
 {

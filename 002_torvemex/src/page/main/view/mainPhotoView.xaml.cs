@@ -2,9 +2,7 @@ using System;
 
 using Xamarin.Forms;
 using torvemex.libs.view;
-using torvemex.libs.sns;
 using torvemex.src.main.views.parts;
-using torvemex.src.main.views.util;
 using torvemex.src.main.views;
 
 namespace torvemex.page.main.view

@@ -10,7 +10,6 @@ using torvemex.page.main.view;
 
 namespace torvemex.page.setting.profile
 {
-	[Xamarin.Forms.Xaml.XamlFilePath("src/main/setting/profile/settingProfile.xaml")]
 	public partial class settingProfile : ContentView ,IImagePicker,TorvemexCloudDelegate, BlueoothDelegate
     {
         #region Member
@@ -459,7 +458,7 @@ namespace torvemex.page.setting.profile
         public void OnImageSelect(byte[] buf, e_MediaType type)
         {
 
-            if (type == e_MediaType.Image || type == e_MediaType.PNG)
+            if (type == e_MediaType.JPG || type == e_MediaType.PNG)
             {
                 Device.BeginInvokeOnMainThread(() =>
                  {
@@ -979,7 +978,7 @@ namespace torvemex.page.setting.profile
 
                 // Login details go to the cloud as query parameters; the result comes back through
                 // the delegate callbacks as well.
-                jsonUser jsonUser = await TorvemexCloud.TorvemexCloudGet<jsonUser>("&snstype=" + type + "&token=" + token + "&snsid=" + id + "&username=" + name, TorvemexCloud.REQUEST_SNSLOGIN,null);
+                await TorvemexCloud.TorvemexCloudGet<jsonUser>("&snstype=" + type + "&token=" + token + "&snsid=" + id + "&username=" + name, TorvemexCloud.REQUEST_SNSLOGIN,null);
 
 
                 // The SNS icon is stored as the profile icon, so it replaces any picture the user

@@ -1,9 +1,7 @@
 using Xamarin.Forms;
 using OxyPlot.Series;
 using OxyPlot.Axes;
-using torvemex.src.common.factory.Bluetooth;
 using OxyPlot;
-using torvemex.Utils;
 using torvemex.libs.device.define;
 
 namespace torvemex.src.main.debug.factory.bt
