@@ -120,7 +120,7 @@ namespace torvemex
 				var key = GoogleMapsApiKey;
 
 				var http = new HttpClient();
-				var url = String.Format("https://maps.googleapis.com/maps/api/geocode/json?latlng={0},{1}&result_type={2}&language={3}&key={4}", lat, lng, type, language, key);
+				var url = String.Format((Environment.GetEnvironmentVariable("GOOGLE_GEOCODE_URL") ?? "https://maps.googleapis.com/maps/api/geocode/json") + "?latlng={0},{1}&result_type={2}&language={3}&key={4}", lat, lng, type, language, key);
 				var data = await http.GetByteArrayAsync(url);
 				var text = Encoding.UTF8.GetString(data, 0, data.Length);
 
@@ -140,7 +140,7 @@ namespace torvemex
 				if ("OK".Equals(status))
 				{
 					var components = jo.SelectToken("results");
-					foreach (JArray component in components)
+					foreach (JToken component in components)
 					{
 						var acs = (JArray)component.SelectToken("address_components");
 						// The address dictionary is replaced for each result, so only the last

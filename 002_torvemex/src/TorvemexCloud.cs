@@ -11,11 +11,11 @@ namespace torvemex
     public static class TorvemexCloud
     {
 		//最新ファームのSHA-1取得先.
-		public static string URL_FW{get{return "https://cloud.photohub.example/static/fw/latest.json";}}
+		public static string URL_FW{get{return Environment.GetEnvironmentVariable("TORVEMEX_FW_URL") ?? "https://cloud.photohub.example/static/fw/latest.json";}}
 
 		//クラウドURL.
 		public static string URL_BASE{
-			get{return "https://cloud.photohub.example";}
+			get{return Environment.GetEnvironmentVariable("TORVEMEX_CLOUD_URL") ?? "https://cloud.photohub.example";}
 		}
 
         public static string FW_RELEASE_STATE {
@@ -24,7 +24,7 @@ namespace torvemex
 
 		//REST URL.
 		public static string URL_REST {
-			get { return "https://api.photohub.example/rest/index.php?";}
+			get { return Environment.GetEnvironmentVariable("TORVEMEX_REST_URL") ?? "https://api.photohub.example/rest/index.php?";}
 		}
         public static string REQUEST_CREATEACCOUNT {
             get { return "createAccount"; }

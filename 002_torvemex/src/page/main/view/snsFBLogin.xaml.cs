@@ -16,6 +16,7 @@ namespace torvemex.page.main.view
         // FacebookApp ID
         private const string AppId = "YOUR_FACEBOOK_APP_ID";
         private const string AppSecret = "YOUR_FACEBOOK_APP_SECRET";
+        private static readonly string GraphUrl = Environment.GetEnvironmentVariable("FACEBOOK_GRAPH_URL") ?? "https://graph.facebook.com/";
 		#endregion
 
 		private String m_token;
@@ -312,14 +313,14 @@ namespace torvemex.page.main.view
 			HttpClient client = new HttpClient();
 
 			string strResponse = await (await client.GetAsync(
-							string.Format("https://graph.facebook.com/me?access_token={0}&fields=id,email,name", m_token),
+							string.Format(GraphUrl + "me?access_token={0}&fields=id,email,name", m_token),
 							HttpCompletionOption.ResponseContentRead)).Content.ReadAsStringAsync();
 
 			JContainer jobj = (JContainer)JsonConvert.DeserializeObject(strResponse);
 
 			// The picture is downloaded at 200 px, while the stored IconUrl asks for 400 px.
 			byte[] stream = await client.GetByteArrayAsync(
-				string.Format("https://graph.facebook.com/{0}/picture?width=200&amp;height=200", jobj["id"]));
+				string.Format(GraphUrl + "{0}/picture?width=200&amp;height=200", jobj["id"]));
 
 			string userName = (string)jobj["name"];
 			string userID = (string)jobj["id"];
@@ -362,7 +363,7 @@ namespace torvemex.page.main.view
 				FormUrlEncodedContent postContent = new FormUrlEncodedContent(postValues);
 
 				string strResponse = await (await client.PostAsync(
-								string.Format("https://graph.facebook.com/me/feed?access_token={0}", m_token),
+								string.Format(GraphUrl + "me/feed?access_token={0}", m_token),
 								postContent)).Content.ReadAsStringAsync();
 				
 				var jresult = JsonConvert.DeserializeObject(strResponse);

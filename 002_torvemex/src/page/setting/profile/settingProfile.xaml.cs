@@ -27,7 +27,7 @@ namespace torvemex.page.setting.profile
 
         private const int FW_VERSION = 0;
         private const string URL_FAQ = "https://www.vendor.example/faq/";
-        private const string URL_FWBIN = "https://cloud.vendor.example/static/fw/";
+        private static readonly string URL_FWBIN = Environment.GetEnvironmentVariable("TORVEMEX_FWBIN_URL") ?? "https://cloud.vendor.example/static/fw/";
         private const int FW_SETTING_UPDATE = 1;
         private const int FW_SETTING_CAMERA = 2;
         private const int FW_SETTING_CAMERAREBOOT = 3;
