@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Threading;
+using PhoneHost;
+using torvemex;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace torvemex.Tests
+{
+    /// <summary>A phone with an empty data folder, on which a test starts App as MainActivity does and acts as a person would.</summary>
+    public abstract class PhoneTest
+    {
+        protected readonly string Data = Path.Combine(Path.GetTempPath(), "torvemex-test-" + Guid.NewGuid().ToString("N"));
+        protected readonly Phone Phone;
+        protected readonly Screen Screen;
+
+        protected PhoneTest()
+        {
+            Phone = new Phone(Data, Path.Combine(Data, "camera"));
+            Screen = new Screen(Phone);
+        }
+
+        protected string Docs(string name) => Path.Combine(Data, "DOCUMENTS", name);
+
+        /// <summary>Terms agreed and the camera paired, as after the first run.</summary>
+        protected void Paired()
+        {
+            Directory.CreateDirectory(Path.Combine(Data, "DOCUMENTS"));
+            File.WriteAllText(Docs("APP"), "{\"FirstBoot\":true,\"Contract\":true}");
+            File.WriteAllText(Docs("BLUETOOTH"), "{\"Name\":\"" + Phone.Camera.Name + "\",\"Adress\":\"" + Phone.Camera.Address + "\",\"Pin\":\"\",\"Rssi\":\"-50\",\"Fw\":\"\"}");
+        }
+
+        protected void Start() => Phone.Start(() => new App(360, 640));
+
+        /// <summary>Waits until the screen shows the text, and returns the screen.</summary>
+        protected string See(string text, int seconds = 15)
+        {
+            var screen = "";
+            for (var until = DateTime.Now.AddSeconds(seconds); DateTime.Now < until; Thread.Sleep(100))
+            {
+                screen = Screen.Render();
+                if (screen.Contains(text)) return screen;
+            }
+            throw new Xunit.Sdk.XunitException("'" + text + "' not shown; the screen:\n" + screen);
+        }
+
+        protected void Act(string action) => Assert.Null(Screen.Act(action));
+
+        protected void Wait(Func<bool> done, int seconds = 15)
+        {
+            for (var until = DateTime.Now.AddSeconds(seconds); DateTime.Now < until; Thread.Sleep(100))
+                if (done()) return;
+            throw new Xunit.Sdk.XunitException("timed out; the screen:\n" + Screen.Render());
+        }
+    }
+}
