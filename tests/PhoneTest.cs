@@ -20,6 +20,9 @@ namespace torvemex.Tests
         {
             Phone = new Phone(Data, Path.Combine(Data, "camera"));
             Screen = new Screen(Phone);
+            for (int i = 0; i < 3; i++)
+                using (var image = new ImageMagick.MagickImage(ImageMagick.MagickColors.SkyBlue, 1280, 960))
+                    image.Write(Path.Combine(Phone.Camera.PhotoFolder, "IMG_000" + i + ".jpg"), ImageMagick.MagickFormat.Jpeg);
         }
 
         protected string Docs(string name) => Path.Combine(Data, "DOCUMENTS", name);

@@ -33,6 +33,9 @@ namespace torvemex
 		public const byte HEADER_LSB = 0x55;
 		public const byte HEADER_MSB = 0x10;
 
+		// リンク上のやり取りは一度に一つ (電池残量の問い合わせが転送に割り込まないように)
+		private static readonly System.Threading.SemaphoreSlim m_link = new System.Threading.SemaphoreSlim(1, 1);
+
 		// 応答待ち (100ms 単位)
 		private const int REPLY_WAIT = 20;
 		private const int DATA_WAIT = 30;
@@ -53,6 +56,19 @@ namespace torvemex
 		/// コマンドを送り、"&lt;コマンド&gt; " で始まる応答行を返す. 応答がなければ null.
 		/// </summary>
 		private static async Task<string> Command(string cmd)
+		{
+			await m_link.WaitAsync();
+			try
+			{
+				return await Exchange(cmd);
+			}
+			finally
+			{
+				m_link.Release();
+			}
+		}
+
+		private static async Task<string> Exchange(string cmd)
 		{
 			Drain();
 			Bluetooth.SendCmdClassic(cmd);
@@ -169,8 +185,17 @@ namespace torvemex
 
 		/// <summary>
 		/// 写真の送信開始. {buf: ヘッダーの後に届いたデータ, fileSize: ASCII 数字}、失敗は null.
+		/// 成功した場合、リンクは PhotoTransferImage が終わるまで占有する.
 		/// </summary>
 		public static async Task<Dictionary<string, byte[]>> PhotoTransferImageStart()
+		{
+			await m_link.WaitAsync();
+			var header = await ImageHeader();
+			if (header == null) m_link.Release();
+			return header;
+		}
+
+		private static async Task<Dictionary<string, byte[]>> ImageHeader()
 		{
 			Drain();
 			Bluetooth.SendCmdClassic("image_start");
@@ -198,6 +223,18 @@ namespace torvemex
 		/// 写真の残りを受信. size バイトの JPEG、途切れたら null.
 		/// </summary>
 		public static async Task<byte[]> PhotoTransferImage(byte[] buf, int size)
+		{
+			try
+			{
+				return await ImageBody(buf, size);
+			}
+			finally
+			{
+				m_link.Release();
+			}
+		}
+
+		private static async Task<byte[]> ImageBody(byte[] buf, int size)
 		{
 			var data = new List<byte>(buf);
 			int idle = 0;

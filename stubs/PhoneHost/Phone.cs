@@ -37,6 +37,7 @@ namespace PhoneHost
         public torvemex.IImagePicker Picker { get; set; }
 
         static bool s_platform;
+        int m_frame;
         readonly BlockingCollection<Action> m_queue = new BlockingCollection<Action>();
         readonly Thread m_thread;
 
@@ -70,6 +71,7 @@ namespace PhoneHost
             {
                 var app = create();
                 Application.Current = app;
+                app.DescendantAdded += (s, e) => Frame();
                 EnablePages();
                 return app;
             });
@@ -100,20 +102,37 @@ namespace PhoneHost
             return false;
         }
 
-        /// <summary>A renderer enables each page it shows; here every page on the stacks is.</summary>
+        static readonly PropertyInfo s_enabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+
+        static IEnumerable<Element> All(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.ToList().SelectMany(All));
+
+        /// <summary>After views are added, the next frame enables and lays them out.</summary>
+        void Frame()
+        {
+            if (Interlocked.Exchange(ref m_frame, 1) == 0)
+                Post(() => { m_frame = 0; EnablePages(); });
+        }
+
+        /// <summary>
+        /// A renderer enables each view it shows and lays it out; here every view of the pages on the
+        /// stacks is.
+        /// </summary>
         public void EnablePages()
         {
             var app = Application.Current;
             if (app?.MainPage == null) return;
-            var prop = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            foreach (var page in new[] { app.MainPage }.Concat(app.MainPage.Navigation.ModalStack))
+            foreach (var page in new[] { app.MainPage }.Concat(app.MainPage.Navigation.ModalStack).ToList())
             {
-                for (var p = page; p != null; p = (p as NavigationPage)?.CurrentPage)
+                var added = new List<Element>();
+                foreach (var e in All(page).OfType<VisualElement>())
                 {
-                    if (!(bool)prop.GetValue(p)) prop.SetValue(p, true);
-                    if (p.Width <= 0) p.Layout(new Rectangle(0, 0, 360, 640));
-                    if (!(p is NavigationPage)) break;
+                    if (!e.IsPlatformEnabled) { s_enabled.SetValue(e, true); added.Add(e.Parent); }
+                    else if (e.Width < 0 && e.IsVisible) added.Add(e.Parent);
                 }
+                if (page.Width <= 0) page.Layout(new Rectangle(0, 0, 360, 640));
+                // Lays the new views out in place, parents first; the parents keep their sizes.
+                foreach (var parent in added.Distinct().OfType<VisualElement>().Where(p => p.Width > 0))
+                    parent.GetType().GetMethod("UpdateChildrenLayout", BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(parent, null);
             }
         }
 
