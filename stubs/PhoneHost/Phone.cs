@@ -61,6 +61,12 @@ namespace PhoneHost
                     .SetValue(null, new Info());
                 MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (p, a) => Current.Show(a));
                 MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, "Xamarin.ShowActionSheet", (p, a) => Current.Show(a));
+                // exAbsoluteLayout's renderer answers with a picture of the layer; here the layer is blank.
+                MessagingCenter.Subscribe<torvemex.libs.view.exAbsoluteLayout>(this, "GetSource", layer => Task.Run(() =>
+                {
+                    using (var image = new ImageMagick.MagickImage(ImageMagick.MagickColors.Transparent, (uint)Math.Max(1, layer.Width), (uint)Math.Max(1, layer.Height)))
+                        layer.OnLayoutSources(image.ToByteArray(ImageMagick.MagickFormat.Png));
+                }));
             }
         }
 

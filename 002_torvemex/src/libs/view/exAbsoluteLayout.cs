@@ -35,7 +35,7 @@ namespace torvemex.libs.view
 		{
             OnGetLayoutSource = null;
 		}
-		internal void OnLayoutSources( byte[] buf )
+		public void OnLayoutSources( byte[] buf )
 		{
 			// The null-conditional call means no error when no handler is attached or after
 			// ClearSourceEvent.

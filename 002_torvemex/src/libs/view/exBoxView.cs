@@ -32,7 +32,7 @@ namespace torvemex.libs.view
 			MessagingCenter.Send<exBoxView>( this, "GetSource");
 		}
 
-		internal void OnLabelSources( byte[] buf )
+		public void OnLabelSources( byte[] buf )
 		{
 			OnGetLabelSource( buf );
 		}
