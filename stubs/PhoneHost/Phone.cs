@@ -78,6 +78,8 @@ namespace PhoneHost
                 var app = create();
                 Application.Current = app;
                 app.DescendantAdded += (s, e) => Frame();
+                // The platform tells a page that it appears when it is shown.
+                app.ModalPushed += (s, e) => e.Modal.SendAppearing();
                 EnablePages();
                 return app;
             });

@@ -47,10 +47,10 @@ namespace PhoneHost
             return names;
         }
 
-        static string Short(string text)
+        static string Short(string text, int max = 70)
         {
             text = (text ?? "").Replace("\r", "").Replace("\n", " ").Trim();
-            return text.Length > 70 ? text.Substring(0, 70) + "…" : text;
+            return text.Length > max ? text.Substring(0, max) + "…" : text;
         }
 
         static bool Has<T>(Element e) where T : IGestureRecognizer => e is View v && v.GestureRecognizers.OfType<T>().Any();
@@ -85,7 +85,7 @@ namespace PhoneHost
                     foreach (var d in m_phone.Dialogs)
                     {
                         if (d is AlertArguments alert)
-                            lines.Add("! " + alert.Title + ": " + Short(alert.Message) + "  {" + alert.Accept + "}" + (alert.Cancel == null ? "" : " {" + alert.Cancel + "}"));
+                            lines.Add("! " + alert.Title + ": " + Short(alert.Message, 300) + " " + string.Concat(new[] { alert.Accept, alert.Cancel }.Where(t => t != null).Select(t => " {" + t + "}")));
                         else if (d is ActionSheetArguments sheet)
                             lines.Add("! " + sheet.Title + "  " + string.Join(" ", sheet.Buttons.Concat(new[] { sheet.Destruction, sheet.Cancel }).Where(t => t != null).Select(t => "{" + t + "}")));
                     }

@@ -26,22 +26,32 @@ namespace PhoneHost
         /// <summary>Messages posted to the Facebook feed.</summary>
         public List<string> Feed { get; } = new List<string>();
 
-        readonly HttpListener m_listener = new HttpListener();
         readonly object m_lock = new object();
+
+        // One listener for the process; it answers for the newest phone's servers.
+        static HttpListener s_listener;
+        static string s_base;
+        static Servers s_current;
 
         public Servers(string folder)
         {
             Folder = folder;
             Directory.CreateDirectory(Path.Combine(folder, "photos"));
             Directory.CreateDirectory(Path.Combine(folder, "fw"));
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            BaseUrl = "http://127.0.0.1:" + port;
-            m_listener.Prefixes.Add(BaseUrl + "/");
-            m_listener.Start();
-            Task.Run(Serve);
+            s_current = this;
+            if (s_listener == null)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                s_base = "http://127.0.0.1:" + port;
+                s_listener = new HttpListener();
+                s_listener.Prefixes.Add(s_base + "/");
+                s_listener.Start();
+                Task.Run(Serve);
+            }
+            BaseUrl = s_base;
 
             Environment.SetEnvironmentVariable("TORVEMEX_REST_URL", BaseUrl + "/rest/index.php?");
             Environment.SetEnvironmentVariable("TORVEMEX_CLOUD_URL", BaseUrl);
@@ -51,14 +61,15 @@ namespace PhoneHost
             Environment.SetEnvironmentVariable("GOOGLE_GEOCODE_URL", BaseUrl + "/maps/api/geocode/json");
         }
 
-        async Task Serve()
+        static async Task Serve()
         {
-            while (m_listener.IsListening)
+            while (s_listener.IsListening)
             {
                 HttpListenerContext ctx;
-                try { ctx = await m_listener.GetContextAsync(); }
+                try { ctx = await s_listener.GetContextAsync(); }
                 catch (Exception) { return; }
-                _ = Task.Run(() => Answer(ctx));
+                var servers = s_current;
+                _ = Task.Run(() => servers.Answer(ctx));
             }
         }
 

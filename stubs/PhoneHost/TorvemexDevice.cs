@@ -34,6 +34,9 @@ namespace PhoneHost
         Timer m_sensor;
         int m_frame;
         string m_current;
+        List<byte> m_firmware;
+        int m_firmwareSize;
+        string m_firmwareSha1;
 
         public TorvemexDevice(string folder)
         {
@@ -52,8 +55,14 @@ namespace PhoneHost
             {
                 m_in.AddRange(data);
                 int end;
-                while ((end = m_in.IndexOf(0x0A)) >= 0)
+                while (m_firmware != null ? m_in.Count > 0 : (end = m_in.IndexOf(0x0A)) >= 0)
                 {
+                    if (m_firmware != null)
+                    {
+                        Firmware();
+                        continue;
+                    }
+                    end = m_in.IndexOf(0x0A);
                     var line = Encoding.ASCII.GetString(m_in.Take(end).ToArray()).TrimEnd('\r');
                     m_in.RemoveRange(0, end + 1);
                     lock (Commands) Commands.Add(line);
@@ -87,6 +96,26 @@ namespace PhoneHost
             lock (m_out) m_out.Clear();
         }
 
+        /// <summary>The firmware image that follows "mf_fw_update_st binary file sha1 size"; a good one
+        /// ("TORVEMEX FW &lt;version&gt;") becomes the running version.</summary>
+        void Firmware()
+        {
+            var n = Math.Min(m_in.Count, m_firmwareSize - m_firmware.Count);
+            m_firmware.AddRange(m_in.Take(n));
+            m_in.RemoveRange(0, n);
+            if (m_firmware.Count < m_firmwareSize) return;
+            var image = m_firmware.ToArray();
+            m_firmware = null;
+            var sha1 = string.Concat(System.Security.Cryptography.SHA1.HashData(image).Select(b => b.ToString("x2")));
+            var text = Encoding.ASCII.GetString(image);
+            if (sha1 == m_firmwareSha1 && text.StartsWith("TORVEMEX FW "))
+            {
+                Version = text.Substring("TORVEMEX FW ".Length);
+                Reply("mf_fw_update_st pass");
+            }
+            else Reply("mf_fw_update_st fail");
+        }
+
         void Send(byte[] data)
         {
             lock (m_out) m_out.AddRange(data);
@@ -113,6 +142,10 @@ namespace PhoneHost
                     else Reply("set_resolution fail");
                     break;
                 case "reboot": case "dev_reboot": Disconnect(); break;
+                case "mf_fw_update_st":
+                    if (words.Length == 5 && int.TryParse(words[4], out m_firmwareSize)) { m_firmwareSha1 = words[3]; m_firmware = new List<byte>(); }
+                    else Reply("mf_fw_update_st fail");
+                    break;
                 case "mf_test_sdram": Reply("SDRAM test all OK"); break;
                 case "mf_test_fg":
                     Reply("voltage 120 118 121 119\ncurrent 45 47 46 44\ntemp 25 26 25 25");

@@ -24,12 +24,17 @@ namespace torvemex.page.loading
 			InitializeComponent();
 
 			m_type = type;
-			Title = FirebaseConfig.GetString( FirebaseConfig.Key.TERMS_OF_SERVICE_TITLE );
-			TERMS.Text = FirebaseConfig.GetString( FirebaseConfig.Key.TERMS_OF_SERVICE );
-
 			if( m_type == TYPE_SETTING ){
 				BUTTON.Text = "閉じる";
 			}
+		}
+
+		/** 表示時に規約を読む (Remote Config の初期化後) */
+		protected override void OnAppearing()
+		{
+			base.OnAppearing();
+			Title = FirebaseConfig.GetString( FirebaseConfig.Key.TERMS_OF_SERVICE_TITLE );
+			TERMS.Text = FirebaseConfig.GetString( FirebaseConfig.Key.TERMS_OF_SERVICE );
 		}
 
 		void onButton( object sender, EventArgs e )

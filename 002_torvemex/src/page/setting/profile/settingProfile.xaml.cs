@@ -695,6 +695,11 @@ namespace torvemex.page.setting.profile
                     string cShasum = status["sha1"];
                     string cFilename = status["firmware"];
 
+                    // ファームウェアを本体へ送る
+                    Bluetooth.SendCmdClassic("mf_fw_update_st binary " + cFilename + " " + cShasum + " " + bin.Length);
+                    await Task.Delay(100);
+                    Bluetooth.SendBufferClassic(bin);
+
                     if (m_FWSettingType == FW_SETTING_UPDATE)
 					{
 						await Application.Current.MainPage.DisplayAlert("UPDATE", "When your TORVEMEX is off, turn it on again", "OK");

@@ -1,0 +1,94 @@
+using System.IO;
+using System.Text;
+using Xunit;
+
+namespace torvemex.Tests
+{
+    public class SettingTests : PhoneTest
+    {
+        void Settings()
+        {
+            Paired();
+            Start();
+            See("== mainPage");
+            Act("tap btn_setting");
+            See("== settingPage");
+        }
+
+        [Fact]
+        public void SettingsButtonOpensSettingsAndBackReturnsToMain()
+        {
+            Settings();
+            Act("tap <BACK");
+            See("== mainPage");
+        }
+
+        [Fact]
+        public void TermsOpenFromSettingsAndCloseBackToSettings()
+        {
+            Settings();
+            Act("tap Terms and Conditions");
+            See("第１条");
+            Act("tap 閉じる");
+            See("== settingPage");
+            Act("tap Terms and Conditions");
+            See("== TermsOfService");
+        }
+
+        [Fact]
+        public void FirmwareCheckReportsUpToDateAndShowsTheCameraVersion()
+        {
+            Settings();
+            Act("tap FW/UPDATE");
+            See("Check FW version");
+            Act("choose OK");
+            See("Your TORVEMEX is up-to-date");
+            Act("choose OK");
+            See("Firmware : 0.11");
+        }
+
+        [Fact]
+        public void NewerFirmwareIsDownloadedAndSentToTheCamera()
+        {
+            Phone.Servers.PublishFirmware("0.12", "pr171001.bin", Encoding.ASCII.GetBytes("TORVEMEX FW 0.12"));
+            Settings();
+            Act("tap FW/UPDATE");
+            See("Check FW version");
+            Act("choose OK");
+            See("FW : 0.11 -> 0.12");
+            Act("choose OK");
+            See("When your TORVEMEX is off");
+            Wait(() => Phone.Camera.Version == "0.12");
+            Act("choose OK");
+            Assert.Equal("----", Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Docs("FW")))["firmware_version"].ToString());
+        }
+
+        [Fact]
+        public void ResolutionChangeSendsTheChosenResolution()
+        {
+            Phone.Camera.Resolution = 1;
+            Settings();
+            Act("tap Resolution Change");
+            See("1.2M pixels");
+            Act("choose 1.2M pixels");
+            See("Turn on the TORVEMEX");
+            Assert.Equal(0, Phone.Camera.Resolution);
+        }
+
+        [Fact]
+        public void FaqOpensTheFaqPage()
+        {
+            Settings();
+            Act("tap FAQ");
+            Wait(() => Phone.Log.Contains("open https://www.vendor.example/faq/"));
+        }
+
+        [Fact]
+        public void EditedNameIsSavedToTheUserRecord()
+        {
+            Settings();
+            Act("type entryName Taro");
+            Wait(() => File.Exists(Docs("USER")) && File.ReadAllText(Docs("USER")).Contains("\"UserName\":\"Taro\""));
+        }
+    }
+}
