@@ -60,7 +60,7 @@ namespace torvemex.Tests
             See("When your TORVEMEX is off");
             Wait(() => Phone.Camera.Version == "0.12");
             Act("choose OK");
-            Assert.Equal("----", Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Docs("FW")))["firmware_version"].ToString());
+            Wait(() => File.ReadAllText(Docs("FW")).Contains("\"firmware_version\":\"----\""));
         }
 
         [Fact]
