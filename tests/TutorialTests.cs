@@ -1,0 +1,51 @@
+using System.IO;
+using System.Linq;
+using OxyPlot.Series;
+using Xamarin.Forms;
+using Xunit;
+
+namespace torvemex.Tests
+{
+    public class TutorialTests : PhoneTest
+    {
+        [Fact]
+        public void TutorialPairsTheCameraAndStoresIt()
+        {
+            Directory.CreateDirectory(Path.Combine(Data, "DOCUMENTS"));
+            File.WriteAllText(Docs("APP"), "{\"FirstBoot\":true,\"Contract\":true}");
+            Start();
+            See("(carousel page 0, swipe)");
+            Act("swipe left");
+            Act("swipe left");
+            See("! Pairing: " + Phone.Camera.Name);
+            Act("choose Start");
+            See("(carousel page 3", 20);
+            Assert.Contains("\"Name\":\"" + Phone.Camera.Name + "\"", File.ReadAllText(Docs("BLUETOOTH")));
+            Act("tap SKIP>");
+            See("== mainPage");
+        }
+
+        [Fact]
+        public void SensorTestDrawsTheCameraSensorFrames()
+        {
+            Paired();
+            Start();
+            See("== mainPage");
+            Act("tap btn_setting");
+            Act("tap Sensor Test");
+            See("(carousel page 0, swipe)");
+            Act("swipe left");
+            See("! Bluetooth: Connect");
+            Act("choose OK");
+            Wait(() => Phone.Invoke(() =>
+            {
+                var plot = Walk(Screen.Top()).OfType<OxyPlot.Xamarin.Forms.PlotView>().FirstOrDefault(p => p.IsVisible);
+                return plot != null && plot.Model.Series.OfType<LineSeries>().All(l => l.Points.Count > 0);
+            }));
+            Assert.Contains("set_log_sensor on", Phone.Camera.Commands);
+        }
+
+        static System.Collections.Generic.IEnumerable<Element> Walk(Element e) =>
+            new[] { e }.Concat(((IElementController)e).LogicalChildren.ToList().SelectMany(Walk));
+    }
+}
