@@ -18,6 +18,9 @@ namespace torvemex.Tests
 
         protected PhoneTest()
         {
+            // The app before this one leaves no reader on the link.
+            Bluetooth.ReadClassicThreadStop();
+            Thread.Sleep(200);
             Phone = new Phone(Data, Path.Combine(Data, "camera"));
             Screen = new Screen(Phone);
             for (int i = 0; i < 3; i++)

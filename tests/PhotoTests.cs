@@ -28,7 +28,7 @@ namespace torvemex.Tests
             See("== mainPage");
             Act("swipe down layout_CenterPhoto");
             Wait(() => Directory.GetFiles(Phone.Camera.PhotoFolder, "*.jpg").Length == 0, 30);
-            See("<#torvemex>");
+            Wait(() => Screen.Render() is var screen && screen.Contains("<#torvemex>") && !screen.Contains("#label_reciveCnt"));
         }
 
         [Fact]
@@ -52,12 +52,36 @@ namespace torvemex.Tests
         }
 
         [Fact]
-        public void ShareHandsTheStampedPhotoToTheShareSheet()
+        public void TheCommentTypedOnACardIsTheShareText()
         {
             Pulled();
+            Act("type photoView_editor_comment Beach day");
             Act("tap share");
-            Wait(() => Phone.Log.Exists(l => l.StartsWith("share #torvemex ")));
+            Wait(() => Phone.Log.Exists(l => l.StartsWith("share Beach day ")));
             Assert.True(File.Exists(Path.Combine(Data, "CACHE", "share.jpg")));
+        }
+
+        [Fact]
+        public void ReceivedPhotosCarryThePhonesPlaceAndTheCamerasDate()
+        {
+            File.SetLastWriteTime(Path.Combine(Phone.Camera.PhotoFolder, "IMG_0000.jpg"), new System.DateTime(2026, 5, 1, 9, 30, 0));
+            Pulled();
+            var photo = Directory.GetFiles(Path.Combine(Data, "PICTRUES", "temp")).Single(f => f.Contains("IMG_0000"));
+            var exif = new PhoneHost.ExifEdit_host();
+            Assert.Equal("Tokyo Japan", exif.ReadExifComment(photo));
+            Assert.Equal("2026:05:01 09:30:00", exif.ReadExifTimeStamp(photo));
+            Assert.StartsWith("35.68", exif.ReadExifLocation(photo)["lat"]);
+            See("Tokyo Japan #label");
+        }
+
+        [Fact]
+        public void TappingACardMovesToTheNextFilter()
+        {
+            Pulled();
+            Assert.Contains("Tokyo Japan", Screen.Render().Split('\n').Last(l => l.Contains("#label")));
+            var labels = Screen.Render().Split('\n').Count(l => l.Contains("Tokyo Japan"));
+            Act("tap photoView_box_filter");
+            Wait(() => Screen.Render().Split('\n').Count(l => l.Contains("Tokyo Japan")) == labels - 1);
         }
     }
 }

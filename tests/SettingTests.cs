@@ -90,5 +90,20 @@ namespace torvemex.Tests
             Act("type entryName Taro");
             Wait(() => File.Exists(Docs("USER")) && File.ReadAllText(Docs("USER")).Contains("\"UserName\":\"Taro\""));
         }
+    
+        [Fact]
+        public void PickedIconIsScaledDownAndStored()
+        {
+            Settings();
+            Act("tap icon");
+            See("! pick a photo");
+            var photo = Path.Combine(Data, "me.jpg");
+            using (var image = new ImageMagick.MagickImage(ImageMagick.MagickColors.Red, 1000, 500))
+                image.Write(photo, ImageMagick.MagickFormat.Jpeg);
+            Act("pick " + photo);
+            Wait(() => File.Exists(Docs("USER_ICON")));
+            var icon = new ImageMagick.MagickImageInfo(File.ReadAllBytes(Docs("USER_ICON")));
+            Assert.Equal((200u, 100u), (icon.Width, icon.Height));
+        }
     }
 }

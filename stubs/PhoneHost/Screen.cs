@@ -77,8 +77,7 @@ namespace PhoneHost
                     else if (e is ActivityIndicator a && a.IsRunning) line = "(busy)";
                     else if (e is Image i && Has<TapGestureRecognizer>(i)) line = "[image " + (i.Source as FileImageSource)?.File + "]";
                     else if (Has<PanGestureRecognizer>(e)) line = "(swipe)";
-                    else if (Has<TapGestureRecognizer>(e) && !names.ContainsKey(e)) continue;
-                    else if (Has<TapGestureRecognizer>(e)) line = "[tap]";
+                    else if (Has<TapGestureRecognizer>(e)) line = "[tap" + (names.ContainsKey(e) ? "" : " " + e.GetType().Name) + "]";
                     if (line != null) lines.Add("  " + line + name(e));
                 }
                 lock (m_phone.Dialogs)
@@ -104,6 +103,7 @@ namespace PhoneHost
             return elements.LastOrDefault(e => names.TryGetValue(e, out var n) && n == target)
                 ?? elements.LastOrDefault(e => text(e).Trim() == target)
                 ?? elements.LastOrDefault(e => (e as torvemex.src.main.views.parts.imageButtonParts)?.BackGroundImage == target)
+                ?? elements.LastOrDefault(e => !names.ContainsKey(e) && e.GetType().Name == target)
                 ?? elements.LastOrDefault(e => target.Length > 2 && text(e).Contains(target));
         }
 

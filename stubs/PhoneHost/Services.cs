@@ -337,7 +337,7 @@ namespace PhoneHost
     public class Bluetooth_host : IBluetooth
     {
         static TorvemexDevice Camera => Phone.Current.Camera;
-        bool m_connected;
+        static bool m_connected { get => Camera.Connected; set => Camera.Connected = value; }
 
         public void initBLE() { }
         public void scanStartBLE() { }

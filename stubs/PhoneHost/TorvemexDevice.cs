@@ -24,6 +24,8 @@ namespace PhoneHost
         public int Resolution { get; set; } = 1;
         public bool PowerOn { get; set; } = true;
         public bool UsbPlugged { get; set; }
+        /// <summary>The phone's classic Bluetooth link is open.</summary>
+        public bool Connected { get; set; }
         public string PhotoFolder { get; }
         public string UsbDisk { get; }
         /// <summary>Every command line received, in order.</summary>
