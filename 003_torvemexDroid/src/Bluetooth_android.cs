@@ -18,6 +18,7 @@ using Android.Views;
 using static torvemex.Droid.Bluetooth_android;
 using static Android.Bluetooth.BluetoothAdapter;
 
+[assembly: Xamarin.Forms.Dependency(typeof(torvemex.Droid.Bluetooth_android))]
 namespace torvemex.Droid
 {
     /// <summary>
@@ -169,9 +170,9 @@ namespace torvemex.Droid
         }
 
 
-        // Picks a named device whose RSSI lies strictly between -80 and -20 and has the lowest
-        // value among them. With -45 and -70 in range, -70 is chosen. If none qualifies, the
-        // fields of retval stay unset.
+        // Picks a named device whose RSSI lies strictly between -80 and -20 and has the highest
+        // value (the nearest) among them. With -45 and -70 in range, -45 is chosen. If none
+        // qualifies, the fields of retval stay unset.
         public BtDeviceParam nearDevice(string deviceNama)
         {
             List<string> list = new List<string>(m_bleDevices.Keys);
@@ -193,7 +194,7 @@ namespace torvemex.Droid
                 {
                     // minRssi of 0 means no candidate yet. This works because an accepted rssi is
                     // always below -20, so it is never 0.
-                    if (minRssi > rssi || minRssi==0)
+                    if (minRssi < rssi || minRssi==0)
                     {
                         retval.DeviceAdress = address;
                         retval.DeviceName = name;
@@ -545,7 +546,7 @@ namespace torvemex.Droid
             bool retval = false;
 
             if (deviceParam != null) {
-                retval = findDeviceByAddress(deviceParam.DeviceAdress).CreateRfcommSocketToServiceRecord(UUID.FromString(Bluetooth.STR_CLASSIC_SPP_UUID)).IsConnected;
+                retval = m_btSocket != null && m_btSocket.IsConnected && m_btSocket.RemoteDevice.Address == deviceParam.DeviceAdress;
             }
             else if (m_btSocket != null) {
                 retval = m_btSocket.IsConnected;
@@ -585,15 +586,13 @@ namespace torvemex.Droid
                 }
             }
             catch (Exception) {
-                m_btSocket.InputStream.Close();
-                m_btSocket.InputStream.Dispose();
             }
 
             return 0;
         }
 
         // Polls for up to 11 tries, 10 ms apart, and reads at most 102400 bytes in one Read. The
-        // input stream is closed after the attempt, whether data arrived or not.
+        // stream stays open: closing it would close the socket.
         public byte[] readValueClassic()
         {
             try {
@@ -608,9 +607,6 @@ namespace torvemex.Droid
                             byte[] value = new byte[size];
                             Array.Copy(buffer, value, size);
 
-                            m_btSocket.InputStream.Close();
-                            m_btSocket.InputStream.Dispose();
-
                             return value;
                         }
                         else {
@@ -621,9 +617,6 @@ namespace torvemex.Droid
                 }
             }
             catch (Exception) { }
-
-            m_btSocket.InputStream.Close();
-            m_btSocket.InputStream.Dispose();
 
             return null;
         }
@@ -641,9 +634,6 @@ namespace torvemex.Droid
 
                         os.Write(buffer, 0, size);
                         os.Flush();
-
-                        os.Close();
-                        os.Dispose();
                     }
                     catch (Exception) {
                     }

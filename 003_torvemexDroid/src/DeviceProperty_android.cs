@@ -22,8 +22,6 @@ using Java.IO;
 using Android.Support.V4.App;
 using Android.Views;
 using Android.Runtime;
-using torvemex.Commands;
-using RawAPI.Ving;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
@@ -42,6 +40,7 @@ using Android.Util;
 using Android.Text.Format;
 using Android.Hardware;
 
+[assembly: Xamarin.Forms.Dependency(typeof(torvemex.Droid.DeviceProperty_android))]
 namespace torvemex.Droid
 {
     /// <summary>

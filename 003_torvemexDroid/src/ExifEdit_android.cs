@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Android.Media; //Exiffでこいつ使ってる
 using Java.Text;
+[assembly: Xamarin.Forms.Dependency(typeof(torvemex.Droid.ExifEdit_android))]
 namespace torvemex.Droid
 {
 	/// <summary>

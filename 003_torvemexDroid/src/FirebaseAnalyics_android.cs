@@ -9,11 +9,11 @@ namespace torvemex.Droid
 {
     public class FirebaseAnalyics_android : IFirebaseAnalytics
     {
-        static FirebaseAnalytics m_analytics;
+        static Firebase.Analytics.FirebaseAnalytics m_analytics;
 
         public static void initialize(Android.Content.Context context)
         {
-            m_analytics = FirebaseAnalytics.GetInstance(context);
+            m_analytics = Firebase.Analytics.FirebaseAnalytics.GetInstance(context);
             // Every user is tagged with the same fixed release property value.
             m_analytics.SetUserProperty("RELEASE", "APP_BUILD");
         }

@@ -19,6 +19,7 @@ using Emgu.CV.Structure;
 using Emgu.CV.CvEnum;
 using Java.Lang;
 
+[assembly: Xamarin.Forms.Dependency(typeof(torvemex.Droid.ImageUtil_android))]
 namespace torvemex.Droid
 {
     /// <summary>
@@ -102,7 +103,7 @@ namespace torvemex.Droid
         {
             int resId = m_context.Resources.GetIdentifier(name, type, m_context.PackageName);
             if (resId == 0) return null;
-            Stream stream = m_context.Resources.OpenRawResource(resId);
+            System.IO.Stream stream = m_context.Resources.OpenRawResource(resId);
             Java.IO.ByteArrayOutputStream buffer = new Java.IO.ByteArrayOutputStream();
             byte[] data = new byte[1024 * 10];
             int len = 0;

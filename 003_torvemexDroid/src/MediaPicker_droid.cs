@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using torvemex.Droid;
-using torvemex.libs;
 using Java.IO;
 using Java.Lang;
 using Xamarin.Forms;
@@ -16,7 +15,6 @@ using Android.Util;
 using Android.Media;
 using Android.OS;
 using Android.App;
-using static torvemex.libs.IMediaPicker;
 using static Android.Manifest;
 using File = Java.IO.File;
 using Uri = Android.Net.Uri;
@@ -120,12 +118,13 @@ namespace torvemex.Droid
                     {
                         if (m_imgUri == null || m_imgUri.ToString().Length <= 0)
                         {
-                            m_delegate.OnImageSelect(null, e_MediaType.Unkown);
+                            m_delegate.OnImageSelect(null, e_MediaType.UNKNOWN);
+                            return;
                         }
                         uri = m_imgUri;
                     }
 
-                    var mediaType = e_MediaType.Unkown;
+                    var mediaType = e_MediaType.UNKNOWN;
 
                     byte[] bytes = null;
                     System.IO.Stream stream = null;
@@ -145,13 +144,13 @@ namespace torvemex.Droid
                         if (mime != null && mime.StartsWith("image"))
                         {
                             if ("image/jpeg".Equals(mime))
-                                mediaType = e_MediaType.JPEG;
+                                mediaType = e_MediaType.JPG;
                             else if ("image/png".Equals(mime))
                                 mediaType = e_MediaType.PNG;
                             else
-                                mediaType = e_MediaType.Unkown;
+                                mediaType = e_MediaType.UNKNOWN;
 
-                            if (mediaType == e_MediaType.JPEG || mediaType == e_MediaType.PNG)
+                            if (mediaType == e_MediaType.JPG || mediaType == e_MediaType.PNG)
                             {
                                 stream = m_context.ContentResolver.OpenInputStream(uri);
                                 MemoryStream stream2 = new MemoryStream();
@@ -170,13 +169,13 @@ namespace torvemex.Droid
                         }
                         else if (mime != null && mime.StartsWith("video"))
                         {
-                            mediaType = e_MediaType.Movie;
+                            mediaType = e_MediaType.MOVIE;
                         }
                         else
-                            mediaType = e_MediaType.Unkown;
+                            mediaType = e_MediaType.UNKNOWN;
                         // Unknown types are reported with null bytes and no further callback is
                         // made.
-                        if( mediaType == e_MediaType.Unkown)
+                        if( mediaType == e_MediaType.UNKNOWN)
                         {
                             m_delegate.OnImageSelect(null, mediaType);
                             return;
@@ -196,7 +195,7 @@ namespace torvemex.Droid
                             baos.Close();
                     }
                     // Only JPEG bytes are rotated, because PNG carries no EXIF orientation.
-                    m_delegate.OnImageSelect(mediaType == e_MediaType.JPEG?PhotoRotate(bytes):bytes, mediaType);
+                    m_delegate.OnImageSelect(mediaType == e_MediaType.JPG?PhotoRotate(bytes):bytes, mediaType);
                 }
             });
         }
@@ -210,7 +209,7 @@ namespace torvemex.Droid
             WriteTempBuffer(data);
             var exif = new ExifInterface(DirPath().Path);
             RemoveTempBuffer();
-            using (Stream stream = new MemoryStream(data))
+            using (System.IO.Stream stream = new MemoryStream(data))
             {
                 //アプリで使われるExifはOrientationだけ
 
@@ -227,13 +226,13 @@ namespace torvemex.Droid
                 switch (orientation)
                 {
                     case "2":
-                        matrix.PostScale(1, -1);
+                        matrix.PostScale(-1, 1);
                         break;
                     case "3":
                         matrix.PostRotate(180);
                         break;
                     case "4":
-                        matrix.PostScale(-1, 1);
+                        matrix.PostScale(1, -1);
                         break;
                     case "5":
                         matrix.PostRotate(-90);

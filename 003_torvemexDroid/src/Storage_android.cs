@@ -25,6 +25,7 @@ using File = Java.IO.File;
 using Uri = Android.Net.Uri;
 using Application = Android.App.Application;
 
+[assembly: Xamarin.Forms.Dependency(typeof(torvemex.Droid.Storage_android))]
 namespace torvemex.Droid
 {
 
@@ -357,17 +358,17 @@ namespace torvemex.Droid
             string s = "";
             switch (path)
             {
-                case e_StoragePath.Doc:
+                case e_StoragePath.DOCUMENTS:
                     s = getStorageBasePath(e_FileType.FILE);
                     s += "Documents" + File.Separator;
 
                     break;
 
-                case e_StoragePath.SdCard:
+                case e_StoragePath.LIBRARY:
                     s = getStorageBasePath(e_FileType.FILE);
                     break;
 
-                case e_StoragePath.Cache:
+                case e_StoragePath.CACHE:
                     s = getStorageBasePath(e_FileType.CACHE);
                     break;
 
@@ -376,25 +377,21 @@ namespace torvemex.Droid
                     s += "DCIM" + File.Separator;
                     break;
 
-                case e_StoragePath.Pictures:
+                case e_StoragePath.PICTRUES:
                     s = getStorageBasePath(e_FileType.FILE);
                     s += "Pictures" + File.Separator;
                     break;
-                case e_StoragePath.Backup:
+                case e_StoragePath.BACKUP:
                     s = getStorageBasePath(e_FileType.FILE);
                     s += "Backup" + File.Separator;
-                    break;
-                case e_StoragePath.MainBundle:
-                    break;
-                case e_StoragePath.Temp:
                     break;
             }
             return s;
         }
 
         /// <summary>
-        /// The format and the date are computed, but the result is only the package name followed
-        /// by "_".
+        /// The package name, "_", then the current date in the format (English names), e.g.
+        /// "pkg_13.Dec 2026 PM03:04.05".
         /// </summary>
         public string getUniqueName(string format = "dd.MMM yyyy aahh:mm.ss")
         {
@@ -402,7 +399,7 @@ namespace torvemex.Droid
             SimpleDateFormat df = new SimpleDateFormat(format, Java.Util.Locale.English);
             Android.Content.Context context = global::Xamarin.Forms.Forms.Context;
             string packageName = context.PackageManager.GetPackageInfo(context.PackageName, 0).PackageName;
-            var estr = packageName + "_";
+            var estr = packageName + "_" + df.Format(date);
             return estr;
         }
 
@@ -590,9 +587,11 @@ namespace torvemex.Droid
             //アクションを設定（インテントを起動する際の「インテントが起動する関連から呼ばれました」みたいなモノ
             intent.SetAction(Intent.ActionView);
             //MIUMEタイプ
-            intent.SetDataAndType(Uri.FromFile(copyFile), "image/png");
+            var uri = Android.Support.V4.Content.FileProvider.GetUriForFile(m_context, m_context.PackageName + ".fileprovider", copyFile);
+            intent.SetDataAndType(uri, "image/png");
+            intent.AddFlags(ActivityFlags.GrantReadUriPermission);
 
-            intent.PutExtra(Intent.ExtraStream, Uri.FromFile(copyFile));
+            intent.PutExtra(Intent.ExtraStream, uri);
             m_context.StartActivity(intent);
         }
 

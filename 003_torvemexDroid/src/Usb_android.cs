@@ -11,7 +11,6 @@ using Android.Support.V4.App;
 using Android.Support.V4.Content;
 using Android.Widget;
 using torvemex.Droid;
-using torvemex.libs;
 using Com.Torvemex;
 using Java.IO;
 using Java.Lang;

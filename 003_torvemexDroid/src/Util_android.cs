@@ -15,6 +15,7 @@ using Android.Util;
 using Xamarin.Forms;
 using Java.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(torvemex.Droid.Util_android))]
 namespace torvemex.Droid
 {
     /// <summary>
@@ -38,11 +39,10 @@ namespace torvemex.Droid
             {
                 if (ni.IsConnected)
                 {
-                    // The type name test is case-sensitive: "WIFI" in upper case and "mobile" in
-                    // lower case.
+                    // The type names are upper case: "WIFI" and "MOBILE".
                     if (ni.TypeName.Contains("WIFI")) {
                         return 1;
-                    } else if (ni.TypeName.Contains("mobile"))
+                    } else if (ni.TypeName.Contains("MOBILE"))
                     {
                         return 2;
                     }
@@ -76,7 +76,8 @@ namespace torvemex.Droid
         {
             ConnectivityManager cm = (ConnectivityManager)Android.App.Application.Context.GetSystemService(Context.ConnectivityService);
 
-            Android.Net.Uri uri = Android.Net.Uri.FromFile(new Java.IO.File(path));
+            // A content:// Uri from the app's FileProvider (a file:// Uri is refused from API 24).
+            Android.Net.Uri uri = Android.Support.V4.Content.FileProvider.GetUriForFile(Forms.Context, Forms.Context.PackageName + ".fileprovider", new Java.IO.File(path));
             Intent intt = new Intent();
             intt.SetAction(Intent.ActionSend);
             var packageName = Xamarin.Forms.Forms.Context.PackageManager.QueryIntentActivities(intt, 0);
@@ -86,7 +87,7 @@ namespace torvemex.Droid
             intt.SetType("text/plain");
             intt.PutExtra(Intent.ExtraText, text);
             intt.PutExtra(Intent.ExtraStream, uri);
-            intt.AddFlags(ActivityFlags.NewTask);
+            intt.AddFlags(ActivityFlags.NewTask | ActivityFlags.GrantReadUriPermission);
             global::Xamarin.Forms.Forms.Context.StartActivity(Intent.CreateChooser(intt, ""));
         }
 

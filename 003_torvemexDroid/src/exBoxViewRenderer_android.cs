@@ -8,6 +8,7 @@ using Xamarin.Forms;
 using Android.Graphics;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(exBoxView), typeof(torvemex.Droid.exBoxViewRenderer_android))]
 namespace torvemex.Droid
 {
     /// <summary>
@@ -112,7 +113,7 @@ namespace torvemex.Droid
                 if (bv.BackGroundImage != null)
                 {
                     Bitmap img = ImageUtil_android.createNativeImage(
-                        bv.BackGroundImage.resize(Width, Height).Buf);
+                        ImageUtil.resize(bv.BackGroundImage, Width, Height).Buf);
 
                     //角丸が指定されていない場合はそのまま書く
                     if (radius <= 0)

@@ -39,7 +39,7 @@ namespace torvemex.Droid
         }
 
         //Page読込や値が変更される度に、実行される。
-        protected override void OnElementChanged(ElementChangedEventArgs<Button> e)
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.Button> e)
         {
             base.OnElementChanged(e);
         }

@@ -46,7 +46,7 @@ namespace torvemex.Droid
                     new MultiProcessor.Builder(new MyTrackerFactory(HandleScanResult))
                     .Build());
                 _cameraSource = new CameraSource.Builder(global::Android.App.Application.Context, barcodeDetector)
-                    .SetFacing(CameraFacing.Back)
+                    .SetFacing(Android.Gms.Vision.CameraFacing.Back)
                     .SetAutoFocusEnabled(true)
                     .Build();
             }
