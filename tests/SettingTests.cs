@@ -84,11 +84,24 @@ namespace torvemex.Tests
         }
 
         [Fact]
-        public void EditedNameIsSavedToTheUserRecord()
+        public void EditedNameIsSavedAndSentToTheCloudAccount()
         {
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                var form = new System.Net.Http.MultipartFormDataContent
+                {
+                    { new System.Net.Http.StringContent("Hanako"), "username" },
+                    { new System.Net.Http.StringContent("hanako@example.com"), "email" },
+                    { new System.Net.Http.StringContent("pw"), "password" },
+                };
+                Assert.Contains("Success", http.PostAsync(Phone.Servers.BaseUrl + "/rest/index.php?request=createAccount", form).Result.Content.ReadAsStringAsync().Result);
+            }
+            Directory.CreateDirectory(Path.Combine(Data, "DOCUMENTS"));
+            File.WriteAllText(Docs("USER"), "{\"UserId\":\"1\",\"UserName\":\"Hanako\"}");
             Settings();
             Act("type entryName Taro");
-            Wait(() => File.Exists(Docs("USER")) && File.ReadAllText(Docs("USER")).Contains("\"UserName\":\"Taro\""));
+            Wait(() => File.ReadAllText(Docs("USER")).Contains("\"UserName\":\"Taro\""));
+            Wait(() => File.ReadAllText(Path.Combine(Data, "cloud", "accounts.json")).Contains("\"username\":\"Taro\""));
         }
     
         [Fact]

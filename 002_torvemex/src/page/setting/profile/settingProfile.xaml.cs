@@ -504,6 +504,7 @@ namespace torvemex.page.setting.profile
             if (usericon != null){
 				formContent.Add(new ByteArrayContent(usericon), "usericon");
 			}
+            TorvemexCloud.TorvemexCloudPost<JsonResponceUser>(formContent, TorvemexCloud.REQUEST_UPDATEACCOUNT);
             #endregion
         }
 
