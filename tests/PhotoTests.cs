@@ -32,14 +32,16 @@ namespace torvemex.Tests
         }
 
         [Fact]
-        public void SwipingACardLeftSavesItToTheGalleryAndQueuesItForUpload()
+        public void SwipingACardLeftSavesItToTheGalleryAndUploadsIt()
         {
             Pulled();
             Act("swipe left");
             var dcim = Path.Combine(Data, "DCIM");
             Wait(() => Directory.Exists(dcim) && Directory.GetFiles(dcim).Length == 1);
-            Wait(() => File.Exists(Path.Combine(Data, "CACHE", "private", "LIST")));
-            Assert.Equal(2, Directory.GetFiles(Path.Combine(Data, "PICTRUES", "temp")).Length);
+            Wait(() => Directory.GetFiles(Path.Combine(Data, "PICTRUES", "temp")).Length == 2);
+            Wait(() => File.Exists(Path.Combine(Data, "cloud", "photos", "photo_1.jpg")));
+            Assert.Contains("\"shared\":\"0\"", File.ReadAllText(Path.Combine(Data, "cloud", "photos", "photo_1.json")));
+            Wait(() => File.ReadAllText(Path.Combine(Data, "CACHE", "private", "LIST")).Contains("\"list\":[]"));
         }
 
         [Fact]

@@ -133,9 +133,9 @@ namespace torvemex
         }
 
         /// <summary>
-        /// Returns true only for HTTP 200 with a status containing "Success"; "Already" and
-        /// "Failure" replies return false without OnError, any other status or HTTP code calls
-        /// OnError.
+        /// Returns true only for HTTP 200 with a status containing "Success", reported with the
+        /// reply through OnSucess; "Already" goes to OnAlready and "Failure" to OnFailure, any other
+        /// status or HTTP code calls OnError.
         /// </summary>
         private static bool responceCheck(System.Net.HttpStatusCode code, string status,JsonResponceUser json,  string request = "")
 		{
@@ -143,9 +143,18 @@ namespace torvemex
             {
                 if (status.Contains("Success"))
                 {
+                    m_delegate.OnSucess(json, request);
                     return true;
                 }
-                else if (!status.Contains("Already") && !status.Contains("Failure"))
+                else if (status.Contains("Already"))
+                {
+                    m_delegate.OnAlready(request);
+                }
+                else if (status.Contains("Failure"))
+                {
+                    m_delegate.OnFailure(request);
+                }
+                else
                 {
                     m_delegate.OnError(request);
                 }

@@ -9,5 +9,7 @@ namespace torvemex
 		void OnError( string url = "" );
 		void OnSucessFile(string url, byte[] file);
 		void OnFailure( string request = "" );
+		void OnSucess( JsonResponceUser json, string request );
+		void OnAlready( string request );
 	}
 }

@@ -13,6 +13,11 @@ namespace torvemex.page.login
 		public delegate void onSucess();
 		public event onSucess OnSucess;
 
+		// 登録成功
+		void TorvemexCloudDelegate.OnSucess(JsonResponceUser json, string request){
+			OnSucess?.Invoke();
+		}
+
 		private string m_email = "";
 		private string m_pw = "";
 		private string m_username = "";

@@ -1122,6 +1122,8 @@ namespace torvemex.page.main
 			//書き込み
 			Storage.write(	Json.json2Buf(outList), 
 							path + JsonPhotoCloudUpList.NAME);
+			//クラウドへアップロード
+			PhotoUpdate();
 		}
 		void PhotoListRemove(bool type, JsonPhotoCloudUpList.Option json)
 		{			
