@@ -85,5 +85,32 @@ namespace torvemex.Tests
             Act("tap photoView_box_filter");
             Wait(() => Screen.Render().Split('\n').Count(l => l.Contains("Tokyo Japan")) == labels - 1);
         }
+    
+        [Fact]
+        public void PullingWithoutAPairedCameraAsksToPairInSettings()
+        {
+            Directory.CreateDirectory(Path.Combine(Data, "DOCUMENTS"));
+            File.WriteAllText(Docs("APP"), "{\"FirstBoot\":true,\"Contract\":true}");
+            File.WriteAllText(Docs("BLUETOOTH"), "{\"Name\":\"BT121\",\"Adress\":\"00:00:00:00:00:01\",\"Pin\":\"\",\"Rssi\":\"-50\",\"Fw\":\"\"}");
+            Start();
+            See("== mainPage");
+            Act("swipe down layout_CenterPhoto");
+            See("! Pairing: SETTINGでペアリングをしてください。");
+            Assert.DoesNotContain("get_status", Phone.Camera.Commands);
+        }
+
+        [Fact]
+        public void PullingFromACameraThatIsOffEndsTheTransferWithoutPhotos()
+        {
+            Phone.Camera.PowerOn = false;
+            Paired();
+            Start();
+            See("== mainPage");
+            Act("swipe down layout_CenterPhoto");
+            See("TORVEMEX CONNECTING");
+            Wait(() => !Screen.Render().Contains("TORVEMEX CONNECTING"));
+            Assert.False(Directory.Exists(Path.Combine(Data, "PICTRUES", "temp")));
+            Assert.Equal(3, Directory.GetFiles(Phone.Camera.PhotoFolder, "*.jpg").Length);
+        }
     }
 }

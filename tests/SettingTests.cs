@@ -118,5 +118,16 @@ namespace torvemex.Tests
             var icon = new ImageMagick.MagickImageInfo(File.ReadAllBytes(Docs("USER_ICON")));
             Assert.Equal((200u, 100u), (icon.Width, icon.Height));
         }
+    
+        [Fact]
+        public void FirmwareCheckWithoutTheCloudManifestReportsANetworkError()
+        {
+            File.Delete(Path.Combine(Data, "cloud", "fw", "latest.json"));
+            Settings();
+            Act("tap FW/UPDATE");
+            See("Check FW version");
+            Act("choose OK");
+            See("! FW: NetWork Error");
+        }
     }
 }

@@ -26,6 +26,20 @@ namespace torvemex.Tests
         }
 
         [Fact]
+        public void PairingFindsNoCameraThatIsOffAndOffersARescan()
+        {
+            Phone.Camera.PowerOn = false;
+            Directory.CreateDirectory(Path.Combine(Data, "DOCUMENTS"));
+            File.WriteAllText(Docs("APP"), "{\"FirstBoot\":true,\"Contract\":true}");
+            Start();
+            See("(carousel page 0, swipe)");
+            Act("swipe left");
+            Act("swipe left");
+            See("! Bluetooth: ReScan");
+            Assert.False(File.Exists(Docs("BLUETOOTH")));
+        }
+
+        [Fact]
         public void SensorTestDrawsTheCameraSensorFrames()
         {
             Paired();
