@@ -30,11 +30,17 @@ namespace torvemex.Tests
 
         protected string Docs(string name) => Path.Combine(Data, "DOCUMENTS", name);
 
-        /// <summary>Terms agreed and the camera paired, as after the first run.</summary>
-        protected void Paired()
+        /// <summary>Terms agreed (and the help seen), as after the first start.</summary>
+        protected void Agreed()
         {
             Directory.CreateDirectory(Path.Combine(Data, "DOCUMENTS"));
             File.WriteAllText(Docs("APP"), "{\"FirstBoot\":true,\"Contract\":true}");
+        }
+
+        /// <summary>Terms agreed and the camera paired, as after the first run.</summary>
+        protected void Paired()
+        {
+            Agreed();
             File.WriteAllText(Docs("BLUETOOTH"), "{\"Name\":\"" + Phone.Camera.Name + "\",\"Adress\":\"" + Phone.Camera.Address + "\",\"Pin\":\"\",\"Rssi\":\"-50\",\"Fw\":\"\"}");
         }
 

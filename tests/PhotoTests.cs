@@ -89,8 +89,7 @@ namespace torvemex.Tests
         [Fact]
         public void PullingWithoutAPairedCameraAsksToPairInSettings()
         {
-            Directory.CreateDirectory(Path.Combine(Data, "DOCUMENTS"));
-            File.WriteAllText(Docs("APP"), "{\"FirstBoot\":true,\"Contract\":true}");
+            Agreed();
             File.WriteAllText(Docs("BLUETOOTH"), "{\"Name\":\"BT121\",\"Adress\":\"00:00:00:00:00:01\",\"Pin\":\"\",\"Rssi\":\"-50\",\"Fw\":\"\"}");
             Start();
             See("== mainPage");

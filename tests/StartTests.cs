@@ -21,8 +21,7 @@ namespace torvemex.Tests
         [Fact]
         public void AgreedTermsAreNotShownAgainAtTheNextStart()
         {
-            Directory.CreateDirectory(Path.Combine(Data, "DOCUMENTS"));
-            File.WriteAllText(Docs("APP"), "{\"FirstBoot\":true,\"Contract\":true}");
+            Agreed();
             Start();
             var screen = See("== tutorialPage");
             Assert.DoesNotContain("TermsOfService", screen);

@@ -8,15 +8,20 @@ namespace torvemex.Tests
 {
     public class TutorialTests : PhoneTest
     {
-        [Fact]
-        public void TutorialPairsTheCameraAndStoresIt()
+        /// <summary>The first tutorial with the terms agreed, moved on to its pairing page.</summary>
+        void ToPairingPage()
         {
-            Directory.CreateDirectory(Path.Combine(Data, "DOCUMENTS"));
-            File.WriteAllText(Docs("APP"), "{\"FirstBoot\":true,\"Contract\":true}");
+            Agreed();
             Start();
             See("(carousel page 0, swipe)");
             Act("swipe left");
             Act("swipe left");
+        }
+
+        [Fact]
+        public void TutorialPairsTheCameraAndStoresIt()
+        {
+            ToPairingPage();
             See("! Pairing: " + Phone.Camera.Name);
             Act("choose Start");
             See("(carousel page 3", 20);
@@ -29,12 +34,7 @@ namespace torvemex.Tests
         public void PairingFindsNoCameraThatIsOffAndOffersARescan()
         {
             Phone.Camera.PowerOn = false;
-            Directory.CreateDirectory(Path.Combine(Data, "DOCUMENTS"));
-            File.WriteAllText(Docs("APP"), "{\"FirstBoot\":true,\"Contract\":true}");
-            Start();
-            See("(carousel page 0, swipe)");
-            Act("swipe left");
-            Act("swipe left");
+            ToPairingPage();
             See("! Bluetooth: ReScan");
             Assert.False(File.Exists(Docs("BLUETOOTH")));
         }
