@@ -129,5 +129,17 @@ namespace torvemex.Tests
             Act("choose OK");
             See("! FW: NetWork Error");
         }
+    
+        [Fact]
+        public void TutorialReplaysOverSettingsAndCancelClosesIt()
+        {
+            Settings();
+            Act("tap Tutorial");
+            See("(carousel page 0, swipe)");
+            Assert.Contains("TUTORIAL #header_label_mode", Screen.Render());
+            Act("tap <CANCEL");
+            See("SETTING #header_label_mode");
+            Wait(() => !Screen.Render().Contains("carousel"));
+        }
     }
 }
