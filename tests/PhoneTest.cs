@@ -20,7 +20,7 @@ namespace torvemex.Tests
         {
             // The app before this one leaves no reader on the link.
             Bluetooth.ReadClassicThreadStop();
-            Thread.Sleep(200);
+            Thread.Sleep(500);
             Phone = new Phone(Data, Path.Combine(Data, "camera"));
             Screen = new Screen(Phone);
             for (int i = 0; i < 3; i++)
@@ -63,7 +63,10 @@ namespace torvemex.Tests
         protected void Wait(Func<bool> done, int seconds = 15)
         {
             for (var until = DateTime.Now.AddSeconds(seconds); DateTime.Now < until; Thread.Sleep(100))
-                if (done()) return;
+            {
+                // The app deletes a file before it writes it again.
+                try { if (done()) return; } catch (IOException) { }
+            }
             throw new Xunit.Sdk.XunitException("timed out; the screen:\n" + Screen.Render());
         }
     }

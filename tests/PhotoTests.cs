@@ -42,8 +42,8 @@ namespace torvemex.Tests
             var dcim = Path.Combine(Data, "DCIM");
             Wait(() => Directory.Exists(dcim) && Directory.GetFiles(dcim).Length == 1);
             Wait(() => Directory.GetFiles(Path.Combine(Data, "PICTRUES", "temp")).Length == 2);
-            Wait(() => File.Exists(Path.Combine(Data, "cloud", "photos", "photo_1.jpg")));
-            Assert.Contains("\"shared\":\"0\"", File.ReadAllText(Path.Combine(Data, "cloud", "photos", "photo_1.json")));
+            Wait(() => File.ReadAllText(Path.Combine(Data, "cloud", "photos", "photo_1.json")).Contains("\"shared\":\"0\""));
+            Assert.True(File.Exists(Path.Combine(Data, "cloud", "photos", "photo_1.jpg")));
             Wait(() => File.ReadAllText(Path.Combine(Data, "CACHE", "private", "LIST")).Contains("\"list\":[]"));
         }
 

@@ -59,8 +59,8 @@ namespace PhoneHost
                 Device.PlatformServices = new Platform();
                 typeof(Device).GetProperty("Info", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
                     .SetValue(null, new Info());
-                MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (p, a) => Current.Show(a));
-                MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, "Xamarin.ShowActionSheet", (p, a) => Current.Show(a));
+                MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (p, a) => Current.Show(p, a));
+                MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, "Xamarin.ShowActionSheet", (p, a) => Current.Show(p, a));
                 // exAbsoluteLayout's renderer answers with a picture of the layer; here the layer is blank.
                 MessagingCenter.Subscribe<torvemex.libs.view.exAbsoluteLayout>(this, "GetSource", layer => Task.Run(() =>
                 {
@@ -85,16 +85,21 @@ namespace PhoneHost
             });
         }
 
-        void Show(object dialog)
+        /// <summary>Shows a dialog of the running app (an app started before it on this process shows nothing).</summary>
+        void Show(Page page, object dialog)
         {
+            Element root = page;
+            while (root.Parent != null) root = root.Parent;
+            if (root != Application.Current) return;
             lock (Dialogs) Dialogs.Add(dialog);
         }
 
-        /// <summary>Answers the oldest open dialog with the button of that text.</summary>
+        /// <summary>Answers the oldest open dialog that has a button of that text.</summary>
         public bool Answer(string button)
         {
             object dialog;
-            lock (Dialogs) dialog = Dialogs.FirstOrDefault();
+            lock (Dialogs) dialog = Dialogs.FirstOrDefault(d => d is AlertArguments a ? button == a.Accept || button == a.Cancel
+                : d is ActionSheetArguments s && (button == s.Cancel || button == s.Destruction || s.Buttons.Contains(button)));
             if (dialog is AlertArguments alert && (button == alert.Accept || button == alert.Cancel))
             {
                 lock (Dialogs) Dialogs.Remove(dialog);
