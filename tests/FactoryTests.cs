@@ -23,9 +23,9 @@ namespace torvemex.Tests
             Act("choose OK");
             See("[001A7DDA7113]");
             Act("tap C1.[LED 赤]");
-            Wait(() => File.Exists(Docs("TEMP_LOG.txt")) && File.ReadAllText(Docs("TEMP_LOG.txt")).Contains("\"11:pass\""));
-            Assert.Contains("\"uid\":\"get_uid " + Phone.Camera.Uid, File.ReadAllText(Docs("Devices/001A7DDA7113.txt")));
-            Assert.Contains("dev_test_led red", Phone.Camera.Commands);
+            // The step is logged as passed when it starts, and again with the camera's answer.
+            Wait(() => Phone.Camera.Commands.Contains("dev_test_led red"));
+            Wait(() => File.ReadAllText(Docs("Devices/001A7DDA7113.txt")) is var log && log.Contains("\"11:pass\"") && log.Contains("\"uid\":\"get_uid " + Phone.Camera.Uid));
         }
     }
 }
