@@ -18,9 +18,10 @@ namespace torvemex.Tests
 
         protected PhoneTest()
         {
-            // The app before this one leaves no reader on the link.
+            // The app before this one leaves no reader on the link, and its last delayed writes
+            // (mainHeader saves APP 1 s after it is built) land before this phone's folder is used.
             Bluetooth.ReadClassicThreadStop();
-            Thread.Sleep(500);
+            Thread.Sleep(1500);
             Phone = new Phone(Data, Path.Combine(Data, "camera"));
             Screen = new Screen(Phone);
             for (int i = 0; i < 3; i++)
