@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using OxyPlot.Series;
-using Xamarin.Forms;
 using Xunit;
 
 namespace torvemex.Tests
@@ -53,13 +52,10 @@ namespace torvemex.Tests
             Act("choose OK");
             Wait(() => Phone.Invoke(() =>
             {
-                var plot = Walk(Screen.Top()).OfType<OxyPlot.Xamarin.Forms.PlotView>().FirstOrDefault(p => p.IsVisible);
+                var plot = PhoneHost.Screen.Walk(Screen.Top()).OfType<OxyPlot.Xamarin.Forms.PlotView>().FirstOrDefault();
                 return plot != null && plot.Model.Series.OfType<LineSeries>().All(l => l.Points.Count > 0);
             }));
             Assert.Contains("set_log_sensor on", Phone.Camera.Commands);
         }
-
-        static System.Collections.Generic.IEnumerable<Element> Walk(Element e) =>
-            new[] { e }.Concat(((IElementController)e).LogicalChildren.ToList().SelectMany(Walk));
     }
 }

@@ -28,7 +28,8 @@ namespace PhoneHost
             return page;
         }
 
-        static IEnumerable<Element> Walk(Element e)
+        /// <summary>The visible views under e, parents first.</summary>
+        public static IEnumerable<Element> Walk(Element e)
         {
             if (e is VisualElement v && !v.IsVisible) yield break;
             yield return e;
@@ -96,8 +97,9 @@ namespace PhoneHost
         /// <summary>The visible control that has this x:Name or text (the one drawn last wins).</summary>
         Element Find(string target, Func<Element, bool> kind)
         {
-            var elements = Walk(Top()).Where(kind).ToList();
-            var names = Names(Walk(Top()));
+            var all = Walk(Top()).ToList();
+            var elements = all.Where(kind).ToList();
+            var names = Names(all);
             Func<Element, string> text = e => (e as Button)?.Text ?? (e as Label)?.Text ?? (e as torvemex.src.main.views.parts.imageButtonParts)?.Text
                 ?? (e as Entry)?.Placeholder ?? "";
             return elements.LastOrDefault(e => names.TryGetValue(e, out var n) && n == target)
