@@ -70,13 +70,15 @@ namespace torvemex.Tests
         public void ReceivedPhotosCarryThePhonesPlaceAndTheCamerasDate()
         {
             File.SetLastWriteTime(Path.Combine(Phone.Camera.PhotoFolder, "IMG_0000.jpg"), new System.DateTime(2026, 5, 1, 9, 30, 0));
+            Phone.Latitude = 34.70;
+            Phone.Longitude = 135.49;
             Pulled();
             var photo = Directory.GetFiles(Path.Combine(Data, "PICTRUES", "temp")).Single(f => f.Contains("IMG_0000"));
             var exif = new PhoneHost.ExifEdit_host();
-            Assert.Equal("Tokyo Japan", exif.ReadExifComment(photo));
+            Assert.Equal("Osaka Japan", exif.ReadExifComment(photo));
             Assert.Equal("2026:05:01 09:30:00", exif.ReadExifTimeStamp(photo));
-            Assert.StartsWith("35.68", exif.ReadExifLocation(photo)["lat"]);
-            See("Tokyo Japan #label");
+            Assert.StartsWith("34.7", exif.ReadExifLocation(photo)["lat"]);
+            See("Osaka Japan #label");
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System.IO;
-using System.Linq;
-using OxyPlot.Series;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace torvemex.Tests
@@ -50,11 +49,8 @@ namespace torvemex.Tests
             Act("swipe left");
             See("! Bluetooth: Connect");
             Act("choose OK");
-            Wait(() => Phone.Invoke(() =>
-            {
-                var plot = PhoneHost.Screen.Walk(Screen.Top()).OfType<OxyPlot.Xamarin.Forms.PlotView>().FirstOrDefault();
-                return plot != null && plot.Model.Series.OfType<LineSeries>().All(l => l.Points.Count > 0);
-            }));
+            // The chart's line on the screen: each of the five series has points.
+            Wait(() => Regex.Matches(Screen.Render(), @"line \d: [1-9]\d* points, last ").Count == 5);
             Assert.Contains("set_log_sensor on", Phone.Camera.Commands);
         }
     }

@@ -1,5 +1,5 @@
 // The start here: the phone's part, as 003's SplashActivity and MainActivity do it on a phone,
-// and no more. Arguments: [data folder] [the camera's photo folder].
+// and no more. Arguments: [data folder] [the camera's photo folder] [the phone's position: latitude,longitude].
 using System;
 using System.IO;
 using ImageMagick;
@@ -14,6 +14,12 @@ namespace PhoneHost
             var camera = args.Length > 1 ? args[1] : Path.Combine(data, "camera");
             var fresh = !Directory.Exists(camera);
             var phone = new Phone(data, camera);
+            if (args.Length > 2)
+            {
+                var at = args[2].Split(',');
+                phone.Latitude = double.Parse(at[0], System.Globalization.CultureInfo.InvariantCulture);
+                phone.Longitude = double.Parse(at[1], System.Globalization.CultureInfo.InvariantCulture);
+            }
             if (fresh) SamplePhotos(camera);
 
             Console.WriteLine("Torvemex on a 360 x 640 phone. Data: " + phone.DataFolder + ", camera photos: " + phone.Camera.PhotoFolder);

@@ -2,7 +2,7 @@
 //  - /rest/index.php and /static/fw/: a small working replacement of the Torvemex cloud. Accounts,
 //    photos and firmware files are kept for real in the cloud folder.
 //  - /graph/: a plain stand-in for Facebook's Graph API (profile, picture, feed).
-//  - /maps/api/geocode/json: a plain stand-in for Google's reverse geocoder.
+//  - /maps/api/geocode/json: a plain stand-in for Google's reverse geocoder: the nearest of a few places.
 // The app reaches them through environment variables read where each URL is defined.
 using System;
 using System.Collections.Generic;
@@ -92,7 +92,7 @@ namespace PhoneHost
                 else if (path.StartsWith("/graph/"))
                     body = Graph(path.Substring("/graph/".Length), query, ctx.Request.HttpMethod == "POST" ? await new StreamReader(ctx.Request.InputStream).ReadToEndAsync() : null);
                 else if (path == "/maps/api/geocode/json")
-                    body = Json(Geocode());
+                    body = Json(Geocode(query["latlng"]));
                 else { status = 404; body = null; }
             }
             catch (Exception e) { status = 500; body = Encoding.UTF8.GetBytes(e.Message); }
@@ -236,14 +236,29 @@ namespace PhoneHost
 
         // ---- Google geocoder (stand-in) ----
 
-        static object Geocode()
+        // A few places, each with the address components that the app reads.
+        static readonly (double Lat, double Lng, string Area, string Country, string Code)[] s_places =
         {
+            (35.6895, 139.6917, "Tokyo", "Japan", "JP"),
+            (34.6937, 135.5023, "Osaka", "Japan", "JP"),
+            (43.0642, 141.3469, "Hokkaido", "Japan", "JP"),
+            (26.2124, 127.6809, "Okinawa", "Japan", "JP"),
+            (40.7128, -74.0060, "New York", "United States", "US"),
+            (51.5074, -0.1278, "England", "United Kingdom", "GB"),
+        };
+
+        /// <summary>The place of the table nearest to "lat,lng".</summary>
+        static object Geocode(string latlng)
+        {
+            var at = (latlng ?? "").Split(',').Select(v => double.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var d) ? d : double.NaN).ToArray();
+            if (at.Length != 2 || at.Any(double.IsNaN)) return new { status = "INVALID_REQUEST", results = new object[0] };
+            var place = s_places.OrderBy(p => Math.Pow(p.Lat - at[0], 2) + Math.Pow((p.Lng - at[1]) * Math.Cos(at[0] * Math.PI / 180), 2)).First();
             return new
             {
                 status = "OK",
                 results = new[] { new { address_components = new[] {
-                    new { long_name = "Tokyo", short_name = "Tokyo", types = new[] { "administrative_area_level_1", "political" } },
-                    new { long_name = "Japan", short_name = "JP", types = new[] { "country", "political" } },
+                    new { long_name = place.Area, short_name = place.Area, types = new[] { "administrative_area_level_1", "political" } },
+                    new { long_name = place.Country, short_name = place.Code, types = new[] { "country", "political" } },
                 } } },
             };
         }
