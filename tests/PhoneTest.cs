@@ -47,6 +47,31 @@ namespace torvemex.Tests
 
         protected void Start() => Phone.Start(() => new App(360, 640));
 
+        /// <summary>Paired, started, and Settings opened from the main page's button.</summary>
+        protected void Settings()
+        {
+            Paired();
+            Start();
+            See("== mainPage");
+            Act("tap btn_setting");
+            See("== settingPage");
+        }
+
+        /// <summary>An account kept in the cloud, as one made earlier on another phone.</summary>
+        protected void Account(string email, string password, string name)
+        {
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                var form = new System.Net.Http.MultipartFormDataContent
+                {
+                    { new System.Net.Http.StringContent(name), "username" },
+                    { new System.Net.Http.StringContent(email), "email" },
+                    { new System.Net.Http.StringContent(password), "password" },
+                };
+                Assert.Contains("Success", http.PostAsync(Phone.Servers.BaseUrl + "/rest/index.php?request=createAccount", form).Result.Content.ReadAsStringAsync().Result);
+            }
+        }
+
         /// <summary>Waits until the screen shows the text, and returns the screen.</summary>
         protected string See(string text, int seconds = 15)
         {

@@ -6,15 +6,6 @@ namespace torvemex.Tests
 {
     public class SettingTests : PhoneTest
     {
-        void Settings()
-        {
-            Paired();
-            Start();
-            See("== mainPage");
-            Act("tap btn_setting");
-            See("== settingPage");
-        }
-
         [Fact]
         public void SettingsButtonOpensSettingsAndBackReturnsToMain()
         {
@@ -86,16 +77,7 @@ namespace torvemex.Tests
         [Fact]
         public void EditedNameIsSavedAndSentToTheCloudAccount()
         {
-            using (var http = new System.Net.Http.HttpClient())
-            {
-                var form = new System.Net.Http.MultipartFormDataContent
-                {
-                    { new System.Net.Http.StringContent("Hanako"), "username" },
-                    { new System.Net.Http.StringContent("hanako@example.com"), "email" },
-                    { new System.Net.Http.StringContent("pw"), "password" },
-                };
-                Assert.Contains("Success", http.PostAsync(Phone.Servers.BaseUrl + "/rest/index.php?request=createAccount", form).Result.Content.ReadAsStringAsync().Result);
-            }
+            Account("hanako@example.com", "pw", "Hanako");
             Directory.CreateDirectory(Path.Combine(Data, "DOCUMENTS"));
             File.WriteAllText(Docs("USER"), "{\"UserId\":\"1\",\"UserName\":\"Hanako\"}");
             Settings();

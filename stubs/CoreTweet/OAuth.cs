@@ -1,10 +1,10 @@
 // Stand-in for the CoreTweet package, which no registry here serves, and for Twitter's sign-in,
 // which is not rebuilt here. Only the PIN-based OAuth 1 calls that snsTWLogin makes:
-// Authorize gives a session whose AuthorizeUri is the page that shows the PIN; GetTokens trades
-// the PIN for the access tokens. Twitter shows a 7-digit PIN; any other PIN is refused, as
-// Twitter refuses a wrong one.
+// Authorize gives a session whose AuthorizeUri is the page that shows the PIN (PinOf: what that
+// page shows the person); GetTokens trades the PIN for the access tokens. Any other PIN is
+// refused, as Twitter refuses a wrong one.
 using System;
-using System.Linq;
+using System.Collections.Concurrent;
 
 namespace CoreTweet
 {
@@ -24,6 +24,14 @@ namespace CoreTweet
 
     public static class OAuth
     {
+        // The PIN that Twitter's authorize page shows for each request token.
+        static readonly ConcurrentDictionary<string, string> s_pins = new ConcurrentDictionary<string, string>();
+
+        public static string PinOf(string requestToken)
+        {
+            return requestToken != null && s_pins.TryGetValue(requestToken, out var pin) ? pin : null;
+        }
+
         public class OAuthSession
         {
             public string ConsumerKey { get; set; }
@@ -39,20 +47,22 @@ namespace CoreTweet
         {
             if (string.IsNullOrEmpty(consumerKey) || string.IsNullOrEmpty(consumerSecret))
                 throw new TwitterException("consumer key and secret are required");
-            return new OAuthSession { ConsumerKey = consumerKey, RequestToken = Guid.NewGuid().ToString("N") };
+            var session = new OAuthSession { ConsumerKey = consumerKey, RequestToken = Guid.NewGuid().ToString("N") };
+            s_pins[session.RequestToken] = new Random().Next(1000000, 10000000).ToString();
+            return session;
         }
 
         public static Tokens GetTokens(this OAuthSession session, string oauthVerifier)
         {
-            if (oauthVerifier == null || oauthVerifier.Length != 7 || !oauthVerifier.All(char.IsDigit))
+            if (oauthVerifier == null || oauthVerifier != PinOf(session.RequestToken))
                 throw new TwitterException("Invalid oauth_verifier parameter");
             return new Tokens
             {
                 ConsumerKey = session.ConsumerKey,
                 AccessToken = Guid.NewGuid().ToString("N"),
                 AccessTokenSecret = Guid.NewGuid().ToString("N"),
-                UserId = long.Parse(oauthVerifier),
-                ScreenName = "user" + oauthVerifier,
+                UserId = 4242,
+                ScreenName = "twitter_user",
             };
         }
     }

@@ -139,7 +139,12 @@ namespace PhoneHost
                 var added = new List<Element>();
                 foreach (var e in All(page).OfType<VisualElement>())
                 {
-                    if (!e.IsPlatformEnabled) { s_enabled.SetValue(e, true); added.Add(e.Parent); }
+                    if (!e.IsPlatformEnabled)
+                    {
+                        s_enabled.SetValue(e, true);
+                        added.Add(e.Parent);
+                        if (e is WebView web) Post(() => Web.Show(web));
+                    }
                     else if (e.Width < 0 && e.IsVisible) added.Add(e.Parent);
                 }
                 if (page.Width <= 0) page.Layout(new Rectangle(0, 0, 360, 640));

@@ -91,7 +91,7 @@ namespace torvemex.page
 		}
 
 		/** ログインページに移行処理 */
-		private static void LonginPage (ContentPage page)
+		public static void LonginPage (ContentPage page)
 		{
 			if (page == null) throw new ArgumentNullException ("page");
 

@@ -55,6 +55,7 @@ namespace torvemex.page.setting.profile
             initCONTRACT();
             initIcon();
             initCamera();
+            initDev();
             ReloadVersionText();
         }
 
@@ -69,6 +70,16 @@ namespace torvemex.page.setting.profile
 
             };
             this.icon.GestureRecognizers.Add(tapGesturePference);
+            #endregion
+
+            #region BL-GestureRecognizer
+            // Torvemexアカウント: サインイン画面を開く
+            TapGestureRecognizer tapGestureBLLogin = new TapGestureRecognizer();
+            tapGestureBLLogin.Tapped += (s, e) =>
+            {
+                PageManeger.LonginPage((ContentPage)this.Parent.Parent);
+            };
+            this.bl.GestureRecognizers.Add(tapGestureBLLogin);
             #endregion
 
             if (!(m_jsonUser.UserName.Equals("")))
@@ -152,6 +163,7 @@ namespace torvemex.page.setting.profile
                 TapGestureRecognizer tapGestureFBLogin = new TapGestureRecognizer();
                 tapGestureFBLogin.Tapped += (s, e) =>
                 {
+                    loginFB(profileLayout);
                 };
                 this.fb.GestureRecognizers.Add(tapGestureFBLogin);
             }
@@ -173,6 +185,7 @@ namespace torvemex.page.setting.profile
                 TapGestureRecognizer tapGestureTWLogin = new TapGestureRecognizer();
                 tapGestureTWLogin.Tapped += (s, e) =>
                 {
+                    loginTW(profileLayout);
                 };
                 this.tw.GestureRecognizers.Add(tapGestureTWLogin);
             }
@@ -360,6 +373,25 @@ namespace torvemex.page.setting.profile
         }
 
 
+        /// <summary>
+        /// 開発: Debug ビルドでは工場用画面を開く行を表示する. Release ビルドでは非表示のまま.
+        /// </summary>
+        private void initDev()
+        {
+#if DEBUG
+            ((View)this.dev.Parent).IsVisible = true;
+            TapGestureRecognizer tapGestureDev = new TapGestureRecognizer();
+            tapGestureDev.Tapped += (s, e) =>
+            {
+                App.factorypage = new torvemex.src.main.debug.factory.usb.factoryPage();
+                this.Content.Navigation.PushModalAsync(new NavigationPage(App.factorypage), true);
+            };
+            this.dev.GestureRecognizers.Add(tapGestureDev);
+            this.devImage.GestureRecognizers.Add(tapGestureDev);
+#endif
+        }
+
+
         private void initCONTRACT()
         {
             m_termsPage = new torvemex.page.loading.TermsOfService(torvemex.page.loading.TermsOfService.TYPE_SETTING);
@@ -490,6 +522,8 @@ namespace torvemex.page.setting.profile
             #region user-update
             // The user record is written first and then read back, so the form is built from what
             // was actually stored.
+            // サインインで保存されたアカウントの ID を使う
+            m_jsonUser.UserId = ((jsonUser)Json.buf2Json<jsonUser>(Storage.read(e_StoragePath.DOCUMENTS, jsonUser.NAME), m_jsonUser)).UserId;
             Storage.write(Json.json2Buf(m_jsonUser), e_StoragePath.DOCUMENTS, jsonUser.NAME);
 
             jsonUser senduser = (jsonUser)(Json.buf2Json<jsonUser>(Storage.read(e_StoragePath.DOCUMENTS, jsonUser.NAME), null));
@@ -971,7 +1005,7 @@ namespace torvemex.page.setting.profile
             Device.BeginInvokeOnMainThread(() =>
             {
                 //バックグラウンド
-                ((AbsoluteLayout)Parent.Parent.Parent).Children.Add(UtilView.IndicatorLyaout);
+                ((AbsoluteLayout)Parent).Children.Add(UtilView.IndicatorLyaout);
 
             });
 
@@ -994,7 +1028,7 @@ namespace torvemex.page.setting.profile
 
 				Device.BeginInvokeOnMainThread(() =>
 				{
-					((AbsoluteLayout)Parent.Parent.Parent).Children.Remove(UtilView.IndicatorLyaout);
+					((AbsoluteLayout)Parent).Children.Remove(UtilView.IndicatorLyaout);
 
 
 				});
