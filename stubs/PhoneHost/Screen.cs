@@ -1,6 +1,7 @@
 // The phone's screen as text: the page on top (modal stack first) with its labels, buttons,
-// entries, image buttons and tappable views, and any open alert or action sheet. It takes the
-// person's actions: tap, type, swipe, choose, pick, usb, wait, quit.
+// entries, image buttons and tappable views, web views, charts and the barcode camera, and any
+// open alert or action sheet. It takes the person's actions: tap, type, swipe, choose, pick,
+// signin, scan, back, usb, wait, quit.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -70,13 +71,18 @@ namespace PhoneHost
                 foreach (var e in elements)
                 {
                     string line = null;
-                    if (e is Button b) line = "[" + Short(b.Text) + "]";
+                    if (e is Button b) line = "[" + Short(b.Text) + "]" + (s_signals.TryGetValue(b.BackgroundColor, out var signal) ? " (" + signal + ")" : "");
                     else if (e is torvemex.src.main.views.parts.imageButtonParts ib) line = "[" + (string.IsNullOrWhiteSpace(ib.Text) ? ib.BackGroundImage : ib.Text) + "]";
                     else if (e is Entry en) line = "<" + (string.IsNullOrEmpty(en.Text) ? en.Placeholder : en.Text) + ">";
                     else if (e is Label l && !string.IsNullOrWhiteSpace(l.Text)) line = Has<TapGestureRecognizer>(l) ? "[" + Short(l.Text) + "]" : Short(l.Text);
                     else if (e is CarouselViewControl c) line = "(carousel page " + c.Position + (c.IsSwipingEnabled ? ", swipe" : "") + ")";
                     else if (e is ActivityIndicator a && a.IsRunning) line = "(busy)";
                     else if (e is Image i && Has<TapGestureRecognizer>(i)) line = "[image " + (i.Source as FileImageSource)?.File + "]";
+                    else if (e is Image ni && names.ContainsKey(ni) && ni.Source is FileImageSource file) line = "(image " + file.File + ")";
+                    else if (e is WebView web) line = Web.Describe(web);
+                    else if (e is OxyPlot.Xamarin.Forms.PlotView plot && plot.Model != null) line = Chart(plot.Model);
+                    else if (e is torvemex.libs.view.exCameraView) line = "(barcode camera: scan <text>)";
+                    else if (e is TableView table) line = string.Join(Environment.NewLine + "  ", table.Root.SelectMany(section => new[] { section.Title }.Concat(section.OfType<TextCell>().Select(c => c.Text))));
                     else if (Has<PanGestureRecognizer>(e)) line = "(swipe)";
                     else if (Has<TapGestureRecognizer>(e)) line = "[tap" + (names.ContainsKey(e) ? "" : " " + e.GetType().Name) + "]";
                     if (line != null) lines.Add("  " + line + name(e));
@@ -92,6 +98,24 @@ namespace PhoneHost
                 if (m_phone.Picker != null) lines.Add("! pick a photo: pick <file> | pick cancel");
                 return string.Join(Environment.NewLine, lines);
             });
+        }
+
+        // The factory page colours its steps: running, passed, failed.
+        static readonly Dictionary<Color, string> s_signals = new Dictionary<Color, string>
+        {
+            { Color.Orange, "orange" }, { Color.DarkGray, "dark grey" }, { Color.Gray, "grey" }, { Color.Red, "red" },
+        };
+
+        /// <summary>A chart as a line: each series' title, point count and last value.</summary>
+        static string Chart(OxyPlot.PlotModel model)
+        {
+            var series = model.Series.OfType<OxyPlot.Series.DataPointSeries>().Select((line, k) =>
+            {
+                var points = line.Points.ToArray();
+                return (line.Title ?? "line " + (k + 1)) + ": " + points.Length + " points"
+                    + (points.Length > 0 ? ", last " + points.Last().Y.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture) : "");
+            });
+            return "(chart " + model.Title + ": " + string.Join("; ", series) + ")";
         }
 
         /// <summary>The visible control that has this x:Name or text (the one drawn last wins).</summary>
@@ -179,9 +203,21 @@ namespace PhoneHost
                     else m_phone.Post(() => picker.OnImageSelect(File.ReadAllBytes(rest), rest.EndsWith(".png") ? torvemex.e_MediaType.PNG : torvemex.e_MediaType.JPG));
                     return null;
                 case "usb": m_phone.Camera.UsbPlugged = rest == "on"; return null;
+                case "signin": return m_phone.Invoke(() => Web.SignIn(Walk(Top()))) ? null : "no sign-in page open";
+                case "scan":
+                    var camera = m_phone.Invoke(() => Walk(Top()).OfType<torvemex.libs.view.exCameraView>().LastOrDefault());
+                    if (camera == null) return "no barcode camera open";
+                    // The renderer hands a barcode it reads to the view from its detector's thread.
+                    System.Threading.Tasks.Task.Run(() => camera.OnCameraBarCode(rest));
+                    return null;
+                case "back":
+                    var nav = m_phone.Invoke(() => Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() as NavigationPage);
+                    if (nav == null || nav.StackDepth < 2) return "nothing to go back to";
+                    m_phone.Post(() => nav.PopAsync());
+                    return null;
                 case "wait": Thread.Sleep((int)(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture) * 1000)); return null;
                 case "": return null;
-                default: return "actions: tap <text|name>, type <name|placeholder> <text>, swipe left|right|up|down [name], choose <button>, pick <file>|cancel, usb on|off, wait <seconds>, quit";
+                default: return "actions: tap <text|name>, type <name|placeholder> <text>, swipe left|right|up|down [name], choose <button>, pick <file>|cancel, signin, scan <text>, back, usb on|off, wait <seconds>, quit";
             }
         }
 

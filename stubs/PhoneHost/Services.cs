@@ -52,31 +52,41 @@ namespace PhoneHost
             return write(data, getStoragePath(path) + name, date, dateFomat, backup);
         }
 
+        /// <summary>A relative path such as "storage/emulated/0/Download/x" is under the phone's root, the data folder.</summary>
+        static string OnPhone(string path) => Path.Combine(Phone.Current.DataFolder, path);
+
         public bool write(byte[] data, string path, string date, string dateFomat = "yyyy:MM:dd HH:mm:ss", bool backup = false)
+        {
+            return Write(data, path, FileMode.Create);
+        }
+
+        static bool Write(byte[] data, string path, FileMode mode)
         {
             if (data == null) return false;
             try
             {
+                path = OnPhone(path);
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
-                File.WriteAllBytes(path, data);
+                using (var file = new FileStream(path, mode)) file.Write(data, 0, data.Length);
                 return true;
             }
             catch (Exception) { return false; }
         }
 
-        public bool WriteStream(byte[] data, string path) => write(data, path, null);
-        public bool WriteStream(byte[] data, e_StoragePath path, string name) => write(data, path, name, null);
+        /// <summary>Appends, as on a phone.</summary>
+        public bool WriteStream(byte[] data, string path) => Write(data, path, FileMode.Append);
+        public bool WriteStream(byte[] data, e_StoragePath path, string name) => WriteStream(data, getStoragePath(path) + name);
 
         public byte[] read(e_StoragePath path, string name) => read(getStoragePath(path) + name);
 
-        public byte[] read(string path) => File.Exists(path) ? File.ReadAllBytes(path) : null;
+        public byte[] read(string path) => File.Exists(OnPhone(path)) ? File.ReadAllBytes(OnPhone(path)) : null;
 
         public bool delete(e_StoragePath path, string name) => delete(getStoragePath(path) + name);
 
         public bool delete(string path)
         {
-            if (!File.Exists(path)) return false;
-            File.Delete(path);
+            if (!File.Exists(OnPhone(path))) return false;
+            File.Delete(OnPhone(path));
             return true;
         }
 
@@ -88,7 +98,11 @@ namespace PhoneHost
             return Directory.GetFiles(path, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal).ToArray();
         }
 
-        public void IntentImageEditor(string path) => Phone.Current.Log.Add("edit " + path);
+        public void IntentImageEditor(string path)
+        {
+            lock (Phone.Current.Log) Phone.Current.Log.Add("edit " + path);
+            Console.WriteLine("(the photo editor opens " + path + ")");
+        }
 
         public void FileWriteTimeStamp(string path, string timestamp = "", string format = "yyyy:MM:dd HH:mm:ss")
         {

@@ -143,6 +143,16 @@ namespace torvemex.src.main.debug.factory.bt
 		}
 		private void addPairing0()
 		{
+			// 設定画面の "Bluetooth Paring" と同じペアリング画面を重ねる
+			Device.BeginInvokeOnMainThread(() =>
+			{
+				var cetralView = new page.tutorial.tutorialCenter(page.tutorial.tutorialCenter.TYPE_PIARING);
+				settingViewMG.addView(this.Parent.FindByName<AbsoluteLayout>("layout_settingOverlay"), cetralView, this.Content, "tutorialCenter");
+				cetralView.OnCancel += () =>
+				{
+					removeOverlay();
+				};
+			});
 		}
 		private void addPairing1()
 		{
@@ -190,8 +200,26 @@ namespace torvemex.src.main.debug.factory.bt
 			}
 		}
 
+		/// <summary>
+		/// 接続中の本体から写真を 1 枚取得して保存し、表示する.
+		/// </summary>
 		private void GetPhoto()
 		{
+			Task.Run(async () =>
+			{
+				// 受信スレッドは止めた後も 1 回読むので、それが終わるのを待つ
+				await Task.Delay(300);
+				var fwProfile = await UtilBt.GetFW2Torvemex();
+				if (fwProfile == null || !await UtilBt.PhotoTransferReady()) return;
+				if (await UtilBt.PhotoTransferImageReady(fwProfile["version"]) == null) return;
+				var fileheader = await UtilBt.PhotoTransferImageStart();
+				if (fileheader == null) return;
+				byte[] photo = await UtilBt.PhotoTransferImage(fileheader["buf"], int.Parse(Encoding.ASCII.GetString(fileheader["fileSize"])));
+				if (photo != null)
+				{
+					PhotoCheck(PhotoTemporarySave(photo));
+				}
+			});
 		}
 
 		private string PhotoTemporarySave(byte[] file)

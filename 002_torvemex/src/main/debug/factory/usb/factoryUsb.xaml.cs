@@ -1150,7 +1150,7 @@ namespace torvemex.src.main.debug.factory.usb
 					var root = new TableRoot ();
 					root.Add(table);
 					var dialog = new ContentPage{ Content = new TableView{ Root = root } };
-					App.Current.MainPage.Navigation.PushAsync(dialog);
+					this.Navigation.PushAsync(dialog);
 				}));
                 // This is queued after the table page is pushed, so the colour changes once the
                 // result page is already open.
