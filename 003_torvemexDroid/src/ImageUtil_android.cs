@@ -280,7 +280,7 @@ namespace torvemex.Droid
 
             }
             // This Mat is used only for its size; pixels are decoded again with Imdecode below.
-            var beforeimage = new Mat(Android.Graphics.BitmapFactory.DecodeByteArray(data1, 0, data1.Length));
+            var beforeimage = Android.Graphics.BitmapFactory.DecodeByteArray(data1, 0, data1.Length).ToMat();
             var beforeSize = beforeimage.Size;
             // scale shrinks or grows the output: 2000x1500 at 0.5 gives 1000x750, and both inputs
             // are resized to it.
