@@ -57,6 +57,17 @@ namespace torvemex.Tests
             See("== settingPage");
         }
 
+        /// <summary>Pulls the camera's photos on the main page and waits for the top card.</summary>
+        protected void Pull()
+        {
+            Act("swipe down layout_CenterPhoto");
+            Wait(() => Directory.GetFiles(Phone.Camera.PhotoFolder, "*.jpg").Length == 0, 30);
+            Wait(() => Screen.Render() is var screen && screen.Contains("<#torvemex>") && !screen.Contains("#label_reciveCnt"));
+            // The cards settle (the stack is rebuilt and animated in) before a person touches them.
+            var last = "";
+            Wait(() => { var now = Screen.Render(); Thread.Sleep(1000); var same = now == last; last = now; return same; });
+        }
+
         /// <summary>An account kept in the cloud, as one made earlier on another phone.</summary>
         protected void Account(string email, string password, string name)
         {

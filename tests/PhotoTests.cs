@@ -20,18 +20,12 @@ namespace torvemex.Tests
             See("#photoView");
         }
     
-        /// <summary>Pulls the camera's photos and waits for the top card.</summary>
         void Pulled()
         {
             Paired();
             Start();
             See("== mainPage");
-            Act("swipe down layout_CenterPhoto");
-            Wait(() => Directory.GetFiles(Phone.Camera.PhotoFolder, "*.jpg").Length == 0, 30);
-            Wait(() => Screen.Render() is var screen && screen.Contains("<#torvemex>") && !screen.Contains("#label_reciveCnt"));
-            // The cards settle (the stack is rebuilt and animated in) before a person touches them.
-            var last = "";
-            Wait(() => { var now = Screen.Render(); System.Threading.Thread.Sleep(1000); var same = now == last; last = now; return same; });
+            Pull();
         }
 
         [Fact]

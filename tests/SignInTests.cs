@@ -34,6 +34,17 @@ namespace torvemex.Tests
             Act("tap ログイン");
         }
 
+        /// <summary>Signed in with a Torvemex account from the sign-in page, back on Settings.</summary>
+        void LoggedIn()
+        {
+            Account("hanako@example.com", "secret", "Hanako");
+            SignInPage();
+            LogIn("secret");
+            See("! ログイン成功");
+            Act("choose OK");
+            See("== settingPage");
+        }
+
         /// <summary>The PIN that Twitter's authorize page shows, typed into the PIN entry.</summary>
         void TypeShownPin()
         {
@@ -64,12 +75,7 @@ namespace torvemex.Tests
         [Fact]
         public void TorvemexLogInStoresTheUserAndReturnsToSettings()
         {
-            Account("hanako@example.com", "secret", "Hanako");
-            SignInPage();
-            LogIn("secret");
-            See("! ログイン成功");
-            Act("choose OK");
-            See("== settingPage");
+            LoggedIn();
             Assert.Contains("\"UserId\":\"1\",\"UserName\":\"Hanako\"", File.ReadAllText(Docs("USER")));
         }
 
@@ -141,17 +147,17 @@ namespace torvemex.Tests
         }
 
         [Fact]
-        public void AfterSignInANameEditUpdatesThatAccount()
+        public void AfterSignInANameEditAndASavedPhotoGoToThatAccount()
         {
             Account("other@example.com", "pw", "Other");
-            Account("hanako@example.com", "secret", "Hanako");
-            SignInPage();
-            LogIn("secret");
-            See("! ログイン成功");
-            Act("choose OK");
-            See("== settingPage");
+            LoggedIn();
             Act("type entryName Taro");
             Wait(() => Cloud.Contains("\"userid\":\"2\",\"emailadress\":\"hanako@example.com\",\"username\":\"Taro\""));
+            Act("tap <BACK");
+            See("== mainPage");
+            Pull();
+            Act("swipe left");
+            Wait(() => File.ReadAllText(Path.Combine(Data, "cloud", "photos", "photo_1.json")).Contains("\"userid\":\"2\""));
         }
     }
 }
