@@ -78,7 +78,7 @@ namespace PhoneHost
                     else if (e is CarouselViewControl c) line = "(carousel page " + c.Position + (c.IsSwipingEnabled ? ", swipe" : "") + ")";
                     else if (e is ActivityIndicator a && a.IsRunning) line = "(busy)";
                     else if (e is Image i && Has<TapGestureRecognizer>(i)) line = "[image " + (i.Source as FileImageSource)?.File + "]";
-                    else if (e is Image ni && names.ContainsKey(ni) && ni.Source is FileImageSource file) line = "(image " + file.File + ")";
+                    else if (e is Image ni && ni.Opacity > 0 && names.ContainsKey(ni) && ni.Source is FileImageSource file) line = "(image " + file.File + ")";
                     else if (e is WebView web) line = Web.Describe(web);
                     else if (e is OxyPlot.Xamarin.Forms.PlotView plot && plot.Model != null) line = Chart(plot.Model);
                     else if (e is torvemex.libs.view.exCameraView) line = "(barcode camera: scan <text>)";
