@@ -63,6 +63,19 @@ namespace torvemex.Tests
         }
 
         [Fact]
+        public void InitialiseWithoutTheFirmwareFilesSaysSoAndTheToolsGoOn()
+        {
+            Factory();
+            Act("tap 初期化");
+            See("! USB: dfu,bin読み込み失敗。");
+            See("[初期化] (dark grey)");
+            Assert.False(File.Exists(Path.Combine(Phone.Camera.UsbDisk, "BT121_FW.dfu")));
+            Act("choose OK");
+            Act("tap ログ初期化");
+            See("! USB: ログ作成");
+        }
+
+        [Fact]
         public void SelfTestsSendTheirCommandsAndLogThePass()
         {
             Identified();

@@ -64,15 +64,20 @@ namespace torvemex.Tests
         public void ReceivedPhotosCarryThePhonesPlaceAndTheCamerasDate()
         {
             File.SetLastWriteTime(Path.Combine(Phone.Camera.PhotoFolder, "IMG_0000.jpg"), new System.DateTime(2026, 5, 1, 9, 30, 0));
-            Phone.Latitude = 34.70;
-            Phone.Longitude = 135.49;
+            Phone.Latitude = 40.75;
+            Phone.Longitude = -73.99;
             Pulled();
             var photo = Directory.GetFiles(Path.Combine(Data, "PICTRUES", "temp")).Single(f => f.Contains("IMG_0000"));
             var exif = new PhoneHost.ExifEdit_host();
-            Assert.Equal("Osaka Japan", exif.ReadExifComment(photo));
+            Assert.Equal("New York United States", exif.ReadExifComment(photo));
             Assert.Equal("2026:05:01 09:30:00", exif.ReadExifTimeStamp(photo));
-            Assert.StartsWith("34.7", exif.ReadExifLocation(photo)["lat"]);
-            See("Osaka Japan #label");
+            Assert.StartsWith("40.7", exif.ReadExifLocation(photo)["lat"]);
+            See("New York United States #label");
+            // The saved copy keeps the hemisphere.
+            Act("swipe left");
+            var dcim = Path.Combine(Data, "DCIM");
+            Wait(() => File.Exists(Path.Combine(Data, "cloud", "photos", "photo_1.json")));
+            Assert.StartsWith("-73.9", exif.ReadExifLocation(Directory.GetFiles(dcim).Single())["lug"]);
         }
 
         [Fact]

@@ -117,7 +117,7 @@ namespace torvemex.Tests
         }
 
         [Fact]
-        public void AWrongTwitterPinIsRefused()
+        public void AWrongTwitterPinIsRefusedAndTheNextSignInSucceeds()
         {
             SignInPage();
             Act("tap Twitterでログイン");
@@ -126,6 +126,16 @@ namespace torvemex.Tests
             Act("type PIN 0000000");
             See("! Twitter: PINコード　エラー");
             Assert.False(File.Exists(Docs("tw")));
+            Act("choose OK");
+            See("アカウント未設定");
+            // The failed sign-in's view slides away for half a second before it is removed.
+            Act("wait 1");
+            Act("tap Twitterでログイン");
+            TypeShownPin();
+            See("! ログイン成功");
+            Act("choose OK");
+            See("== settingPage");
+            Assert.Contains("\"UserName\":\"twitter_user\"", File.ReadAllText(Docs("USER")));
         }
 
         [Fact]

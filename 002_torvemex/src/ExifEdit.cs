@@ -64,7 +64,8 @@ namespace torvemex
 		/// </summary>
 		private static string deg2Dms(double latlong)
 		{
-			double latlong_d = latlong;
+			// EXIF GPS values are unsigned; the hemisphere goes in the Ref tags.
+			double latlong_d = System.Math.Abs(latlong);
 			//緯度と経度の値の小数点以下を抽出し×60
 
 			int lat_deg = (int)latlong_d;

@@ -64,8 +64,8 @@ namespace torvemex.Droid
             {
                 // Longitude is read only when latitude exists; a file with latitude but no
                 // longitude fails in dms2Deg.
-                dic["lat"] = dms2Deg(lat);
-                dic["lug"] = dms2Deg(lug);
+                dic["lat"] = (exif.GetAttribute(ExifInterface.TagGpsLatitudeRef) == "S" ? "-" : "") + dms2Deg(lat);
+                dic["lug"] = (exif.GetAttribute(ExifInterface.TagGpsLongitudeRef) == "W" ? "-" : "") + dms2Deg(lug);
             }
             else
             {
@@ -131,7 +131,6 @@ namespace torvemex.Droid
 			double SecondPart = minDeg / 60.0;//秒
 			// Seconds carry a 100000 denominator, so 1800000 here is 18 s, i.e. 0.005 degrees.
 			double thirdSecondDeg = secondDeg / 60.0 / 60 / 100000 ;//更に1/100秒単位
-			// Hemisphere refs are not read, so southern and western values come back positive.
 			return (deg + SecondPart + thirdSecondDeg).ToString();
 
 		}

@@ -282,7 +282,9 @@ namespace PhoneHost
             var lug = Read(path, exif => exif.GetValue(ExifTag.GPSLongitude)?.Value);
             if (lat == null || lug == null)
                 return new Dictionary<string, string> { { "lat", "35.7839101" }, { "lug", "139.7075718" } };
-            return new Dictionary<string, string> { { "lat", deg(lat) }, { "lug", deg(lug) } };
+            var south = Read(path, exif => exif.GetValue(ExifTag.GPSLatitudeRef)?.Value) == "S";
+            var west = Read(path, exif => exif.GetValue(ExifTag.GPSLongitudeRef)?.Value) == "W";
+            return new Dictionary<string, string> { { "lat", (south ? "-" : "") + deg(lat) }, { "lug", (west ? "-" : "") + deg(lug) } };
         }
 
         public string ReadExifComment(string path)

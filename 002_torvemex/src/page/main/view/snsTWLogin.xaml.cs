@@ -117,6 +117,7 @@ namespace torvemex.page.main.view
             }
             catch (Exception)
             {
+                viewUnVisible();
                 twPincodeFailed();
                 return;
             }

@@ -51,9 +51,9 @@ namespace torvemex.src.main.debug.factory.usb
             byte[] dfu = Storage.read("storage/emulated/0/Download/BT121_FW.dfu");
             byte[] bin = Storage.read("storage/emulated/0/Download/BT121_FW.bin");
 
-            // Both firmware images must read back with data before anything is written. An empty
-            // file stops the whole sequence, so the disk is never left with only one of the pair.
-            if (dfu.Length == 0 || bin.Length == 0)
+            // Both firmware images must read back with data before anything is written. A missing
+            // or empty file stops the whole sequence, so the disk is never left with only one of the pair.
+            if (dfu == null || bin == null || dfu.Length == 0 || bin.Length == 0)
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
