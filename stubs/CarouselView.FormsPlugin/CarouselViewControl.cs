@@ -1,4 +1,4 @@
-// Replacement for the CarouselView.FormsPlugin package (4.x shape), which no registry here serves.
+// Replacement for the CarouselView.FormsPlugin package (the 4.4.3 shape: PositionSelected is an EventHandler<int>), which no registry here serves.
 // The pages come from ItemsSource through ItemTemplate; the page at Position is the content shown,
 // and setting Position raises PositionSelected, as a swipe does on a phone.
 using System;
