@@ -278,13 +278,17 @@ namespace PhoneHost
         public Dictionary<string, string> ReadExifLocation(string path)
         {
             Func<Rational[], string> deg = r => (r[0].ToDouble() + r[1].ToDouble() / 60 + r[2].ToDouble() / 3600).ToString(CultureInfo.InvariantCulture);
-            var lat = Read(path, exif => exif.GetValue(ExifTag.GPSLatitude)?.Value);
-            var lug = Read(path, exif => exif.GetValue(ExifTag.GPSLongitude)?.Value);
-            if (lat == null || lug == null)
+            // One read of the file: both positions and the hemisphere refs.
+            var gps = Read(path, exif => new
+            {
+                Lat = exif.GetValue(ExifTag.GPSLatitude)?.Value,
+                Lug = exif.GetValue(ExifTag.GPSLongitude)?.Value,
+                South = exif.GetValue(ExifTag.GPSLatitudeRef)?.Value == "S",
+                West = exif.GetValue(ExifTag.GPSLongitudeRef)?.Value == "W",
+            });
+            if (gps?.Lat == null || gps.Lug == null)
                 return new Dictionary<string, string> { { "lat", "35.7839101" }, { "lug", "139.7075718" } };
-            var south = Read(path, exif => exif.GetValue(ExifTag.GPSLatitudeRef)?.Value) == "S";
-            var west = Read(path, exif => exif.GetValue(ExifTag.GPSLongitudeRef)?.Value) == "W";
-            return new Dictionary<string, string> { { "lat", (south ? "-" : "") + deg(lat) }, { "lug", (west ? "-" : "") + deg(lug) } };
+            return new Dictionary<string, string> { { "lat", (gps.South ? "-" : "") + deg(gps.Lat) }, { "lug", (gps.West ? "-" : "") + deg(gps.Lug) } };
         }
 
         public string ReadExifComment(string path)
