@@ -96,6 +96,12 @@ namespace torvemex.Tests
             Assert.Contains("voltage 120 118 121 119", Screen.Render());
             Act("back");
             See("[B1.電流測定] (dark grey)");
+            // A reading out of 0..200 on any line of the reply fails the check.
+            Phone.Camera.FuelGauge = "voltage 120 118 121 119\ncurrent 45 47 46 44\ntemp 25 26 25 250";
+            Act("tap B1.電流測定");
+            See("temp 25 26 25 250");
+            Act("back");
+            See("[B1.電流測定] (red)");
         }
 
         [Fact]
@@ -147,6 +153,12 @@ namespace torvemex.Tests
             Act("tap Photo");
             Wait(() => Phone.Log.Any(l => l.StartsWith("edit " + Path.Combine(Data, "PICTRUES", "factory"))));
             Assert.Equal(2, Directory.GetFiles(Phone.Camera.PhotoFolder, "*.jpg").Length);
+            Act("tap sencor");
+            See("! Sencer: ");
+            Act("choose OK");
+            ChartTakesAllSensorFrames();
+            See("! Sencer: 終了");
+            Act("choose OK");
             Act("tap ペアリング");
             See("(carousel page 0, swipe)");
             Act("tap Close");

@@ -33,6 +33,7 @@ namespace torvemex.Tests
         {
             Pulled();
             Act("swipe left");
+            See("(image icon_save_animation2)");
             var dcim = Path.Combine(Data, "DCIM");
             Wait(() => Directory.Exists(dcim) && Directory.GetFiles(dcim).Length == 1);
             Wait(() => Directory.GetFiles(Path.Combine(Data, "PICTRUES", "temp")).Length == 2);

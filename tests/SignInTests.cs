@@ -73,6 +73,17 @@ namespace torvemex.Tests
         }
 
         [Fact]
+        public void ANewAccountWithoutAPasswordIsRefused()
+        {
+            SignInPage();
+            Act("tap Torvemexアカウント作成");
+            Act("type EntryEmail hanako@example.com");
+            Act("tap アカウント作成");
+            See("! アカウント登録失敗しました");
+            Assert.DoesNotContain("hanako@example.com", File.Exists(Path.Combine(Data, "cloud", "accounts.json")) ? Cloud : "");
+        }
+
+        [Fact]
         public void TorvemexLogInStoresTheUserAndReturnsToSettings()
         {
             LoggedIn();

@@ -68,7 +68,7 @@ namespace torvemex
 					GeoLocations["lat"] = m_geoPositon.Latitude;
 					// The longitude is stored under the key "lug", and readers must use that key.
 					GeoLocations["lug"] = m_geoPositon.Longitude;
-					this.OnReverceLocation(m_geoPositon.Latitude, m_geoPositon.Longitude);
+					this.OnReverceLocation?.Invoke(m_geoPositon.Latitude, m_geoPositon.Longitude);
 				}
 				catch (System.Exception ex)
 				{
@@ -134,7 +134,7 @@ namespace torvemex
 				{ }
 
 				// The address components are only read when the response status is OK.
-				var status = jo.SelectToken("status")?.Value<string>();
+				var status = jo?.SelectToken("status")?.Value<string>();
 
 				//住所コンポーネントを解析
 				if ("OK".Equals(status))
@@ -161,7 +161,7 @@ namespace torvemex
 				}
 				// This fires whatever the status. On a non-OK reply it passes the previous or null
 				// address.
-				this.OnReverceGeocode(GeoAdress);
+				this.OnReverceGeocode?.Invoke(GeoAdress);
 			});
 		}
 	}

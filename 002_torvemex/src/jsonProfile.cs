@@ -6,15 +6,14 @@ namespace torvemex
     public class jsonProfile
     {
         /// ユーザー情報
-        jsonUser m_param;
+        jsonUser m_param = new jsonUser();
 
             // コンストラクタ
         public jsonProfile()
         {
             // Loads the stored user, if any, from the documents area under jsonUser.NAME.
             var buf = Storage.read(e_StoragePath.DOCUMENTS, jsonUser.NAME);
-            // When nothing is stored, m_param stays null. Both write methods dereference it, so
-            // they require a stored user.
+            // When nothing is stored, m_param stays a new empty user, which the first write saves.
             if(buf != null)
             {
                 m_param = (jsonUser)Json.buf2Json<jsonUser>(buf);

@@ -90,7 +90,7 @@ namespace torvemex
             Height = "";
             Mail = "";
             Memo = "";
-            Mail = "";
+            Place = "";
 
             // The linked-account ids start empty. A Facebook or Twitter write in jsonProfile fills
             // its id only while it is "" or when the write forces an update.

@@ -265,7 +265,7 @@ namespace torvemex.Droid
         }
 
         // Sends the same data to every scanned peripheral. writeValueBLE skips entries that have
-        // no GATT connection.
+        // no GATT connection or no write characteristic yet.
         public void writeValueBLE(byte[] data)
         {
             List<string> list = new List<string>(m_bleDevices.Keys);
@@ -279,7 +279,7 @@ namespace torvemex.Droid
 
         public void writeValueBLE(BluetoothGatt peripheral, BluetoothGattCharacteristic characteristic, byte[] data)
         {
-            if (peripheral != null)
+            if (peripheral != null && characteristic != null)
             {
                 characteristic.SetValue(data);
                 peripheral.WriteCharacteristic(characteristic);
@@ -699,9 +699,9 @@ namespace torvemex.Droid
         public class BGattCallback : BluetoothGattCallback
         {
             /// <summary>
-            /// Only a Success status changes state. On connect, the gatt is stored and service
-            /// discovery starts; on disconnect, the GATT is closed and its reference cleared.
-            /// Exceptions, such as an unscanned address, are swallowed.
+            /// On connect, the gatt is stored and service discovery starts; on disconnect or a
+            /// failed status, the GATT is closed and its reference cleared. Exceptions, such as an
+            /// unscanned address, are swallowed.
             /// </summary>
             public override void OnConnectionStateChange(BluetoothGatt gatt, GattStatus status, ProfileState newState)
             {
@@ -715,6 +715,8 @@ namespace torvemex.Droid
 
                     if (status != GattStatus.Success)
                     {
+                        gatt.Close();
+                        if (peripheral.peripheral == gatt) peripheral.peripheral = null;
                         if (status.ToString().Equals("19")) { }
                         else if (status.ToString().Equals("133")) { }
                         else if (status.ToString().Equals("135")) { }

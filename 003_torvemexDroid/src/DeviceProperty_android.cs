@@ -119,9 +119,9 @@ namespace torvemex.Droid
 
             Android.Graphics.Rect visible = new Android.Graphics.Rect();
             ((Android.App.Activity)m_app).Window.DecorView.GetWindowVisibleDisplayFrame(visible);
-            // rate is the share of the display height taken by the frame's Top + Bottom sum
-            // subtracted from the full height; the dp height is then scaled by it.
-            double rate = (double)(ds.Y - Android.Views.View.MeasureSpec.GetSize(visible.Top + visible.Bottom)) / (double)ds.Y;
+            // rate is the share of the display height that stays visible (above the keyboard);
+            // the dp height is then scaled by it.
+            double rate = (double)visible.Height() / (double)ds.Y;
 
             // 画面密度によるサイズを計算
             return new Xamarin.Forms.Size(size.Width, size.Height * rate);

@@ -119,18 +119,18 @@ namespace torvemex.Droid
 
 
        /// <summary>
-       /// Expects the EXIF rational form "d/1,m/1,s/100000": each Remove(0,2) drops the "1," before
-       /// the next field.
+       /// Reads the EXIF rational form "d/dd,m/md,s/sd", e.g. "35/1,30/1,1800000/100000"; each
+       /// value is divided by its own denominator.
        /// </summary>
        static string dms2Deg( String latlong)
 		{
 			var tmp = latlong.Split('/');
-			double deg = double.Parse(tmp[0]);//度
-			double minDeg = double.Parse(tmp[1].Remove(0,2));//分
-			double secondDeg = double.Parse(tmp[2].Remove(0,2));//秒
+			double deg = double.Parse(tmp[0]) / double.Parse(tmp[1].Split(',')[0]);//度
+			double minDeg = double.Parse(tmp[1].Split(',')[1]) / double.Parse(tmp[2].Split(',')[0]);//分
+			double secondDeg = double.Parse(tmp[2].Split(',')[1]) / double.Parse(tmp[3]);//秒
 			double SecondPart = minDeg / 60.0;//秒
-			// Seconds carry a 100000 denominator, so 1800000 here is 18 s, i.e. 0.005 degrees.
-			double thirdSecondDeg = secondDeg / 60.0 / 60 / 100000 ;//更に1/100秒単位
+			// 1800000/100000 is 18 s, i.e. 0.005 degrees.
+			double thirdSecondDeg = secondDeg / 60.0 / 60;
 			return (deg + SecondPart + thirdSecondDeg).ToString();
 
 		}

@@ -112,6 +112,7 @@ namespace torvemex.Droid
             {
                 buffer.Write(data, 0, len);
             }
+            stream.Close();
 
             return buffer.ToByteArray();
         }
@@ -170,6 +171,7 @@ namespace torvemex.Droid
             Android.Graphics.Point trimCenter = new Android.Graphics.Point(rect.Width() / 2 - trimRect.Width() / 2, rect.Height() / 2 - trimRect.Height() / 2);
             Android.Graphics.Rect trimCenterRect = new Android.Graphics.Rect(trimCenter.X, trimCenter.Y, trimCenter.X + trimRect.Width(), trimCenter.Y + trimRect.Height());
             Bitmap srcImage = decorder.DecodeRegion(trimCenterRect, null);
+            decorder.Recycle();
             using (MemoryStream stream = new MemoryStream())
             {
                 srcImage.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
@@ -280,7 +282,9 @@ namespace torvemex.Droid
 
             }
             // This Mat is used only for its size; pixels are decoded again with Imdecode below.
-            var beforeimage = Android.Graphics.BitmapFactory.DecodeByteArray(data1, 0, data1.Length).ToMat();
+            var beforeBitmap = Android.Graphics.BitmapFactory.DecodeByteArray(data1, 0, data1.Length);
+            var beforeimage = beforeBitmap.ToMat();
+            beforeBitmap.Recycle();
             var beforeSize = beforeimage.Size;
             // scale shrinks or grows the output: 2000x1500 at 0.5 gives 1000x750, and both inputs
             // are resized to it.
@@ -425,11 +429,18 @@ namespace torvemex.Droid
             var setting = new KeyValuePair<Emgu.CV.CvEnum.ImwriteFlags, int>(Emgu.CV.CvEnum.ImwriteFlags.JpegQuality, 95);
             CvInvoke.Imencode(".jpg", dstImage, VB, setting);
 
+            beforeimage.Dispose();
+            beforeImageRGB.Dispose();
+            layerimageRGBA.Dispose();
+            dstImage.Dispose();
             beforeImageRGB = null;
             layerimageRGBA = null;
             dstImage = null;
 
-            return VB.ToArray();
+            using (VB)
+            {
+                return VB.ToArray();
+            }
         }
 
 

@@ -186,6 +186,9 @@ namespace torvemex.Droid
                     }
                     catch (System.Exception ex)
                     {
+                        // A picture that cannot be read is reported like an unknown type.
+                        m_delegate.OnImageSelect(null, e_MediaType.UNKNOWN);
+                        return;
                     }
                     finally
                     {
@@ -216,8 +219,9 @@ namespace torvemex.Droid
                 string orientation = exif.GetAttribute(ExifInterface.TagOrientation);
                 Android.Graphics.Matrix matrix = new Android.Graphics.Matrix();
                 matrix.Reset();
-                // An upright image is returned unchanged, avoiding a lossy re-encode.
-                if (orientation.Equals(ExifInterface.OrientationNormal + ""))
+                // An upright image, or one without the tag, is returned unchanged, avoiding a lossy
+                // re-encode.
+                if (orientation == null || orientation.Equals(ExifInterface.OrientationNormal + ""))
                 {
                     return data;
                 }

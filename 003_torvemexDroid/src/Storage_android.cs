@@ -175,9 +175,8 @@ namespace torvemex.Droid
                         return false;
                     }
                 }
-                // OpenOrCreate does not truncate, so writing shorter data over a longer existing
-                // file leaves the old tail bytes in place.
-                System.IO.BinaryWriter bw = new System.IO.BinaryWriter(new System.IO.FileStream(dist.AbsolutePath, System.IO.FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite));
+                // Create truncates an existing file, so no old tail bytes are left behind.
+                System.IO.BinaryWriter bw = new System.IO.BinaryWriter(new System.IO.FileStream(dist.AbsolutePath, System.IO.FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite));
                 try
                 {
                     bw.Write(data);
@@ -515,8 +514,7 @@ namespace torvemex.Droid
         {
             List<string> list = new List<string>();
 
-            // The cursor is never closed; an empty result leaves IsAfterLast true at once, so the
-            // list comes back empty.
+            // An empty result leaves IsAfterLast true at once, so the list comes back empty.
             ICursor cursor = Application.Context.ContentResolver.Query(MediaStore.Images.Media.ExternalContentUri, null, null, null, null);
             int _dataColumn = cursor.GetColumnIndex(MediaStore.Images.ImageColumns.Data);
             int _nameColumn = cursor.GetColumnIndex(MediaStore.MediaColumns.DisplayName);
@@ -529,6 +527,7 @@ namespace torvemex.Droid
                 // カーソルを移動させる
                 cursor.MoveToNext();
             }
+            cursor.Close();
             return list.ToArray();
         }
 

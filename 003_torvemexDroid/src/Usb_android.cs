@@ -22,8 +22,8 @@ using File = Java.IO.File;
 namespace torvemex.Droid
 {
     /// <summary>
-    /// Registered for device attach and detach, media mount and the custom permission action; any
-    /// action other than attach falls into the detach branch of OnReceive.
+    /// Registered for device attach and detach, media mount and the custom permission action; only
+    /// attach and detach are acted on in OnReceive.
     /// </summary>
     [BroadcastReceiver(Enabled = true)]
     [IntentFilter(new[] { "android.hardware.usb.action.USB_DEVICE_ATTACHED", "android.hardware.usb.action.USB_DEVICE_DETACHED", "android.intent.action.MEDIA_MOUNTED", "com.android.example.USB_PERMISSION" })]
@@ -100,8 +100,8 @@ namespace torvemex.Droid
         {
             try
             {
-                // Only an attach is handled specially; every other received action, including
-                // media mounted and permission results, closes the connection.
+                // An attach opens the device and a detach closes the connection; media mounted and
+                // permission results change nothing.
                 if (intent.Action.Equals("android.hardware.usb.action.USB_DEVICE_ATTACHED"))
                 {
                     UsbDevice device = (UsbDevice)intent.GetParcelableExtra(UsbManager.ExtraDevice);
@@ -124,9 +124,10 @@ namespace torvemex.Droid
                         {
                             Toast.MakeText(context, "torvemex接続", ToastLength.Long).Show();
                         }
+                        mConn?.Close();
                     }
                 }
-                else
+                else if (intent.Action.Equals("android.hardware.usb.action.USB_DEVICE_DETACHED"))
                 {
                     m_usgMG.CloseConnection();
                     Toast.MakeText(context, "USBが解除されました", ToastLength.Long).Show();
@@ -190,6 +191,8 @@ namespace torvemex.Droid
                 int deviceVendorId = 1155;
                 m_usgMG.SelectDevice(deviceVendorId);
                 m_usgMG.ConnectDevice(0);
+                // No device or no connection: what was read so far is returned.
+                if (m_usgMG.MConn == null) break;
                 byte[] recv = new byte[1024];
                 int res = m_usgMG.MConn.BulkTransfer(m_usgMG.EIn, recv, recv.Length, 100);
                 // The size check runs before appending, so the result can reach up to 2048 bytes:

@@ -29,8 +29,9 @@ namespace torvemex.Droid
         void IDisposable.Dispose()
         {
             // Removes the "GetSource" subscription so the layout no longer calls back into a
-            // disposed renderer.
+            // disposed renderer, then releases the renderer and its native view.
             MessagingCenter.Unsubscribe<exAbsoluteLayout>(this, "GetSource");
+            base.Dispose();
         }
 
         protected override void OnElementChanged(ElementChangedEventArgs<exAbsoluteLayout> e)
@@ -67,7 +68,8 @@ namespace torvemex.Droid
         //!  スクリーン全体の取得
         async Task GetSource()
         {
-            await Task.Run(() => getsource());
+            // The drawing cache is a view's state, so it is built on the main thread.
+            await Device.InvokeOnMainThreadAsync(() => getsource());
         }
 
 

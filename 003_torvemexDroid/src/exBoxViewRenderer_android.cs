@@ -19,6 +19,7 @@ namespace torvemex.Droid
     {
         //保存したマスク画像
         private Bitmap m_maskImg;
+        private float m_maskRadius;
 
         //アルファマスクを作る
         private Bitmap makeMaskRectAngle(Size size, float radius, bool antialias = true)
@@ -123,21 +124,22 @@ namespace torvemex.Droid
                     //角丸が指定されていたら、アルファマスクをかけて書く
                     else
                     {
-                        //アルファマスクを作る(初回のみ)
-                        if (m_maskImg == null)
+                        //アルファマスクを作る(サイズか角丸が変わった時だけ)
+                        if (m_maskImg == null || m_maskImg.Width != (int)(size.Width + 0.5) || m_maskImg.Height != (int)(size.Height + 0.5) || m_maskRadius != radius)
                         {
-                            // The mask is created once with the first size and radius and reused
-                            // afterwards, so later size or radius changes keep the old mask.
+                            m_maskImg?.Recycle();
                             m_maskImg = makeMaskRectAngle(size, radius);
+                            m_maskRadius = radius;
                         }
                         ////アルファマスクをかける
                         Bitmap maskedImage = makeMaskedImage(img, m_maskImg);
-                        // The source bitmap is recycled once it has been masked, but the masked
-                        // copy is not.
+                        // The source bitmap is recycled once it has been masked; the masked copy's
+                        // handle is released once it is drawn.
                         img.Recycle();
 
                         ////書く
                         canvas.DrawBitmap(maskedImage, 0, 0, null);
+                        maskedImage.Dispose();
                     }
                 }
             }
@@ -154,8 +156,9 @@ namespace torvemex.Droid
         /// </param>
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            ////内包物が変わったら再描画
-            if (e.PropertyName.Equals(exBoxView.BackGroundImageProperty.PropertyName))
+            base.OnElementPropertyChanged(sender, e);
+            ////内包物か背景色が変わったら再描画
+            if (e.PropertyName.Equals(exBoxView.BackGroundImageProperty.PropertyName) || e.PropertyName.Equals(VisualElement.BackgroundColorProperty.PropertyName))
             {
                 this.Invalidate();
             }

@@ -46,6 +46,7 @@ namespace torvemex.Droid
         //プロパティの変更
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            base.OnElementPropertyChanged(sender, e);
             var _View = (libs.view.exButtonView)Element;
         }
         public void setFontSizeCV(double size)

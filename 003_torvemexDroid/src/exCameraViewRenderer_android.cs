@@ -75,18 +75,26 @@ namespace torvemex.Droid
         }
 
         /// <summary>
-        /// The source is released and nulled, so a surface recreated afterwards finds no camera
-        /// source and shows nothing.
+        /// The source is only stopped, so a surface recreated afterwards starts it again; it is
+        /// released when the renderer is disposed.
         /// </summary>
         public void SurfaceDestroyed(ISurfaceHolder holder)
         {
             if (_cameraSource != null)
             {
                 _cameraSource.Stop();
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && _cameraSource != null)
+            {
                 _cameraSource.Release();
                 _cameraSource.Dispose();
                 _cameraSource = null;
             }
+            base.Dispose(disposing);
         }
 
         /// <summary>

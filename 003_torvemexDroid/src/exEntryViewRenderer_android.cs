@@ -26,9 +26,9 @@ namespace torvemex.Droid
             {
                 Control.ShowSoftInputOnFocus = true;
                 Control.FocusChange += Control_FocusChange;
-                // Replacing InputType drops any class flags the element set, leaving only the
-                // no-suggestions flag.
-                Control.InputType = Android.Text.InputTypes.TextFlagNoSuggestions;
+                // The no-suggestions flag is added to the input type the element set (password,
+                // numeric, ...).
+                Control.InputType |= Android.Text.InputTypes.TextFlagNoSuggestions;
                 //下線消す
                 Control.Background.SetColorFilter(Android.Graphics.Color.Transparent, PorterDuff.Mode.SrcIn);
                 // Zero padding plus the transparent background keeps the text flush with the
@@ -40,8 +40,9 @@ namespace torvemex.Droid
         }
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Only ValueProperty changes are pushed to the native control; base handling is not
-            // called, so other property changes are not forwarded here.
+            // The base handles the Entry's own properties; ValueProperty changes are pushed to the
+            // native control here.
+            base.OnElementPropertyChanged(sender, e);
             if (e.PropertyName.Equals(libs.view.exEntryView.ValueProperty.PropertyName))
             {
                 var _View = (libs.view.exEntryView)Element;

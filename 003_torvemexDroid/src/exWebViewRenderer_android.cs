@@ -22,13 +22,15 @@ namespace torvemex.Droid
         {
             base.OnElementChanged(e);
             var _View = (libs.view.exWebView)Element;
+            // Detached: there is no element to configure.
+            if (_View == null) return;
             //キャッシュする
             if (_View.IsCache == true)
             {
                 Control.Settings.SetAppCacheEnabled(true);
                 // Cache limit is 8 MiB (1024 * 1024 * 8 = 8,388,608 bytes).
                 Control.Settings.SetAppCacheMaxSize(1024 * 1024 * 8);
-                Control.Settings.SetAppCachePath("/webChache/");
+                Control.Settings.SetAppCachePath(Context.CacheDir.AbsolutePath + "/webChache/");
             }
             //クッキーにセット
             var cookieStr = "";
@@ -62,6 +64,7 @@ namespace torvemex.Droid
         /// プロパティの変更
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            base.OnElementPropertyChanged(sender, e);
             var _View = (libs.view.exWebView)Element;
         }
     }

@@ -113,7 +113,7 @@ namespace PhoneHost
             {
                 var points = line.Points.ToArray();
                 return (line.Title ?? "line " + (k + 1)) + ": " + points.Length + " points"
-                    + (points.Length > 0 ? ", last " + points.Last().Y.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture) : "");
+                    + (points.Length > 0 ? ", last " + points.Last().Y.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture) + " at " + points.Last().X : "");
             });
             return "(chart " + model.Title + ": " + string.Join("; ", series) + ")";
         }

@@ -24,6 +24,10 @@ namespace PhoneHost
         public int Resolution { get; set; } = 1;
         public bool PowerOn { get; set; } = true;
         public bool UsbPlugged { get; set; }
+        /// <summary>The fuel gauge's readings, the mf_test_fg reply: a name and four values a line.</summary>
+        public string FuelGauge { get; set; } = "voltage 120 118 121 119\ncurrent 45 47 46 44\ntemp 25 26 25 25";
+        /// <summary>Sensor frames sent so far.</summary>
+        public int SensorFrames => m_frame;
         /// <summary>The phone's classic Bluetooth link is open.</summary>
         public bool Connected { get; set; }
         public string PhotoFolder { get; }
@@ -149,9 +153,7 @@ namespace PhoneHost
                     else Reply("mf_fw_update_st fail");
                     break;
                 case "mf_test_sdram": Reply("SDRAM test all OK"); break;
-                case "mf_test_fg":
-                    Reply("voltage 120 118 121 119\ncurrent 45 47 46 44\ntemp 25 26 25 25");
-                    break;
+                case "mf_test_fg": Reply(FuelGauge); break;
                 case "mf_set_serial":
                     Serial = words.ElementAtOrDefault(1) ?? "";
                     Reply(Serial == "" ? "mf_set_serial fail" : "mf_set_serial pass");
@@ -186,7 +188,7 @@ namespace PhoneHost
             }
         }
 
-        /// <summary>Sensor frames at 100 Hz, sent ten at a time: 0xAA 0x55, two spare bytes, five float32.</summary>
+        /// <summary>Sensor frames at 100 Hz, sent ten at a time: 0xAA 0x55, two spare bytes, five float32; none while switched off.</summary>
         void Sensor(bool on)
         {
             m_sensor?.Dispose();
@@ -194,6 +196,7 @@ namespace PhoneHost
             if (!on) return;
             m_sensor = new Timer(_ =>
             {
+                if (!PowerOn) return;
                 var data = new List<byte>();
                 for (int i = 0; i < 10; i++, m_frame++)
                 {

@@ -105,8 +105,7 @@ namespace torvemex.page.login
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                // ContinueWith runs after the alert is dismissed, on a thread the code does not
-                // choose.
+                // ContinueWith runs on the main thread after the alert is dismissed.
                 App.Current.MainPage.DisplayAlert("ログイン成功", "", "OK").ContinueWith((arg) =>
                 {
                     var x = this.Parent as AbsoluteLayout;
@@ -128,7 +127,7 @@ namespace torvemex.page.login
 
                     OnLogin();
 
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
             });
         }
 
@@ -140,7 +139,7 @@ namespace torvemex.page.login
                 {
                     // Hiding the indicator lets the user retry with corrected input.
                     indicatorLayout.IsVisible = false;
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
             });
         }
 
@@ -151,7 +150,7 @@ namespace torvemex.page.login
                 App.Current.MainPage.DisplayAlert("ログイン失敗", "メールアドレス、パスワードを確認してください。", "OK").ContinueWith((arg) =>
                 {
                     indicatorLayout.IsVisible = false;
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
             });
         }
 
@@ -162,7 +161,7 @@ namespace torvemex.page.login
                 App.Current.MainPage.DisplayAlert("通信失敗しました", "", "OK").ContinueWith((arg) =>
                 {
                     indicatorLayout.IsVisible = false;
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
             });
         }
 

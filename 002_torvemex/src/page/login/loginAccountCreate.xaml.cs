@@ -63,9 +63,9 @@ namespace torvemex.page.login
 			TorvemexCloud.Delegate (this);
 			var content = new MultipartFormDataContent();
 			content.Add(new StringContent(TorvemexCloud.REQUEST_CREATEACCOUNT), "request");
-			content.Add(new StringContent(username), "username");
-			content.Add(new StringContent(email),"email");
-			content.Add(new StringContent(pw),"password");
+			content.Add(new StringContent(username ?? ""), "username");
+			content.Add(new StringContent(email ?? ""),"email");
+			content.Add(new StringContent(pw ?? ""),"password");
 
 			// The post runs off the UI thread, and its result arrives only through the delegate
 			// callbacks.
@@ -84,7 +84,7 @@ namespace torvemex.page.login
 				Application.Current.MainPage.DisplayAlert("アカウント登録済み","メールアドレスを確認してください。","OK").ContinueWith(arg=>{
 					indicatorLayout.IsVisible = false;
 
-				});
+				}, TaskScheduler.FromCurrentSynchronizationContext());
 			});
 		}
 
@@ -95,7 +95,7 @@ namespace torvemex.page.login
 			Device.BeginInvokeOnMainThread (() => {
 				Application.Current.MainPage.DisplayAlert("アカウント登録失敗しました","メールアドレス、パスワードを確認してください。","OK").ContinueWith(arg=>{
 					indicatorLayout.IsVisible = false;
-				});
+				}, TaskScheduler.FromCurrentSynchronizationContext());
 			});
 		}
 
@@ -106,7 +106,7 @@ namespace torvemex.page.login
 			Device.BeginInvokeOnMainThread (() => {
 				Application.Current.MainPage.DisplayAlert("通信失敗しました","","OK").ContinueWith(arg=>{
 					indicatorLayout.IsVisible = false;
-				});
+				}, TaskScheduler.FromCurrentSynchronizationContext());
 			});	
 		}
 

@@ -89,7 +89,7 @@ public event onFailed OnFailed;
 							Xamarin.Forms.Application.Current.MainPage.DisplayAlert( "FaceBook", "ログイン失敗", "OK" ).ContinueWith(
 								( arg2 ) => {
 									OnFailed();
-								}
+								}, TaskScheduler.FromCurrentSynchronizationContext()
 							);
 						} );
 					};
@@ -158,10 +158,10 @@ public event onFailed OnFailed;
 				// the handlers which call answered.
 				TorvemexCloud.Delegate( this );
 				await TorvemexCloud.TorvemexCloudGet<jsonUser>(
-					"&snstype=" + type
-					+ "&token=" + token
-					+ "&snsid=" + id
-					+ "&username=" + name
+					"&snstype=" + System.Net.WebUtility.UrlEncode( type )
+					+ "&token=" + System.Net.WebUtility.UrlEncode( token )
+					+ "&snsid=" + System.Net.WebUtility.UrlEncode( id )
+					+ "&username=" + System.Net.WebUtility.UrlEncode( name )
 				, TorvemexCloud.REQUEST_SNSLOGIN );
 				// The icon is stored after the request is awaited, whatever the result was.
 				Storage.write( icon, e_StoragePath.DOCUMENTS, jsonUser.ICON );
@@ -188,7 +188,7 @@ public event onFailed OnFailed;
 						Storage.write( Json.json2Buf( new jsonUser { UserId = data.data.userid, UserName = data.data.username } ), e_StoragePath.DOCUMENTS, jsonUser.NAME );
 
 						OnLogin();
-					}
+					}, TaskScheduler.FromCurrentSynchronizationContext()
 				);
 			} );
 		}
@@ -198,7 +198,7 @@ public event onFailed OnFailed;
 				Xamarin.Forms.Application.Current.MainPage.DisplayAlert( "ログイン失敗", "", "OK" ).ContinueWith(
 					( arg ) => {
 						OnFailed();
-					}
+					}, TaskScheduler.FromCurrentSynchronizationContext()
 				);
 			} );
 		}
@@ -208,7 +208,7 @@ public event onFailed OnFailed;
 				Xamarin.Forms.Application.Current.MainPage.DisplayAlert( "ログイン失敗", "メールアドレス、パスワードを確認してください。", "OK" ).ContinueWith(
 					( arg ) => {
 						OnFailed();
-					}
+					}, TaskScheduler.FromCurrentSynchronizationContext()
 				);
 			} );
 		}
@@ -218,7 +218,7 @@ public event onFailed OnFailed;
 				Xamarin.Forms.Application.Current.MainPage.DisplayAlert( "通信失敗しました", "", "OK" ).ContinueWith(
 					( arg ) => {
 						OnFailed();
-					}
+					}, TaskScheduler.FromCurrentSynchronizationContext()
 				);
 			} );
 		}

@@ -169,21 +169,21 @@ namespace torvemex.page.main
 
                         if (per_x < 0)
                         {
-                            if(icon_delete.Opacity == 0)
-                            {
-                                icon_share.FadeTo(0,250,Easing.Linear);
-                                icon_delete.FadeTo(0.7,250,Easing.Linear);
-                                icon_save.FadeTo(0,250,Easing.Linear);
-                            }
-
-                        }
-                        else if (per_x > 0)
-                        {
                             if(icon_save.Opacity == 0)
                             {
                                 icon_share.FadeTo(0,250,Easing.Linear);
                                 icon_delete.FadeTo(0,250,Easing.Linear);
                                 icon_save.FadeTo(0.7,250,Easing.Linear);
+                            }
+
+                        }
+                        else if (per_x > 0)
+                        {
+                            if(icon_delete.Opacity == 0)
+                            {
+                                icon_share.FadeTo(0,250,Easing.Linear);
+                                icon_delete.FadeTo(0.7,250,Easing.Linear);
+                                icon_save.FadeTo(0,250,Easing.Linear);
                             }
                         }
                     }
@@ -243,17 +243,16 @@ namespace torvemex.page.main
                         else if (per_x > 0)
                         {
                             // Dragged right, the card is moved 500 units past the right edge and
-                            // its file is deleted; the save icon, shown on the right, is the one
-                            // that pulses.
+                            // its file is deleted; the delete icon, shown on the left, pulses.
                             Rectangle rect = new Rectangle(Bounds.Width + 500, photo.Bounds.Y, photo.Bounds.Width, photo.Bounds.Height);
 
                             photo.LayoutTo(rect, 300, Easing.CubicIn)
                             .ContinueWith((arg) =>
                              {
                                 RemovePhoto(photo,index);
-                                icon_save.ScaleTo(1.2,250,Easing.Linear).ContinueWith((arg1)=>{
-                                    icon_save.ScaleTo(1.0,250,Easing.Linear);
-                                    icon_save.FadeTo(0,250,Easing.Linear);
+                                icon_delete.ScaleTo(1.2,250,Easing.Linear).ContinueWith((arg1)=>{
+                                    icon_delete.ScaleTo(1.0,250,Easing.Linear);
+                                    icon_delete.FadeTo(0,250,Easing.Linear);
                                 });
                             });                                                                                    
                         }
@@ -261,8 +260,7 @@ namespace torvemex.page.main
                         else if (per_x < 0)
                         {
                             // Dragged left, the card is moved off the left edge and the photo is
-                            // saved with its overlays; the delete icon, shown on the left, is the
-                            // one that pulses.
+                            // saved with its overlays; the save icon, shown on the right, pulses.
                             Rectangle rect = new Rectangle(0-500, photo.Bounds.Y, photo.Bounds.Width, photo.Bounds.Height);
 
                             photo.LayoutTo(rect, 300, Easing.CubicIn)
@@ -278,9 +276,9 @@ namespace torvemex.page.main
                                     await Task.Delay(250);
                                     layout_Center.Children.Remove(UtilView.IndicatorLyaout);
                                 });
-                                icon_delete.ScaleTo(1.2,250,Easing.Linear).ContinueWith((arg1)=>{
-                                    icon_delete.ScaleTo(1.0,250,Easing.Linear);
-                                    icon_delete.FadeTo(0,250,Easing.Linear);
+                                icon_save.ScaleTo(1.2,250,Easing.Linear).ContinueWith((arg1)=>{
+                                    icon_save.ScaleTo(1.0,250,Easing.Linear);
+                                    icon_save.FadeTo(0,250,Easing.Linear);
                                 });
                             });
                         }

@@ -44,7 +44,7 @@ namespace torvemex.page.main
 				// FirstBoot true means the help was already shown; it is set and saved right after
 				// showing, so help appears only on the first launch.
 				if (!m_jsonApp.FirstBoot) {
-					DrawHelp ();                                                                // 最初の起動時にはヘルプを表示する
+					Device.BeginInvokeOnMainThread (DrawHelp);                                  // 最初の起動時にはヘルプを表示する
 
 					// jsonファイルを現在の情報に更新する
 					m_jsonApp.FirstBoot = true;                                                 // 初期起動を完了にする

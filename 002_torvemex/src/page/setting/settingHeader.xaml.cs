@@ -155,8 +155,7 @@ namespace torvemex.page.setting
         }
 
         public void modeFormat(){
-            // Sets MODE_FW, not MODE_FORMAT, so a tap follows the MODE_FW branch.
-            m_mode = MODE_FW;
+            m_mode = MODE_FORMAT;
             header_btn_setteingDone.IsVisible = true;
             header_label_mode.Text = "工場出荷状態";
             header_btn_setteingDone.Text = "<CANCEL";

@@ -55,11 +55,14 @@ namespace torvemex.page.setting
 		public static void removeOverlay(AbsoluteLayout layout)
 		{
 			for (int i = 0; i < layout.Children.Count - 2; i++) {
+				var v = layout.Children [i];
 				Device.BeginInvokeOnMainThread (() => {
-					layout.Children [i].TranslateTo (0, 0, 500, Easing.SinInOut).ContinueWith ((arg) => {
-						layout.Children.RemoveAt (i);
-						AbsoluteLayout.SetLayoutFlags (layout, AbsoluteLayoutFlags.All);
-						AbsoluteLayout.SetLayoutBounds (layout, new Rectangle (0, 0, 0, 0));
+					v.TranslateTo (0, 0, 500, Easing.SinInOut).ContinueWith ((arg) => {
+						Device.BeginInvokeOnMainThread (() => {
+							layout.Children.Remove (v);
+							AbsoluteLayout.SetLayoutFlags (layout, AbsoluteLayoutFlags.All);
+							AbsoluteLayout.SetLayoutBounds (layout, new Rectangle (0, 0, 0, 0));
+						});
 					});
 				});
 			}

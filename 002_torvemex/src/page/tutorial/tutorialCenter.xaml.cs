@@ -1014,7 +1014,8 @@ namespace torvemex.page.tutorial
                     }
                     Bluetooth.SendCmdClassic ("set_log_sensor off");
                     Bluetooth.ReadClassicThreadStop ();
-                } catch (Exception) {
+                } catch (OperationCanceledException) {
+                    // Only a cancel ends here; any other error faults the task and is reported.
                     Bluetooth.SendCmdClassic ("set_log_sensor off");
                     Bluetooth.ReadClassicThreadStop ();
                     cancel = true;
@@ -1111,10 +1112,7 @@ namespace torvemex.page.tutorial
 
             if (buffer.Length > 128) {
 
-                // The loop bound shrinks as i grows (i < Length - i), so only about the first half
-                // of the buffer is scanned for a frame header; a header in the later half is never
-                // found.
-                for (int i = 0; i < buffer.Length - i; i++) {
+                for (int i = 0; i < buffer.Length; i++) {
                     // A frame starts with the bytes 0xaa 0x55, and five 4-byte floats are read
                     // from offsets 4 to 23 after it. The i + 32 check keeps every read inside the
                     // buffer.

@@ -124,9 +124,8 @@ namespace torvemex.page.main.view
 		/// <returns>Task. </returns>
         public async System.Threading.Tasks.Task LogIn()
         {
-            // The whole body runs on a worker thread, so fbLogined, fbFailed and the tap handler
-            // set here are raised from that thread, and only the Children changes are marshalled
-            // to the main thread.
+            // The whole body runs on a worker thread, so fbLogined and fbFailed are raised from
+            // that thread, and the changes to the views are marshalled to the main thread.
             await System.Threading.Tasks.Task.Run(() =>
             {
                 try
@@ -143,30 +142,30 @@ namespace torvemex.page.main.view
                         AppId,
                         System.Net.WebUtility.UrlEncode("http://www.facebook.com/connect/login_success.html")
                     );
-                        loginView.Source = url;
-
-                        AbsoluteLayout.SetLayoutFlags(this, AbsoluteLayoutFlags.All);
-                        AbsoluteLayout.SetLayoutBounds(this, new Rectangle(0.5, 0.5, 1, 1));
-
-                        // The view is added nearly invisible and tiny so the page can load unseen;
-                        // navigateAction grows it to full size once the dialog or login page is
-                        // reached.
-                        this.Opacity = 0.01;
-                        this.Scale = 0.01;
-
-                        // A new recognizer is added on each call that reaches this branch, so
-                        // repeated sign-in attempts stack several cancel handlers on the same
-                        // label.
-                        var back_gesture = new TapGestureRecognizer();
-                        back_gesture.Tapped += (s, e) =>
-                        {
-                            viewUnVisible();
-                            fbCancel();
-                        };
-                        back.GestureRecognizers.Add(back_gesture);
-
                         Device.BeginInvokeOnMainThread(() =>
                         {
+                            loginView.Source = url;
+
+                            AbsoluteLayout.SetLayoutFlags(this, AbsoluteLayoutFlags.All);
+                            AbsoluteLayout.SetLayoutBounds(this, new Rectangle(0.5, 0.5, 1, 1));
+
+                            // The view is added nearly invisible and tiny so the page can load unseen;
+                            // navigateAction grows it to full size once the dialog or login page is
+                            // reached.
+                            this.Opacity = 0.01;
+                            this.Scale = 0.01;
+
+                            // A new recognizer is added on each call that reaches this branch, so
+                            // repeated sign-in attempts stack several cancel handlers on the same
+                            // label.
+                            var back_gesture = new TapGestureRecognizer();
+                            back_gesture.Tapped += (s, e) =>
+                            {
+                                viewUnVisible();
+                                fbCancel();
+                            };
+                            back.GestureRecognizers.Add(back_gesture);
+
                             parent.Children.Add(this);
                             parent.Children.Add(indicatorLyaout);
                         });
@@ -250,11 +249,24 @@ namespace torvemex.page.main.view
 						});    
 						// The profile fetch runs off the UI thread, so every change to parent's
 						// children is posted back to the main thread; fbSuccesed is raised only
-						// after getMeProfile completes, and an exception inside it skips the event
-						// and leaves the indicator in place.
+						// after getMeProfile completes. If it fails, the indicator is removed,
+						// the sign-in is undone and fbFailed is raised.
 						Func<System.Threading.Tasks.Task> fbGet = async () =>
 						{
-							await getMeProfile();
+							try
+							{
+								await getMeProfile();
+							}
+							catch (Exception)
+							{
+								isFbLogined = false;
+								Device.BeginInvokeOnMainThread(() =>
+								{
+									parent.Children.Remove(indicatorLyaout);
+								});
+								fbFailed();
+								return;
+							}
 							Device.BeginInvokeOnMainThread(() =>
 							{
 								parent.Children.Remove(this);
@@ -314,18 +326,18 @@ namespace torvemex.page.main.view
 
 			string strResponse = await (await client.GetAsync(
 							string.Format(GraphUrl + "me?access_token={0}&fields=id,email,name", m_token),
-							HttpCompletionOption.ResponseContentRead)).Content.ReadAsStringAsync();
+							HttpCompletionOption.ResponseContentRead)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
 
 			JContainer jobj = (JContainer)JsonConvert.DeserializeObject(strResponse);
 
 			// The picture is downloaded at 200 px, while the stored IconUrl asks for 400 px.
 			byte[] stream = await client.GetByteArrayAsync(
-				string.Format(GraphUrl + "{0}/picture?width=200&amp;height=200", jobj["id"]));
+				string.Format(GraphUrl + "{0}/picture?width=200&height=200", jobj["id"]));
 
 			string userName = (string)jobj["name"];
 			string userID = (string)jobj["id"];
 			string userEmail = (string)jobj["email"];
-			string userPhotoUrl = string.Format("https://graph.facebook.com/{0}/picture?width=400&amp;height=400", jobj["id"]);
+			string userPhotoUrl = string.Format("https://graph.facebook.com/{0}/picture?width=400&height=400", jobj["id"]);
 
 			m_jsonFB.Name = userName;
 			m_jsonFB.ID = userID;
@@ -364,7 +376,7 @@ namespace torvemex.page.main.view
 
 				string strResponse = await (await client.PostAsync(
 								string.Format(GraphUrl + "me/feed?access_token={0}", m_token),
-								postContent)).Content.ReadAsStringAsync();
+								postContent)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
 				
 				var jresult = JsonConvert.DeserializeObject(strResponse);
 				fbPostSuccess();

@@ -783,16 +783,17 @@ namespace torvemex.page.setting.profile
                 string res = await Application.Current.MainPage.DisplayActionSheet("Do you want to change resolution? Please select either resolution you want.", "CLOSE", CAMERA_1_2MPIXELS, CAMERA_5MPIXELS);
 
                 string cmd = "";
-                // DisplayActionSheet returns "CLOSE" for the cancel button; anything that is not
-                // one of the two resolution labels ends the flow and removes the indicator.
-                if (res.Equals(CAMERA_1_2MPIXELS))
+                // DisplayActionSheet returns "CLOSE" for the cancel button and null when the sheet
+                // is dismissed; anything that is not one of the two resolution labels ends the flow
+                // and removes the indicator.
+                if (CAMERA_1_2MPIXELS.Equals(res))
                 {
                     // The 1.2M option maps to "set_resolution 0" and the 5M option to
                     // "set_resolution 1"; the labels must match the strings passed to the action
                     // sheet.
                     cmd = "set_resolution 0";
                 }
-                else if (res.Equals(CAMERA_5MPIXELS))
+                else if (CAMERA_5MPIXELS.Equals(res))
                 {
                     cmd = "set_resolution 1";
 
@@ -1062,7 +1063,7 @@ namespace torvemex.page.setting.profile
                         initSns();
                         initIcon();
 
-                    });
+                    }, TaskScheduler.FromCurrentSynchronizationContext());
                 
 
                 });

@@ -191,7 +191,7 @@ namespace torvemex.src.main.debug.factory.bt
 				{
 					Application.Current.MainPage.DisplayAlert("BT", "debug off", "OK");
 				});
-				Bluetooth.SendCmdClassic("dev_blink");
+				Bluetooth.SendCmdClassic("dev_log off");
 				IsDebug = false;
 			}
 			else
@@ -410,9 +410,8 @@ namespace torvemex.src.main.debug.factory.bt
 						{
 							int dst_pos = "get_datetime pass ".Length;
 							// This drops the "get_datetime pass " prefix (18 characters) and the
-							// last character of the reply. It needs the reply to be at least 19
-							// characters long, or Substring throws.
-							string time = strResp.Substring(dst_pos, strResp.Length - dst_pos - 1);
+							// last character of the reply; a shorter reply gives no time.
+							string time = strResp.Length > dst_pos ? strResp.Substring(dst_pos, strResp.Length - dst_pos - 1) : "";
 						});
 					}
 					else if (strResp.Contains("dev_blink"))
@@ -428,7 +427,7 @@ namespace torvemex.src.main.debug.factory.bt
 			}
 			else
 			{
-				for (int i = 0; i < buffer.Length - i; i++)
+				for (int i = 0; i < buffer.Length; i++)
 				{
 					// A frame starts with the bytes 0xAA 0x55 and carries five 4-byte floats at
 					// offsets 4, 8, 12, 16 and 20 from that header. The i + 32 bound keeps every
@@ -534,14 +533,15 @@ namespace torvemex.src.main.debug.factory.bt
 
 			Device.BeginInvokeOnMainThread(() =>
 			{
+				listLog.Add(text);
 				// Once more than ten labels exist, no new labels are made. The existing labels are
-				// refilled from listLog and the oldest entry is dropped, so the log scrolls text
-				// through a fixed set of labels.
+				// refilled from listLog after its oldest entry, and that entry is dropped, so the
+				// log scrolls text through a fixed set of labels.
 				if (list.Children.Count > 10)
 				{
 					for (int i = 0; i < list.Children.Count; i++)
 					{
-						((Label)list.Children[i]).Text = listLog[i];
+						((Label)list.Children[i]).Text = listLog[i + 1];
 					}
 					listLog.RemoveAt(0);
 				}
@@ -556,7 +556,6 @@ namespace torvemex.src.main.debug.factory.bt
 					label.HorizontalTextAlignment = TextAlignment.Start;
 					list.Children.Add(label);
 				}
-				listLog.Add(text);
 				
 			});
 		}

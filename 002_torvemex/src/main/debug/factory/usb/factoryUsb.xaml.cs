@@ -267,8 +267,13 @@ namespace torvemex.src.main.debug.factory.usb
                     string[] fin = address.Split(' ');
                     string[] fin2 = address.Split(':');
                     // The reply from get_btaddr is split on spaces, and the second field with its
-                    // last character dropped becomes the address. A reply with no space throws
-                    // here, and the exception ends the task before any pass or fail colour is set.
+                    // last character dropped becomes the address. A reply without one fails the step.
+                    if (fin.Length < 2 || fin[1].Length == 0)
+                    {
+                        BackColor(false, (Button)sender);
+                        TempLog(Log.UID_BT, false);
+                        return;
+                    }
                     address_n = fin[1].Substring(0,fin[1].Length-1);
 
                     //webログ
@@ -1103,26 +1108,25 @@ namespace torvemex.src.main.debug.factory.usb
 				System.Text.RegularExpressions.MatchCollection matchResult = RegExpUtil.Singleton.Matches(RegExpUtil.Pattern, rec);
 				Debug.WriteLine("count :"+matchResult.Count);
 
-				// Every pass of this loop reads only the first match, so the verdict depends on
-				// that match alone. With one or more matches, pass is true when groups 3 to 6 all
-				// lie in 0..200. With no matches, pass stays false.
+				// Every match is checked; pass is true when groups 3 to 6 of all of them lie in
+				// 0..200. With no matches, pass stays false.
 				for (int i = 0; i< matchResult.Count; i++)
 				{
                     int min = 0;
                     int max = 200;
-                    string ps2 = matchResult[0].Groups[3].Value;
+                    string ps2 = matchResult[i].Groups[3].Value;
                     // int.Parse throws on a non-numeric group, and nothing inside this task
                     // catches the exception.
                     int res2 = int.Parse(ps2);
 
-                    string ps3 = matchResult[0].Groups[4].Value;
+                    string ps3 = matchResult[i].Groups[4].Value;
                     int res3 = int.Parse(ps3);
 
-                    string ps4 = matchResult[0].Groups[5].Value;
+                    string ps4 = matchResult[i].Groups[5].Value;
                     int res4 = int.Parse(ps4);
 
 
-                    string ps5 = matchResult[0].Groups[6].Value;
+                    string ps5 = matchResult[i].Groups[6].Value;
                     int res5 = int.Parse(ps5);
 
                     if ((res2 < min || res2 > max) ||
@@ -1130,7 +1134,8 @@ namespace torvemex.src.main.debug.factory.usb
                        (res4 < min || res4 > max) ||
                        (res5 < min || res5 > max))
                     {
-
+                        pass = false;
+                        break;
                     }
                     else
                     {
@@ -1141,8 +1146,7 @@ namespace torvemex.src.main.debug.factory.usb
 				Device.BeginInvokeOnMainThread(new Action(() =>
 				{
 					TableSection table = new TableSection("バッテリーチェック");
-                    // The table lists group 1 of every match, even though only the first match is
-                    // checked.
+                    // The table lists group 1 of every match.
                     for (int i = 0; i < matchResult.Count; i++)
                     {
                         table.Add(new TextCell { Text = matchResult[i].Groups[1] + "" });

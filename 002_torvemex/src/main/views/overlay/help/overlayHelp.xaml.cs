@@ -39,8 +39,8 @@ namespace torvemex.src.main.views.overlay.help
         public void layoutRemove()
         {
 
-            // Clears recognizers on the view itself, not on touch.
-            this.GestureRecognizers.Clear();
+            // Clears the tap on touch, so a second tap during the fade does not close it again.
+            this.touch.GestureRecognizers.Clear();
 
             // The 0.2 second delay matches the 200 ms fade, so onClose runs only after the overlay
             // is fully transparent.
