@@ -156,7 +156,7 @@ namespace torvemex.Tests
             Act("tap sencor");
             See("! Sencer: ");
             Act("choose OK");
-            ChartTakesAllSensorFrames();
+            ChartTakesAllSensorFrames(300);
             See("! Sencer: 終了");
             Act("choose OK");
             Act("tap ペアリング");

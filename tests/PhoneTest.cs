@@ -84,15 +84,15 @@ namespace torvemex.Tests
         }
 
         /// <summary>
-        /// Once the camera has streamed for 6 s (after the main page's battery query, which reads the link
-        /// for up to 3 s), counts 200 more sensor frames, switches it off and waits until the chart has
-        /// gained points for more than 40 % of them: two frames make a point, from every part of each
-        /// received buffer.
+        /// Once the camera has sent that many sensor frames (past any battery query of the main page,
+        /// which reads the link for up to 3 s), counts 200 more, switches it off and waits until the
+        /// chart has gained points for more than 40 % of them: two frames make a point, from every part
+        /// of each received buffer.
         /// </summary>
-        protected void ChartTakesAllSensorFrames()
+        protected void ChartTakesAllSensorFrames(int after)
         {
             Func<int> lastX = () => int.TryParse(System.Text.RegularExpressions.Regex.Match(Screen.Render(), @"line 1: \d+ points, last \S+ at (\d+)").Groups[1].Value, out var x) ? x : 0;
-            Wait(() => Phone.Camera.SensorFrames > 600);
+            Wait(() => Phone.Camera.SensorFrames > after, 30);
             int x0 = lastX(), f0 = Phone.Camera.SensorFrames;
             Wait(() => Phone.Camera.SensorFrames > f0 + 200);
             Phone.Camera.PowerOn = false;

@@ -43,8 +43,6 @@ namespace torvemex.Tests
             Paired();
             Start();
             See("== mainPage");
-            // A person looks at the main page (it asks a connected camera for its battery) before Settings.
-            Act("wait 2");
             Act("tap btn_setting");
             Act("tap Sensor Test");
             See("(carousel page 0, swipe)");
@@ -54,7 +52,8 @@ namespace torvemex.Tests
             // The chart's line on the screen: each of the five series has points.
             Wait(() => Regex.Matches(Screen.Render(), @"line \d: [1-9]\d* points, last ").Count == 5);
             Assert.Contains("set_log_sensor on", Phone.Camera.Commands);
-            ChartTakesAllSensorFrames();
+            // The main page, still under Settings, asks the connected camera for its battery in the first seconds.
+            ChartTakesAllSensorFrames(1200);
         }
     }
 }
