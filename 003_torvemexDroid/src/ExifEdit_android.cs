@@ -124,10 +124,10 @@ namespace torvemex.Droid
        /// </summary>
        static string dms2Deg( String latlong)
 		{
-			var tmp = latlong.Split('/');
-			double deg = double.Parse(tmp[0]) / double.Parse(tmp[1].Split(',')[0]);//度
-			double minDeg = double.Parse(tmp[1].Split(',')[1]) / double.Parse(tmp[2].Split(',')[0]);//分
-			double secondDeg = double.Parse(tmp[2].Split(',')[1]) / double.Parse(tmp[3]);//秒
+			var tmp = latlong.Split(',', '/');
+			double deg = double.Parse(tmp[0]) / double.Parse(tmp[1]);//度
+			double minDeg = double.Parse(tmp[2]) / double.Parse(tmp[3]);//分
+			double secondDeg = double.Parse(tmp[4]) / double.Parse(tmp[5]);//秒
 			double SecondPart = minDeg / 60.0;//秒
 			// 1800000/100000 is 18 s, i.e. 0.005 degrees.
 			double thirdSecondDeg = secondDeg / 60.0 / 60;

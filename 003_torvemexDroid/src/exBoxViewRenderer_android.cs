@@ -19,6 +19,8 @@ namespace torvemex.Droid
     {
         //保存したマスク画像
         private Bitmap m_maskImg;
+        //マスク画像のサイズと角丸
+        private Size m_maskSize;
         private float m_maskRadius;
 
         //アルファマスクを作る
@@ -125,10 +127,11 @@ namespace torvemex.Droid
                     else
                     {
                         //アルファマスクを作る(サイズか角丸が変わった時だけ)
-                        if (m_maskImg == null || m_maskImg.Width != (int)(size.Width + 0.5) || m_maskImg.Height != (int)(size.Height + 0.5) || m_maskRadius != radius)
+                        if (m_maskImg == null || m_maskSize != size || m_maskRadius != radius)
                         {
                             m_maskImg?.Recycle();
                             m_maskImg = makeMaskRectAngle(size, radius);
+                            m_maskSize = size;
                             m_maskRadius = radius;
                         }
                         ////アルファマスクをかける
