@@ -57,7 +57,7 @@ namespace torvemex.Tests
             Pulled();
             Act("type photoView_editor_comment Beach day");
             Act("tap share");
-            Wait(() => Phone.Log.Exists(l => l.StartsWith("share Beach day ")));
+            Wait(() => Phone.Log.Any(l => l.StartsWith("share Beach day ")));
             Assert.True(File.Exists(Path.Combine(Data, "CACHE", "share.jpg")));
         }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -54,6 +55,10 @@ namespace torvemex.Tests
             Assert.Contains("set_log_sensor on", Phone.Camera.Commands);
             // The main page, still under Settings, asks the connected camera for its battery in the first seconds.
             ChartTakesAllSensorFrames(1200);
+            // <CANCEL ends the 30 s session at once, so no later page or phone gets its stop.
+            Act("tap header_btn_setteingDone");
+            Wait(() => Phone.Camera.Commands.Last() == "set_log_sensor off");
+            Assert.DoesNotContain("! Sensor: Stop", See("SETTING #header_label_mode"));
         }
     }
 }

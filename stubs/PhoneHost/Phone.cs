@@ -31,7 +31,7 @@ namespace PhoneHost
         /// <summary>Open alerts and action sheets, oldest first.</summary>
         public List<object> Dialogs { get; } = new List<object>();
         /// <summary>Shares, opened links and analytics events, as the phone would hand them on.</summary>
-        public List<string> Log { get; } = new List<string>();
+        public System.Collections.Concurrent.ConcurrentQueue<string> Log { get; } = new System.Collections.Concurrent.ConcurrentQueue<string>();
         public Dictionary<string, string> RemoteConfig { get; } = new Dictionary<string, string>();
         public Dictionary<string, Dictionary<string, string>> Database { get; } = new Dictionary<string, Dictionary<string, string>>();
         public torvemex.IImagePicker Picker { get; set; }
@@ -228,7 +228,7 @@ namespace PhoneHost
                     return new MemoryStream(await http.GetByteArrayAsync(uri, cancellationToken));
             }
             public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
-            public void OpenUriAction(Uri uri) { lock (Current.Log) Current.Log.Add("open " + uri); Console.WriteLine("(opens " + uri + ")"); }
+            public void OpenUriAction(Uri uri) { Current.Log.Enqueue("open " + uri); Console.WriteLine("(opens " + uri + ")"); }
             public void StartTimer(TimeSpan interval, Func<bool> callback)
             {
                 Timer timer = null;

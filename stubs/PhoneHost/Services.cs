@@ -100,7 +100,7 @@ namespace PhoneHost
 
         public void IntentImageEditor(string path)
         {
-            lock (Phone.Current.Log) Phone.Current.Log.Add("edit " + path);
+            Phone.Current.Log.Enqueue("edit " + path);
             Console.WriteLine("(the photo editor opens " + path + ")");
         }
 
@@ -122,7 +122,7 @@ namespace PhoneHost
         public byte[] Base642Buffer(string base64) => Convert.FromBase64String(base64);
         public void ShareImage(string text, string path)
         {
-            lock (Phone.Current.Log) Phone.Current.Log.Add("share " + text + " " + path);
+            Phone.Current.Log.Enqueue("share " + text + " " + path);
             Console.WriteLine("(share sheet: " + text + " " + path + ")");
         }
         public string AppVersionName() => typeof(App).Assembly.GetName().Version.ToString(3);
@@ -341,7 +341,7 @@ namespace PhoneHost
         public void FirstAccsess() => SendEvent("CustomEvent", new Dictionary<string, string> { { "Event_type", "App_open" } });
         public void SendEvent(string logname, Dictionary<string, string> param)
         {
-            lock (Phone.Current.Log) Phone.Current.Log.Add("event " + logname + " " + string.Join(",", param.Select(p => p.Key + "=" + p.Value)));
+            Phone.Current.Log.Enqueue("event " + logname + " " + string.Join(",", param.Select(p => p.Key + "=" + p.Value)));
         }
     }
 

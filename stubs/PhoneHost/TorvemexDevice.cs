@@ -32,8 +32,8 @@ namespace PhoneHost
         public bool Connected { get; set; }
         public string PhotoFolder { get; }
         public string UsbDisk { get; }
-        /// <summary>Every command line received, in order.</summary>
-        public List<string> Commands { get; } = new List<string>();
+        /// <summary>Every command line received, in order (a test reads it while the link adds).</summary>
+        public System.Collections.Concurrent.ConcurrentQueue<string> Commands { get; } = new System.Collections.Concurrent.ConcurrentQueue<string>();
 
         readonly List<byte> m_out = new List<byte>();
         readonly List<byte> m_in = new List<byte>();
@@ -71,7 +71,7 @@ namespace PhoneHost
                     end = m_in.IndexOf(0x0A);
                     var line = Encoding.ASCII.GetString(m_in.Take(end).ToArray()).TrimEnd('\r');
                     m_in.RemoveRange(0, end + 1);
-                    lock (Commands) Commands.Add(line);
+                    Commands.Enqueue(line);
                     Handle(line);
                 }
             }
