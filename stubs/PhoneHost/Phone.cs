@@ -31,7 +31,7 @@ namespace PhoneHost
         /// <summary>Open alerts and action sheets, oldest first.</summary>
         public List<object> Dialogs { get; } = new List<object>();
         /// <summary>Shares, opened links and analytics events, as the phone would hand them on.</summary>
-        public System.Collections.Concurrent.ConcurrentQueue<string> Log { get; } = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        public ConcurrentQueue<string> Log { get; } = new ConcurrentQueue<string>();
         public Dictionary<string, string> RemoteConfig { get; } = new Dictionary<string, string>();
         public Dictionary<string, Dictionary<string, string>> Database { get; } = new Dictionary<string, Dictionary<string, string>>();
         public torvemex.IImagePicker Picker { get; set; }

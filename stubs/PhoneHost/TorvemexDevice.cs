@@ -3,6 +3,7 @@
 // of 002_torvemex/src/UtilBt.cs), streams sensor frames, holds its photos as JPEG files in a folder
 // (sent ones move to "sent/"), and shows up as a USB disk (a folder).
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -33,7 +34,7 @@ namespace PhoneHost
         public string PhotoFolder { get; }
         public string UsbDisk { get; }
         /// <summary>Every command line received, in order (a test reads it while the link adds).</summary>
-        public System.Collections.Concurrent.ConcurrentQueue<string> Commands { get; } = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        public ConcurrentQueue<string> Commands { get; } = new ConcurrentQueue<string>();
 
         readonly List<byte> m_out = new List<byte>();
         readonly List<byte> m_in = new List<byte>();
