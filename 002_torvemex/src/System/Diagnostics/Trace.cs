@@ -1,0 +1,6 @@
+namespace System.Diagnostics
+{
+	class Trace
+	{
+	}
+}
