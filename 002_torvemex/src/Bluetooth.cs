@@ -40,7 +40,7 @@ namespace torvemex
 		/// A single line-feed byte is appended to every outgoing command to end it.
 		/// </summary>
 		public static readonly byte[] CMDEND = { 0x0A };
-		private static BlueoothDelegate m_delegateBt;
+		private static BluetoothDelegate m_delegateBt;
 
 		public Bluetooth(){}
 
@@ -55,7 +55,7 @@ namespace torvemex
 			m_ibt.initClassic(STR_CLASSIC_SPP_UUID);
 		}
 
-		public static void Delegate(BlueoothDelegate d)
+		public static void Delegate(BluetoothDelegate d)
 		{
 			m_delegateBt = d;
 		}

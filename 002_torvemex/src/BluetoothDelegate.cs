@@ -6,7 +6,7 @@ namespace torvemex
     /// Two transports: the Ble methods cover Bluetooth Low Energy, the Classic ones classic
     /// Bluetooth.
     /// </summary>
-    public interface BlueoothDelegate
+    public interface BluetoothDelegate
     {
         void OnScanBleFinish();
 

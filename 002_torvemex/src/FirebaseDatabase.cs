@@ -4,9 +4,9 @@ using System.Collections.Generic;
 namespace torvemex
 {
     /// <summary>
-    /// Fira base database.
+    /// Firebase database.
     /// </summary>
-    public static class FiraBaseDatabase
+    public static class FirebaseDatabase
     {
         /// <summary>
         /// Sets the value.
@@ -16,9 +16,9 @@ namespace torvemex
         /// <param name="param">Parametor.</param>
         public static void SetValue(string path,string name, Dictionary<string, string> param)
         {
-            // Forwards the write to the platform IFiraBaseDatabase implementation; path, name and
+            // Forwards the write to the platform IFirebaseDatabase implementation; path, name and
             // parameters pass through unchanged.
-            DependencyService.Get<IFiraBaseDatabase>(DependencyFetchTarget.GlobalInstance).SetValue(path, name, param);
+            DependencyService.Get<IFirebaseDatabase>(DependencyFetchTarget.GlobalInstance).SetValue(path, name, param);
         }
     }
 }

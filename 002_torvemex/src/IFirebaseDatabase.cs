@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace torvemex
 {
-    public interface IFiraBaseDatabase
+    public interface IFirebaseDatabase
     {
         /// <summary>
         /// Values are string pairs only; other types must be turned into text first.

@@ -62,7 +62,7 @@ namespace torvemex
                         url = URL_REST + "request=" + request;
                     }
                     HttpResponseMessage response = await client.PostAsync(url, content);
-                    var aa = response.StatusCode;
+                    var statusCode = response.StatusCode;
 					var result = await response.Content.ReadAsStringAsync();
 					// Parse failures are reported through OnError rather than thrown to the
 					// caller.
@@ -75,11 +75,11 @@ namespace torvemex
                         }
                         if (!request.Equals(""))
                         {
-                            return responceCheck(aa, jsonResponce.status, jsonResponce, request);
+                            return responceCheck(statusCode, jsonResponce.status, jsonResponce, request);
                         }
                         else
                         {
-                            return responceCheck(aa, jsonResponce.status, jsonResponce, contentRequest);
+                            return responceCheck(statusCode, jsonResponce.status, jsonResponce, contentRequest);
                         }
 
 					}catch(Exception e){
@@ -91,9 +91,9 @@ namespace torvemex
 		}
 
         /// <summary>
-        /// The type parameter and aaa are not used; the result is only the success flag.
+        /// The type parameter and reply are not used; the result is only the success flag.
         /// </summary>
-        public static async Task<bool> TorvemexCloudGet<T>(string param, string request = "", T aaa = null) where T : class
+        public static async Task<bool> TorvemexCloudGet<T>(string param, string request = "", T reply = null) where T : class
         {
             using (var handler = new HttpClientHandler())
             {
@@ -186,15 +186,7 @@ namespace torvemex
                         }
                         else
                         {
-                            T jsonResult = JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync());
-                            if (jsonResult == null)
-                            {
-                                return null;
-                            }
-                            else
-                            {
-                                return jsonResult;
-                            }
+                            return JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync());
                         }
                     }
 				}
@@ -223,15 +215,7 @@ namespace torvemex
                         }
                         else
                         {
-                            byte[] result = await response.Content.ReadAsByteArrayAsync();
-                            if (result == null)
-                            {
-                                return null;
-                            }
-                            else
-                            {
-                                return result;
-                            }
+                            return await response.Content.ReadAsByteArrayAsync();
                         }
                     }
 				}
@@ -256,7 +240,7 @@ namespace torvemex
         /// Parses the device's text replies and stores uid and version under "torvemex_fw"; returns
         /// null and stores nothing if either key is missing.
         /// </summary>
-        public static Dictionary<string, string> TorvemexUidFireBaseFatabaseUpload(string statusText, string uidText){
+        public static Dictionary<string, string> TorvemexUidFirebaseDatabaseUpload(string statusText, string uidText){
             //取得した情報でFirebaseに保存する
             string version = TextSubString(statusText, "get_status ");
             string uid = TextSubString(uidText, "get_uid ");
@@ -268,7 +252,7 @@ namespace torvemex
             upValue.Add("uid", uid);
             upValue.Add("version", version);
 
-            FiraBaseDatabase.SetValue("torvemex_fw", uid, upValue);
+            FirebaseDatabase.SetValue("torvemex_fw", uid, upValue);
             return upValue;
         }
 

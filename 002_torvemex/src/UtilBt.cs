@@ -110,7 +110,7 @@ namespace torvemex
 			var uid = await Command("get_uid");
 			if (status == null || uid == null) return null;
 
-			var up = TorvemexCloud.TorvemexUidFireBaseFatabaseUpload(status, uid);
+			var up = TorvemexCloud.TorvemexUidFirebaseDatabaseUpload(status, uid);
 			if (up == null) return null;
 
 			var fw = (JsonFW)Json.buf2Json<JsonFW>(Storage.read(e_StoragePath.DOCUMENTS, JsonFW.NAME), null) ?? new JsonFW();

@@ -4,10 +4,10 @@ using torvemex.Droid;
 using Firebase.Analytics;
 using Xamarin.Forms;
 
-[assembly: Dependency(typeof(FirebaseAnalyics_android))]
+[assembly: Dependency(typeof(FirebaseAnalytics_android))]
 namespace torvemex.Droid
 {
-    public class FirebaseAnalyics_android : IFirebaseAnalytics
+    public class FirebaseAnalytics_android : IFirebaseAnalytics
     {
         static Firebase.Analytics.FirebaseAnalytics m_analytics;
 

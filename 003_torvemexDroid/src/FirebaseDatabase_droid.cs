@@ -6,7 +6,7 @@ using Xamarin.Forms;
 [assembly: Dependency(typeof(FirebaseDatabase_droid))]
 namespace torvemex.Droid
 {
-    public class FirebaseDatabase_droid : IFiraBaseDatabase
+    public class FirebaseDatabase_droid : IFirebaseDatabase
     {
 
         public void SetValue(string path,string name, Dictionary<string, string> param)

@@ -345,7 +345,7 @@ namespace PhoneHost
         }
     }
 
-    public class FirebaseDatabase_host : IFiraBaseDatabase
+    public class FirebaseDatabase_host : IFirebaseDatabase
     {
         public void SetValue(string path, string name, Dictionary<string, string> param)
         {

@@ -17,7 +17,7 @@ using torvemex.src.main.views.overlay;
 namespace torvemex.page.main
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class mainCenter : ContentView ,BlueoothDelegate
+	public partial class mainCenter : ContentView ,BluetoothDelegate
 	{
 		//
 		//サーフェイス参照

@@ -15,7 +15,7 @@ using Xamarin.Forms.Xaml;
 namespace torvemex.page.tutorial
 {
     [XamlCompilation (XamlCompilationOptions.Compile)]
-    public partial class tutorialCenter : ContentView, BlueoothDelegate
+    public partial class tutorialCenter : ContentView, BluetoothDelegate
     {
         /// <summary>
         /// This is the view for one carousel page. Its controls bind to the page's own properties,

@@ -10,7 +10,7 @@ using torvemex.page.main.view;
 
 namespace torvemex.page.setting.profile
 {
-	public partial class settingProfile : ContentView ,IImagePicker,TorvemexCloudDelegate, BlueoothDelegate
+	public partial class settingProfile : ContentView ,IImagePicker,TorvemexCloudDelegate, BluetoothDelegate
     {
         #region Member
 

@@ -14,7 +14,7 @@ using Xamarin.Forms.Xaml;
 namespace torvemex.src.main.debug.factory.bt
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class factoryBtHeader : ContentView, BlueoothDelegate
+	public partial class factoryBtHeader : ContentView, BluetoothDelegate
 	{
 		private int sencerCnt = 0;
 		private int listCICCnt = 0;
