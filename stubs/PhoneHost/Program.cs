@@ -1,4 +1,4 @@
-// The start here: the phone's part, as 003's SplashActivity and MainActivity do it on a phone,
+// The start here: the phone's part, as torvemex.Droid's SplashActivity and MainActivity do it on a phone,
 // and no more. Arguments: [data folder] [the camera's photo folder] [the phone's position: latitude,longitude].
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// The phone's services behind the shared interfaces, registered as 003 registers its own
+// The phone's services behind the shared interfaces, registered as torvemex.Droid registers its own
 // ([assembly: Dependency]): files in the data folder, image work and EXIF handed on to Magick.NET,
 // the picker, screen sizes, Firebase (plain stand-ins: remote config answers with the defaults the
 // app sets), the radio and USB port joined to the Torvemex stand-in, and the GPS.

@@ -1,6 +1,6 @@
 // Plain stand-in for the Torvemex camera: it answers the text commands the app sends over the
 // classic Bluetooth link and USB (shared/reference/jobs.md §4, and the protocol written at the top
-// of 002_torvemex/src/UtilBt.cs), streams sensor frames, holds its photos as JPEG files in a folder
+// of torvemex/src/UtilBt.cs), streams sensor frames, holds its photos as JPEG files in a folder
 // (sent ones move to "sent/"), and shows up as a USB disk (a folder).
 using System;
 using System.Collections.Concurrent;
