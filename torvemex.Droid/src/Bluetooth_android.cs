@@ -759,7 +759,7 @@ namespace torvemex.Droid
                         }
                     }
                 }else{
-                    if ((int)status == 257)
+                    if (status == GattStatus.Failure)
                     {
                         peripheral.peripheral.Disconnect();
                     }

@@ -107,7 +107,7 @@ namespace torvemex.Droid
 				var _date = sdf.Parse(exif.GetAttribute(ExifInterface.TagDateTime));
 
 
-				return (string)sdf.Format(_date);
+				return sdf.Format(_date);
 			}
             else
             {

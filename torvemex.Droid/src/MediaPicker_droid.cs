@@ -51,7 +51,7 @@ namespace torvemex.Droid
             var intent = new Android.Content.Intent();
             intent.SetType("image/jpeg");
             // From API 19 the document picker is used, older versions fall back to get-content.
-            var action = (int)Build.VERSION.SdkInt >= 19 ? Intent.ActionOpenDocument : Intent.ActionGetContent;
+            var action = Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat ? Intent.ActionOpenDocument : Intent.ActionGetContent;
             intent.SetAction(action);
             intent.AddCategory(Intent.CategoryOpenable);
             m_context.StartActivityForResult(Intent.CreateChooser(intent, "Select photo"), REQUEST_GALLERY);
@@ -111,7 +111,6 @@ namespace torvemex.Droid
                 if (resultCode == Result.Ok)
                 {
                     Uri uri = data?.Data;
-                    int ver = (int)Android.OS.Build.VERSION.SdkInt;
                     // Camera captures return no data uri, so the uri stored by openCamera is used
                     // instead.
                     if (uri == null || uri.ToString().Length <= 0)

@@ -16,7 +16,6 @@ using Android.App;
 using Android.Runtime;
 using Android.Support.V4.App;
 using Android.Database;
-using Android.Provider;
 using Android.Content.PM;
 using Android.Support.V4.Content;
 using Xamarin.Forms;

@@ -44,7 +44,7 @@ namespace torvemex.Droid
         public static void initialize(Activity activity,Context context)
         {
             if (act == null) { act = activity; }
-            if ((int)Build.VERSION.SdkInt >= 19)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
             {
                 if (ContextCompat.CheckSelfPermission(context, Android.Manifest.Permission.WriteExternalStorage) != Android.Content.PM.Permission.Granted)
                 {

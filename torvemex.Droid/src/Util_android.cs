@@ -58,14 +58,12 @@ namespace torvemex.Droid
         {
             // The Default flag inserts line breaks every 76 characters and appends a trailing
             // newline.
-            string str = Android.Util.Base64.EncodeToString(buffer, Android.Util.Base64Flags.Default);
-            return str;
+            return Android.Util.Base64.EncodeToString(buffer, Android.Util.Base64Flags.Default);
         }
 
         public byte[] Base642Buffer(string base64)
         {
-            byte[] buffer = Android.Util.Base64.Decode(base64, Android.Util.Base64Flags.Default);
-            return buffer;
+            return Android.Util.Base64.Decode(base64, Android.Util.Base64Flags.Default);
         }
 
         /// <summary>
@@ -74,21 +72,15 @@ namespace torvemex.Droid
         /// </summary>
         public void ShareImage(string text, string path)
         {
-            ConnectivityManager cm = (ConnectivityManager)Android.App.Application.Context.GetSystemService(Context.ConnectivityService);
-
             // A content:// Uri from the app's FileProvider (a file:// Uri is refused from API 24).
             Android.Net.Uri uri = Android.Support.V4.Content.FileProvider.GetUriForFile(Forms.Context, Forms.Context.PackageName + ".fileprovider", new Java.IO.File(path));
-            Intent intt = new Intent();
-            intt.SetAction(Intent.ActionSend);
-            var packageName = Xamarin.Forms.Forms.Context.PackageManager.QueryIntentActivities(intt, 0);
-            foreach(var v in packageName)
-            {
-            }
-            intt.SetType("text/plain");
-            intt.PutExtra(Intent.ExtraText, text);
-            intt.PutExtra(Intent.ExtraStream, uri);
-            intt.AddFlags(ActivityFlags.NewTask | ActivityFlags.GrantReadUriPermission);
-            global::Xamarin.Forms.Forms.Context.StartActivity(Intent.CreateChooser(intt, ""));
+            Intent intent = new Intent();
+            intent.SetAction(Intent.ActionSend);
+            intent.SetType("text/plain");
+            intent.PutExtra(Intent.ExtraText, text);
+            intent.PutExtra(Intent.ExtraStream, uri);
+            intent.AddFlags(ActivityFlags.NewTask | ActivityFlags.GrantReadUriPermission);
+            global::Xamarin.Forms.Forms.Context.StartActivity(Intent.CreateChooser(intent, ""));
         }
 
         public string AppVersionName()
