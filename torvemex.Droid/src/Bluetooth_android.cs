@@ -66,8 +66,8 @@ namespace torvemex.Droid
         private BluetoothAdapter m_bluetoothAdapter = null;
         private Android.Bluetooth.LE.BluetoothLeScanner m_bluetoothLeScanner = null;
         private static UUID m_suuid = null;
-        private static BleScanCallBackLe m_scanCallBack1 = null;
-        private static BleScanCallBack m_scanCallBack2 = null;
+        private static BleScanCallBackLe m_leScanCallBack = null;
+        private static BleScanCallBack m_scanCallBack = null;
 
         // Last RSSI per address, kept under the same keys as m_bleDevices, so nearDevice can look
         // up each scanned address here.
@@ -143,7 +143,7 @@ namespace torvemex.Droid
                     // On KitKat the adapter calls this class's OnLeScan, which forwards to this
                     // callback; it must be built before StartLeScan, or the first result hits a
                     // null reference.
-                    m_scanCallBack1 = new BleScanCallBackLe(m_bleDevices, m_bleRssi);
+                    m_leScanCallBack = new BleScanCallBackLe(m_bleDevices, m_bleRssi);
                     m_bluetoothAdapter.StartLeScan(this);
                 }
                 catch (Exception)
@@ -152,8 +152,8 @@ namespace torvemex.Droid
             }
             else
             {
-                m_scanCallBack2 = new BleScanCallBack(m_bleDevices, m_bleRssi);
-                m_bluetoothLeScanner.StartScan(m_scanCallBack2);
+                m_scanCallBack = new BleScanCallBack(m_bleDevices, m_bleRssi);
+                m_bluetoothLeScanner.StartScan(m_scanCallBack);
             }
         }
 
@@ -165,7 +165,7 @@ namespace torvemex.Droid
             }
             else
             {
-                m_bluetoothLeScanner.StopScan(m_scanCallBack2);
+                m_bluetoothLeScanner.StopScan(m_scanCallBack);
             }
         }
 
@@ -179,7 +179,7 @@ namespace torvemex.Droid
 
             BtDeviceParam retval = new BtDeviceParam();
 
-            int minRssi = 0;
+            int bestRssi = 0;
 
             for (int i=0; i<list.Count; i++) {
                 string name = m_bleDevices[list[i]].device.Name;
@@ -192,14 +192,14 @@ namespace torvemex.Droid
                 // Readings at -20 or above, and at -80 or below, are ignored.
                 if (rssi < -20 && rssi > -80)
                 {
-                    // minRssi of 0 means no candidate yet. This works because an accepted rssi is
+                    // bestRssi of 0 means no candidate yet. This works because an accepted rssi is
                     // always below -20, so it is never 0.
-                    if (minRssi < rssi || minRssi==0)
+                    if (bestRssi < rssi || bestRssi==0)
                     {
                         retval.DeviceAdress = address;
                         retval.DeviceName = name;
                         retval.DeviceRssi = rssi+"";
-                        minRssi = rssi;
+                        bestRssi = rssi;
                     }
                 }
             }
@@ -560,7 +560,7 @@ namespace torvemex.Droid
 
         public void OnLeScan(BluetoothDevice device, int rssi, byte[] scanRecord)
         {
-            m_scanCallBack1.OnLeScan(device, rssi, scanRecord);
+            m_leScanCallBack.OnLeScan(device, rssi, scanRecord);
         }
 
         public List<string> getDeviceByAddress()

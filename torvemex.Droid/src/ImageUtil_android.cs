@@ -95,8 +95,7 @@ namespace torvemex.Droid
         public static Bitmap createNativeImage(byte[] buf)
         {
             if (buf == null) return null;
-            Bitmap output = BitmapFactory.DecodeByteArray(buf, 0, buf.Length);
-            return output;
+            return BitmapFactory.DecodeByteArray(buf, 0, buf.Length);
         }
 
         public byte[] GetDataFromResource(string name, string ext, string type = "drawable")

@@ -397,8 +397,7 @@ namespace torvemex.Droid
             SimpleDateFormat df = new SimpleDateFormat(format, Java.Util.Locale.English);
             Android.Content.Context context = global::Xamarin.Forms.Forms.Context;
             string packageName = context.PackageManager.GetPackageInfo(context.PackageName, 0).PackageName;
-            var estr = packageName + "_" + df.Format(date);
-            return estr;
+            return packageName + "_" + df.Format(date);
         }
 
         /// <summary>

@@ -74,8 +74,7 @@ namespace torvemex
 			int lat_min = (int)min_d;
 			int lat_sec = (int)(((min_d - lat_min) * 60) * 100000);
 
-			string DMS = lat_deg + "/1" + "," + lat_min + "/1" + "," + lat_sec + "/100000";
-			return DMS;
+			return lat_deg + "/1" + "," + lat_min + "/1" + "," + lat_sec + "/100000";
 		}
 	}
 }

@@ -39,15 +39,15 @@ namespace torvemex.page.login
         {
             var layout = this.main;
 
-            var flm = new page.login.loginAccountCreate();
+            var form = new page.login.loginAccountCreate();
 
             // アカウント作成に成功したとき
-            flm.OnSucess += () =>
+            form.OnSucess += () =>
                 {
                     gotoMainPage();
                 };
 
-            page.setting.settingViewMG.addView(layout, flm, Content, "loginAccountCreate");
+            page.setting.settingViewMG.addView(layout, form, Content, "loginAccountCreate");
             // Requires a parent holding a loginHeader named "header"; FindByName returns null
             // otherwise and the next call throws.
             var header = Parent.FindByName<loginHeader>("header");
@@ -59,15 +59,15 @@ namespace torvemex.page.login
         {
             var layout = this.main;
 
-            var flm = new page.login.loginAccount();
+            var form = new page.login.loginAccount();
 
             // ログインしたとき
-            flm.OnLogin += () =>
+            form.OnLogin += () =>
             {
                 gotoMainPage();
             };
 
-            page.setting.settingViewMG.addView(layout, flm, Content, "loginAccount");
+            page.setting.settingViewMG.addView(layout, form, Content, "loginAccount");
             var header = Parent.FindByName<loginHeader>("header");
             header.modeBLAccount();
         }
@@ -77,27 +77,27 @@ namespace torvemex.page.login
         void onFB(Object sender, EventArgs args)
         {
             var layout = this.main;
-            var flm = new page.login.loginSns();
+            var form = new page.login.loginSns();
             // ログインしたとき
-            flm.OnLogin += () =>
+            form.OnLogin += () =>
             {
                 // Removes the newest child of main, which is the overlay added below, before the
                 // modal is popped.
                 page.setting.settingViewMG.removeOverlay(layout, layout.Children.Count - 1);
                 gotoMainPage();
             };
-            flm.OnFailed += () =>
+            form.OnFailed += () =>
             {
                 // On a failed social login only the overlay is removed, so the user is back on the
                 // choice of login buttons.
                 page.setting.settingViewMG.removeOverlay(layout, layout.Children.Count - 1);
             };
 
-            page.setting.settingViewMG.addView(layout, flm, Content, "loginSns");
+            page.setting.settingViewMG.addView(layout, form, Content, "loginSns");
 
             // Login starts after the overlay is added, so the removal in the callbacks always
             // finds it as the last child.
-            flm.loginFB(Parent.FindByName<AbsoluteLayout>("layout"));
+            form.loginFB(Parent.FindByName<AbsoluteLayout>("layout"));
         }
 
 
@@ -105,21 +105,21 @@ namespace torvemex.page.login
         void onTW(Object sender, EventArgs args)
         {
             var layout = this.main;
-            var flm = new page.login.loginSns();
+            var form = new page.login.loginSns();
             // ログインしたとき
-            flm.OnLogin += () =>
+            form.OnLogin += () =>
             {
                 page.setting.settingViewMG.removeOverlay(layout, layout.Children.Count - 1);
                 gotoMainPage();
             };
-            flm.OnFailed += () =>
+            form.OnFailed += () =>
             {
                 page.setting.settingViewMG.removeOverlay(layout, layout.Children.Count - 1);
             };
 
-            page.setting.settingViewMG.addView(layout, flm, Content, "loginSns");
+            page.setting.settingViewMG.addView(layout, form, Content, "loginSns");
 
-            flm.loginTW(Parent.FindByName<AbsoluteLayout>("layout"));
+            form.loginTW(Parent.FindByName<AbsoluteLayout>("layout"));
         }
     }
 }

@@ -4,7 +4,7 @@ using Xamarin.Forms.Xaml;
 namespace torvemex.page.main.filter{
 	public partial class filterDate00 : ContentView{
 
-		bool test;
+		bool isInit;
 
 		//constructer
 		public filterDate00 (string text)
@@ -13,14 +13,14 @@ namespace torvemex.page.main.filter{
 
 			this.label.Text = text;
 
-			test = false;
+			isInit = false;
 
 			// Width and Height are not set until layout runs, so positioning happens here, once.
 			base.Content.SizeChanged += (arg1, arg2) => {
 
-				if(test == false){
+				if(isInit == false){
 					init ();
-					test = true;
+					isInit = true;
 				}
 			};
 

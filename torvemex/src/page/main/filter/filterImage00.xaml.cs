@@ -4,20 +4,20 @@ using Xamarin.Forms.Xaml;
 namespace torvemex.page.main.filter{
 	public partial class filterImage00 : ContentView{
 
-		bool test;
+		bool isInit;
 
 		public filterImage00 ()
 		{
 			InitializeComponent ();
 
-			test = false;
+			isInit = false;
 
 			// SizeChanged can fire many times; the flag makes init run only on the first layout
 			// pass.
 			base.Content.SizeChanged += (arg1, arg2) => {
-				if(test == false){
+				if(isInit == false){
 					init ();
-					test = true;
+					isInit = true;
 				}
 			};
 

@@ -5,19 +5,19 @@ namespace torvemex.page.main.filter
 {
     public partial class filterNone : ContentView
     {
-        bool test;
+        bool isInit;
         public filterNone()
         {
             InitializeComponent();
-            test = false;
-            // SizeChanged fires on every resize; the test flag lets init run only on the first
+            isInit = false;
+            // SizeChanged fires on every resize; the isInit flag lets init run only on the first
             // one.
             this.Content.SizeChanged += (sender, e) =>
             {
-                if (!test)
+                if (!isInit)
                 {
                     this.init();
-                    test = true;
+                    isInit = true;
                 }
             };
         }

@@ -220,10 +220,10 @@ namespace torvemex.page.setting.profile
                 Device.BeginInvokeOnMainThread(() =>
                 {
 
-                    var cetralView = new page.tutorial.tutorialCenter(page.tutorial.tutorialCenter.TYPE_PIARING);
-                    settingViewMG.addView(overlay, cetralView, this.Content, "tutorialCenter");
+                    var centerView = new page.tutorial.tutorialCenter(page.tutorial.tutorialCenter.TYPE_PIARING);
+                    settingViewMG.addView(overlay, centerView, this.Content, "tutorialCenter");
 
-                    cetralView.OnCancel += () =>
+                    centerView.OnCancel += () =>
                     {
                         settingViewMG.removeAllOverlay(overlay);
                         headerView.RemoveView();
@@ -257,10 +257,10 @@ namespace torvemex.page.setting.profile
                 Device.BeginInvokeOnMainThread(() =>
                 {
 
-                    var cetralView = new page.tutorial.tutorialCenter(page.tutorial.tutorialCenter.TYPE_TUTORIALSETTINGPAGE);
-                    settingViewMG.addView(overlay, cetralView, this.Content, "tutorialCenter");
+                    var centerView = new page.tutorial.tutorialCenter(page.tutorial.tutorialCenter.TYPE_TUTORIALSETTINGPAGE);
+                    settingViewMG.addView(overlay, centerView, this.Content, "tutorialCenter");
 
-                    cetralView.OnCancel += () =>
+                    centerView.OnCancel += () =>
                     {
                         settingViewMG.removeAllOverlay(overlay);
                         headerView.RemoveView();
@@ -292,10 +292,10 @@ namespace torvemex.page.setting.profile
                 Device.BeginInvokeOnMainThread(() =>
                 {
 
-                    var cetralView = new page.tutorial.tutorialCenter(page.tutorial.tutorialCenter.TYPE_SENSOR);
-                    settingViewMG.addView(overlay, cetralView, this.Content, "tutorialCenter");
+                    var centerView = new page.tutorial.tutorialCenter(page.tutorial.tutorialCenter.TYPE_SENSOR);
+                    settingViewMG.addView(overlay, centerView, this.Content, "tutorialCenter");
 
-                    cetralView.OnCancel += () =>
+                    centerView.OnCancel += () =>
                     {
                         settingViewMG.removeAllOverlay(overlay);
                         headerView.RemoveView();

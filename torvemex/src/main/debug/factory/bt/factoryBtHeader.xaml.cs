@@ -146,9 +146,9 @@ namespace torvemex.src.main.debug.factory.bt
 			// 設定画面の "Bluetooth Paring" と同じペアリング画面を重ねる
 			Device.BeginInvokeOnMainThread(() =>
 			{
-				var cetralView = new page.tutorial.tutorialCenter(page.tutorial.tutorialCenter.TYPE_PIARING);
-				settingViewMG.addView(this.Parent.FindByName<AbsoluteLayout>("layout_settingOverlay"), cetralView, this.Content, "tutorialCenter");
-				cetralView.OnCancel += () =>
+				var centerView = new page.tutorial.tutorialCenter(page.tutorial.tutorialCenter.TYPE_PIARING);
+				settingViewMG.addView(this.Parent.FindByName<AbsoluteLayout>("layout_settingOverlay"), centerView, this.Content, "tutorialCenter");
+				centerView.OnCancel += () =>
 				{
 					removeOverlay();
 				};

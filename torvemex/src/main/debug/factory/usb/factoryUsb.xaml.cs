@@ -202,10 +202,10 @@ namespace torvemex.src.main.debug.factory.usb
                 await Task.Delay(2 * 1000);
 
                 //SDカードチェック
-                int so = 0;
+                int sdCheck = 0;
                 // The SD check polls the USB reply up to 20 times at 100 ms each, so it gives up
                 // after about 2 seconds on top of the 2-second settle delay. One read containing
-                // "pass" or "SDRAM test all OK" ends the loop with so = 1. Otherwise so stays 2,
+                // "pass" or "SDRAM test all OK" ends the loop with sdCheck = 1. Otherwise sdCheck stays 2,
                 // or stays 0 if the loop never runs.
                 for (int i = 0; i < 20; i++)
                 {
@@ -217,7 +217,7 @@ namespace torvemex.src.main.debug.factory.usb
 
                     if (res.Contains("pass") || res.Contains("SDRAM test all OK"))
                     {
-                        so = 1;
+                        sdCheck = 1;
                         Device.BeginInvokeOnMainThread(() =>
                         {
                             Application.Current.MainPage.DisplayAlert("USB", res, "OK").ContinueWith(
@@ -231,13 +231,13 @@ namespace torvemex.src.main.debug.factory.usb
                     }
                     else
                     {
-                        so = 2;
+                        sdCheck = 2;
                     }
                     //SD1bit変更完了？
 
                 }
 
-                if (so == 1)
+                if (sdCheck == 1)
                 {
 
                     //uid
