@@ -89,7 +89,7 @@ namespace Com.Torvemex
 
 		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.torvemex']/class[@name='BLEMgr']/constructor[@name='BLEMgr' and count(parameter)=1 and parameter[1][@type='android.bluetooth.le.BluetoothLeScanner']]"
 		[Register (".ctor", "(Landroid/bluetooth/le/BluetoothLeScanner;)V", "")]
-		public unsafe BLEMgr (global::Android.Bluetooth.LE.BluetoothLeScanner p0)
+		public unsafe BLEMgr (global::Android.Bluetooth.LE.BluetoothLeScanner scanner)
 			: base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 		{
 			// A non-zero Handle means the Java side is already building this object and created
@@ -98,31 +98,28 @@ namespace Com.Torvemex
 				return;
 
 			const string __id = "(Landroid/bluetooth/le/BluetoothLeScanner;)V";
-			try {
-				// The stackalloc buffer lives only until the constructor returns. That is enough,
-				// because JNI reads the arguments during the call.
-				JValue* __args = stackalloc JValue [1];
-				__args [0] = new JValue (p0);
-				// A managed subclass needs a Java instance of its own Java type, so the instance
-				// is created from GetType() and not from com/torvemex/BLEMgr.
-				if (GetType () != typeof (BLEMgr)) {
-					SetHandle (
-							JNIEnv.StartCreateInstance (GetType (), __id, __args),
-							JniHandleOwnership.TransferLocalRef);
-					// FinishCreateInstance runs the Java constructor after SetHandle has tied the
-					// new object to this wrapper.
-					JNIEnv.FinishCreateInstance (Handle, __id, __args);
-					return;
-				}
-
-				if (id_ctor_Landroid_bluetooth_le_BluetoothLeScanner_ == IntPtr.Zero)
-					id_ctor_Landroid_bluetooth_le_BluetoothLeScanner_ = JNIEnv.GetMethodID (class_ref, "<init>", "(Landroid/bluetooth/le/BluetoothLeScanner;)V");
+			// The stackalloc buffer lives only until the constructor returns. That is enough,
+			// because JNI reads the arguments during the call.
+			JValue* __args = stackalloc JValue [1];
+			__args [0] = new JValue (scanner);
+			// A managed subclass needs a Java instance of its own Java type, so the instance
+			// is created from GetType() and not from com/torvemex/BLEMgr.
+			if (GetType () != typeof (BLEMgr)) {
 				SetHandle (
-						JNIEnv.StartCreateInstance (class_ref, id_ctor_Landroid_bluetooth_le_BluetoothLeScanner_, __args),
+						JNIEnv.StartCreateInstance (GetType (), __id, __args),
 						JniHandleOwnership.TransferLocalRef);
-				JNIEnv.FinishCreateInstance (Handle, class_ref, id_ctor_Landroid_bluetooth_le_BluetoothLeScanner_, __args);
-			} finally {
+				// FinishCreateInstance runs the Java constructor after SetHandle has tied the
+				// new object to this wrapper.
+				JNIEnv.FinishCreateInstance (Handle, __id, __args);
+				return;
 			}
+
+			if (id_ctor_Landroid_bluetooth_le_BluetoothLeScanner_ == IntPtr.Zero)
+				id_ctor_Landroid_bluetooth_le_BluetoothLeScanner_ = JNIEnv.GetMethodID (class_ref, "<init>", "(Landroid/bluetooth/le/BluetoothLeScanner;)V");
+			SetHandle (
+					JNIEnv.StartCreateInstance (class_ref, id_ctor_Landroid_bluetooth_le_BluetoothLeScanner_, __args),
+					JniHandleOwnership.TransferLocalRef);
+			JNIEnv.FinishCreateInstance (Handle, class_ref, id_ctor_Landroid_bluetooth_le_BluetoothLeScanner_, __args);
 		}
 
 		/// <summary>
@@ -283,36 +280,29 @@ namespace Com.Torvemex
 		/// Java still owns the references it passes, so both arguments are wrapped with
 		/// DoNotTransfer. The bool result goes straight back to Java.
 		/// </summary>
-		static bool n_ConnectToDevice_Landroid_content_Context_Landroid_bluetooth_BluetoothDevice_ (IntPtr jnienv, IntPtr native__this, IntPtr native_p0, IntPtr native_p1)
+		static bool n_ConnectToDevice_Landroid_content_Context_Landroid_bluetooth_BluetoothDevice_ (IntPtr jnienv, IntPtr native__this, IntPtr native_context, IntPtr native_device)
 		{
 			global::Com.Torvemex.BLEMgr __this = global::Java.Lang.Object.GetObject<global::Com.Torvemex.BLEMgr> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
-			global::Android.Content.Context p0 = global::Java.Lang.Object.GetObject<global::Android.Content.Context> (native_p0, JniHandleOwnership.DoNotTransfer);
-			global::Android.Bluetooth.BluetoothDevice p1 = global::Java.Lang.Object.GetObject<global::Android.Bluetooth.BluetoothDevice> (native_p1, JniHandleOwnership.DoNotTransfer);
-			bool __ret = __this.ConnectToDevice (p0, p1);
-			return __ret;
+			global::Android.Content.Context context = global::Java.Lang.Object.GetObject<global::Android.Content.Context> (native_context, JniHandleOwnership.DoNotTransfer);
+			global::Android.Bluetooth.BluetoothDevice device = global::Java.Lang.Object.GetObject<global::Android.Bluetooth.BluetoothDevice> (native_device, JniHandleOwnership.DoNotTransfer);
+			return __this.ConnectToDevice (context, device);
 		}
 
 		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvemex']/class[@name='BLEMgr']/method[@name='connectToDevice' and count(parameter)=2 and parameter[1][@type='android.content.Context'] and parameter[2][@type='android.bluetooth.BluetoothDevice']]"
 		[Register ("connectToDevice", "(Landroid/content/Context;Landroid/bluetooth/BluetoothDevice;)Z", "GetConnectToDevice_Landroid_content_Context_Landroid_bluetooth_BluetoothDevice_Handler")]
-		public virtual unsafe bool ConnectToDevice (global::Android.Content.Context p0, global::Android.Bluetooth.BluetoothDevice p1)
+		public virtual unsafe bool ConnectToDevice (global::Android.Content.Context context, global::Android.Bluetooth.BluetoothDevice device)
 		{
 			if (id_connectToDevice_Landroid_content_Context_Landroid_bluetooth_BluetoothDevice_ == IntPtr.Zero)
 				id_connectToDevice_Landroid_content_Context_Landroid_bluetooth_BluetoothDevice_ = JNIEnv.GetMethodID (class_ref, "connectToDevice", "(Landroid/content/Context;Landroid/bluetooth/BluetoothDevice;)Z");
-			try {
-				// Slot order must follow the signature: the Context first, then the
-				// BluetoothDevice.
-				JValue* __args = stackalloc JValue [2];
-				__args [0] = new JValue (p0);
-				__args [1] = new JValue (p1);
-
-				bool __ret;
-				if (GetType () == ThresholdType)
-					__ret = JNIEnv.CallBooleanMethod  (Handle, id_connectToDevice_Landroid_content_Context_Landroid_bluetooth_BluetoothDevice_, __args);
-				else
-					__ret = JNIEnv.CallNonvirtualBooleanMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "connectToDevice", "(Landroid/content/Context;Landroid/bluetooth/BluetoothDevice;)Z"), __args);
-				return __ret;
-			} finally {
-			}
+			// Slot order must follow the signature: the Context first, then the
+			// BluetoothDevice.
+			JValue* __args = stackalloc JValue [2];
+			__args [0] = new JValue (context);
+			__args [1] = new JValue (device);
+			if (GetType () == ThresholdType)
+				return JNIEnv.CallBooleanMethod  (Handle, id_connectToDevice_Landroid_content_Context_Landroid_bluetooth_BluetoothDevice_, __args);
+			else
+				return JNIEnv.CallNonvirtualBooleanMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "connectToDevice", "(Landroid/content/Context;Landroid/bluetooth/BluetoothDevice;)Z"), __args);
 		}
 
 		static Delegate GetScanLeDevice_Landroid_bluetooth_le_ScanCallback_Handler ()
@@ -322,30 +312,27 @@ namespace Com.Torvemex
 			return cb_scanLeDevice_Landroid_bluetooth_le_ScanCallback_;
 		}
 
-		static void n_ScanLeDevice_Landroid_bluetooth_le_ScanCallback_ (IntPtr jnienv, IntPtr native__this, IntPtr native_p0)
+		static void n_ScanLeDevice_Landroid_bluetooth_le_ScanCallback_ (IntPtr jnienv, IntPtr native__this, IntPtr native_callback)
 		{
 			global::Com.Torvemex.BLEMgr __this = global::Java.Lang.Object.GetObject<global::Com.Torvemex.BLEMgr> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
-			global::Android.Bluetooth.LE.ScanCallback p0 = global::Java.Lang.Object.GetObject<global::Android.Bluetooth.LE.ScanCallback> (native_p0, JniHandleOwnership.DoNotTransfer);
-			__this.ScanLeDevice (p0);
+			global::Android.Bluetooth.LE.ScanCallback callback = global::Java.Lang.Object.GetObject<global::Android.Bluetooth.LE.ScanCallback> (native_callback, JniHandleOwnership.DoNotTransfer);
+			__this.ScanLeDevice (callback);
 		}
 
 		// Metadata.xml XPath method reference: path="/api/package[@name='com.torvemex']/class[@name='BLEMgr']/method[@name='scanLeDevice' and count(parameter)=1 and parameter[1][@type='android.bluetooth.le.ScanCallback']]"
 		[Register ("scanLeDevice", "(Landroid/bluetooth/le/ScanCallback;)V", "GetScanLeDevice_Landroid_bluetooth_le_ScanCallback_Handler")]
-		public virtual unsafe void ScanLeDevice (global::Android.Bluetooth.LE.ScanCallback p0)
+		public virtual unsafe void ScanLeDevice (global::Android.Bluetooth.LE.ScanCallback callback)
 		{
 			// The ScanCallback is handed to the Java object. Scan results come back through that
 			// callback, not through a return value.
 			if (id_scanLeDevice_Landroid_bluetooth_le_ScanCallback_ == IntPtr.Zero)
 				id_scanLeDevice_Landroid_bluetooth_le_ScanCallback_ = JNIEnv.GetMethodID (class_ref, "scanLeDevice", "(Landroid/bluetooth/le/ScanCallback;)V");
-			try {
-				JValue* __args = stackalloc JValue [1];
-				__args [0] = new JValue (p0);
-				if (GetType () == ThresholdType)
-					JNIEnv.CallVoidMethod  (Handle, id_scanLeDevice_Landroid_bluetooth_le_ScanCallback_, __args);
-				else
-					JNIEnv.CallNonvirtualVoidMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "scanLeDevice", "(Landroid/bluetooth/le/ScanCallback;)V"), __args);
-			} finally {
-			}
+			JValue* __args = stackalloc JValue [1];
+			__args [0] = new JValue (callback);
+			if (GetType () == ThresholdType)
+				JNIEnv.CallVoidMethod  (Handle, id_scanLeDevice_Landroid_bluetooth_le_ScanCallback_, __args);
+			else
+				JNIEnv.CallNonvirtualVoidMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "scanLeDevice", "(Landroid/bluetooth/le/ScanCallback;)V"), __args);
 		}
 
 		static Delegate GetStopScanLeDeviceHandler ()

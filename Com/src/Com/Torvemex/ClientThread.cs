@@ -74,31 +74,28 @@ namespace Com.Torvemex
 				return;
 
 			const string __id = "(Landroid/bluetooth/BluetoothDevice;Landroid/os/Handler;Z)V";
-			try {
-				// Slot order must follow the signature: the device, then the handler, then the
-				// boolean.
-				JValue* __args = stackalloc JValue [3];
-				__args [0] = new JValue (p0);
-				__args [1] = new JValue (p1);
-				__args [2] = new JValue (p2);
-				// A managed subclass is created from its own Java type so that its overrides are
-				// reachable from Java.
-				if (GetType () != typeof (ClientThread)) {
-					SetHandle (
-							JNIEnv.StartCreateInstance (GetType (), __id, __args),
-							JniHandleOwnership.TransferLocalRef);
-					JNIEnv.FinishCreateInstance (Handle, __id, __args);
-					return;
-				}
-
-				if (id_ctor_Landroid_bluetooth_BluetoothDevice_Landroid_os_Handler_Z == IntPtr.Zero)
-					id_ctor_Landroid_bluetooth_BluetoothDevice_Landroid_os_Handler_Z = JNIEnv.GetMethodID (class_ref, "<init>", "(Landroid/bluetooth/BluetoothDevice;Landroid/os/Handler;Z)V");
+			// Slot order must follow the signature: the device, then the handler, then the
+			// boolean.
+			JValue* __args = stackalloc JValue [3];
+			__args [0] = new JValue (p0);
+			__args [1] = new JValue (p1);
+			__args [2] = new JValue (p2);
+			// A managed subclass is created from its own Java type so that its overrides are
+			// reachable from Java.
+			if (GetType () != typeof (ClientThread)) {
 				SetHandle (
-						JNIEnv.StartCreateInstance (class_ref, id_ctor_Landroid_bluetooth_BluetoothDevice_Landroid_os_Handler_Z, __args),
+						JNIEnv.StartCreateInstance (GetType (), __id, __args),
 						JniHandleOwnership.TransferLocalRef);
-				JNIEnv.FinishCreateInstance (Handle, class_ref, id_ctor_Landroid_bluetooth_BluetoothDevice_Landroid_os_Handler_Z, __args);
-			} finally {
+				JNIEnv.FinishCreateInstance (Handle, __id, __args);
+				return;
 			}
+
+			if (id_ctor_Landroid_bluetooth_BluetoothDevice_Landroid_os_Handler_Z == IntPtr.Zero)
+				id_ctor_Landroid_bluetooth_BluetoothDevice_Landroid_os_Handler_Z = JNIEnv.GetMethodID (class_ref, "<init>", "(Landroid/bluetooth/BluetoothDevice;Landroid/os/Handler;Z)V");
+			SetHandle (
+					JNIEnv.StartCreateInstance (class_ref, id_ctor_Landroid_bluetooth_BluetoothDevice_Landroid_os_Handler_Z, __args),
+					JniHandleOwnership.TransferLocalRef);
+			JNIEnv.FinishCreateInstance (Handle, class_ref, id_ctor_Landroid_bluetooth_BluetoothDevice_Landroid_os_Handler_Z, __args);
 		}
 
 		static Delegate GetCancelHandler ()

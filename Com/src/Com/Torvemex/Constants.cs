@@ -13,14 +13,11 @@ namespace Com.Torvemex
 		[Android.Runtime.Register ("CHUNK_SIZE")]
 		protected const int ChunkSize = 4192;
 
-		/// <summary>
-		/// The long literals fit in an int, so the unchecked cast keeps their values unchanged.
-		/// </summary>
 		[Android.Runtime.Register ("HEADER_LSB")]
-		protected const int HeaderLsb = unchecked((int) 0x55L);
+		protected const int HeaderLsb = 0x55;
 
 		[Android.Runtime.Register ("HEADER_MSB")]
-		protected const int HeaderMsb = unchecked((int) 0x10L);
+		protected const int HeaderMsb = 0x10;
 
 		[Android.Runtime.Register ("NAME")]
 		protected const string Name = "ANDROID-BTXFR";

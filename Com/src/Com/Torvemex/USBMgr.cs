@@ -103,7 +103,7 @@ namespace Com.Torvemex {
         static IntPtr id_ctor_Landroid_content_Context_;
         // Metadata.xml XPath constructor reference: path="/api/package[@name='com.torvemex']/class[@name='USBMgr']/constructor[@name='USBMgr' and count(parameter)=1 and parameter[1][@type='android.content.Context']]"
         [Register (".ctor", "(Landroid/content/Context;)V", "")]
-        public unsafe USBMgr (Android.Content.Context p0) : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+        public unsafe USBMgr (Android.Content.Context context) : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
         {
             // When a Java peer is already attached to this instance, nothing more is created.
             // Building another would leave two Java objects behind one managed wrapper.
@@ -113,7 +113,7 @@ namespace Com.Torvemex {
             // These arguments live on the stack and are valid only for the duration of the create
             // calls below.
             JValue* __args = stackalloc JValue [1];
-            __args [0] = new JValue (p0);
+            __args [0] = new JValue (context);
             // A managed subclass needs its own Java peer type, so the instance is built from
             // GetType() rather than the cached USBMgr constructor id. Using class_ref here would
             // create a plain USBMgr on the Java side, and the subclass overrides would never be
@@ -317,10 +317,10 @@ namespace Com.Torvemex {
             return cb__connectDevice_I;
         }
 
-        static void n__connectDevice_I (IntPtr jnienv, IntPtr native__this, int p0)
+        static void n__connectDevice_I (IntPtr jnienv, IntPtr native__this, int index)
         {
             global::Com.Torvemex.USBMgr __this = global::Java.Lang.Object.GetObject<global::Com.Torvemex.USBMgr> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
-            __this._connectDevice (p0);
+            __this._connectDevice (index);
         }
 #pragma warning restore 0169
 
@@ -331,12 +331,12 @@ namespace Com.Torvemex {
         static IntPtr id__connectDevice_I;
         // Metadata.xml XPath method reference: path="/api/package[@name='com.torvemex']/class[@name='USBMgr']/method[@name='_connectDevice' and count(parameter)=1 and parameter[1][@type='int']]"
         [Register ("_connectDevice", "(I)V", "Get_connectDevice_IHandler")]
-        public virtual unsafe void _connectDevice (int p0)
+        public virtual unsafe void _connectDevice (int index)
         {
             if (id__connectDevice_I == IntPtr.Zero)
                 id__connectDevice_I = JNIEnv.GetMethodID (class_ref, "_connectDevice", "(I)V");
             JValue* __args = stackalloc JValue [1];
-            __args [0] = new JValue (p0);
+            __args [0] = new JValue (index);
             // This follows the same dispatch rule as the getters: a direct virtual call only for
             // an exact USBMgr.
             if (GetType () == ThresholdType)
@@ -383,22 +383,22 @@ namespace Com.Torvemex {
             return cb_connectDevice_I;
         }
 
-        static IntPtr n_ConnectDevice_I (IntPtr jnienv, IntPtr native__this, int p0)
+        static IntPtr n_ConnectDevice_I (IntPtr jnienv, IntPtr native__this, int index)
         {
             global::Com.Torvemex.USBMgr __this = global::Java.Lang.Object.GetObject<global::Com.Torvemex.USBMgr> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
-            return JNIEnv.ToLocalJniHandle (__this.ConnectDevice (p0));
+            return JNIEnv.ToLocalJniHandle (__this.ConnectDevice (index));
         }
 #pragma warning restore 0169
 
         static IntPtr id_connectDevice_I;
         // Metadata.xml XPath method reference: path="/api/package[@name='com.torvemex']/class[@name='USBMgr']/method[@name='connectDevice' and count(parameter)=1 and parameter[1][@type='int']]"
         [Register ("connectDevice", "(I)Landroid/hardware/usb/UsbDeviceConnection;", "GetConnectDevice_IHandler")]
-        public virtual unsafe Android.Hardware.Usb.UsbDeviceConnection ConnectDevice (int p0)
+        public virtual unsafe Android.Hardware.Usb.UsbDeviceConnection ConnectDevice (int index)
         {
             if (id_connectDevice_I == IntPtr.Zero)
                 id_connectDevice_I = JNIEnv.GetMethodID (class_ref, "connectDevice", "(I)Landroid/hardware/usb/UsbDeviceConnection;");
             JValue* __args = stackalloc JValue [1];
-            __args [0] = new JValue (p0);
+            __args [0] = new JValue (index);
             if (GetType () == ThresholdType)
                 return global::Java.Lang.Object.GetObject<Android.Hardware.Usb.UsbDeviceConnection> (JNIEnv.CallObjectMethod  (Handle, id_connectDevice_I, __args), JniHandleOwnership.TransferLocalRef);
             else
@@ -408,20 +408,19 @@ namespace Com.Torvemex {
         static IntPtr id_createFileOnExternalStorage_Ljava_lang_String_;
         // Metadata.xml XPath method reference: path="/api/package[@name='com.torvemex']/class[@name='USBMgr']/method[@name='createFileOnExternalStorage' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
         [Register ("createFileOnExternalStorage", "(Ljava/lang/String;)Ljava/io/File;", "")]
-        public static unsafe global::Java.IO.File CreateFileOnExternalStorage (string p0)
+        public static unsafe global::Java.IO.File CreateFileOnExternalStorage (string fileName)
         {
             if (id_createFileOnExternalStorage_Ljava_lang_String_ == IntPtr.Zero)
                 id_createFileOnExternalStorage_Ljava_lang_String_ = JNIEnv.GetStaticMethodID (class_ref, "createFileOnExternalStorage", "(Ljava/lang/String;)Ljava/io/File;");
             // The Java string is a local reference owned here. finally deletes it even when the
             // Java call throws.
-            IntPtr native_p0 = JNIEnv.NewString (p0);
+            IntPtr native_fileName = JNIEnv.NewString (fileName);
             try {
                 JValue* __args = stackalloc JValue [1];
-                __args [0] = new JValue (native_p0);
-                global::Java.IO.File __ret = global::Java.Lang.Object.GetObject<Java.IO.File> (JNIEnv.CallStaticObjectMethod  (class_ref, id_createFileOnExternalStorage_Ljava_lang_String_, __args), JniHandleOwnership.TransferLocalRef);
-                return __ret;
+                __args [0] = new JValue (native_fileName);
+                return global::Java.Lang.Object.GetObject<Java.IO.File> (JNIEnv.CallStaticObjectMethod  (class_ref, id_createFileOnExternalStorage_Ljava_lang_String_, __args), JniHandleOwnership.TransferLocalRef);
             } finally {
-                JNIEnv.DeleteLocalRef (native_p0);
+                JNIEnv.DeleteLocalRef (native_fileName);
             }
         }
 
@@ -434,38 +433,35 @@ namespace Com.Torvemex {
             return cb_createFileOnFirstUSBMassStorage_Ljava_lang_String_;
         }
 
-        static IntPtr n_CreateFileOnFirstUSBMassStorage_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_p0)
+        static IntPtr n_CreateFileOnFirstUSBMassStorage_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_fileName)
         {
             global::Com.Torvemex.USBMgr __this = global::Java.Lang.Object.GetObject<global::Com.Torvemex.USBMgr> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
             // The Java string stays owned by the caller; it is read with DoNotTransfer and not
             // deleted here.
-            string p0 = JNIEnv.GetString (native_p0, JniHandleOwnership.DoNotTransfer);
-            IntPtr __ret = JNIEnv.ToLocalJniHandle (__this.CreateFileOnFirstUSBMassStorage (p0));
-            return __ret;
+            string fileName = JNIEnv.GetString (native_fileName, JniHandleOwnership.DoNotTransfer);
+            return JNIEnv.ToLocalJniHandle (__this.CreateFileOnFirstUSBMassStorage (fileName));
         }
 #pragma warning restore 0169
 
         static IntPtr id_createFileOnFirstUSBMassStorage_Ljava_lang_String_;
         // Metadata.xml XPath method reference: path="/api/package[@name='com.torvemex']/class[@name='USBMgr']/method[@name='createFileOnFirstUSBMassStorage' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
         [Register ("createFileOnFirstUSBMassStorage", "(Ljava/lang/String;)Ljava/io/File;", "GetCreateFileOnFirstUSBMassStorage_Ljava_lang_String_Handler")]
-        public virtual unsafe global::Java.IO.File CreateFileOnFirstUSBMassStorage (string p0)
+        public virtual unsafe global::Java.IO.File CreateFileOnFirstUSBMassStorage (string fileName)
         {
             if (id_createFileOnFirstUSBMassStorage_Ljava_lang_String_ == IntPtr.Zero)
                 id_createFileOnFirstUSBMassStorage_Ljava_lang_String_ = JNIEnv.GetMethodID (class_ref, "createFileOnFirstUSBMassStorage", "(Ljava/lang/String;)Ljava/io/File;");
             // The Java string is deleted in finally, so it is released whichever dispatch path
             // runs and whether or not it throws.
-            IntPtr native_p0 = JNIEnv.NewString (p0);
+            IntPtr native_fileName = JNIEnv.NewString (fileName);
             try {
                 JValue* __args = stackalloc JValue [1];
-                __args [0] = new JValue (native_p0);
-                global::Java.IO.File __ret;
+                __args [0] = new JValue (native_fileName);
                 if (GetType () == ThresholdType)
-                    __ret = global::Java.Lang.Object.GetObject<Java.IO.File> (JNIEnv.CallObjectMethod  (Handle, id_createFileOnFirstUSBMassStorage_Ljava_lang_String_, __args), JniHandleOwnership.TransferLocalRef);
+                    return global::Java.Lang.Object.GetObject<Java.IO.File> (JNIEnv.CallObjectMethod  (Handle, id_createFileOnFirstUSBMassStorage_Ljava_lang_String_, __args), JniHandleOwnership.TransferLocalRef);
                 else
-                    __ret = global::Java.Lang.Object.GetObject<Java.IO.File> (JNIEnv.CallNonvirtualObjectMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "createFileOnFirstUSBMassStorage", "(Ljava/lang/String;)Ljava/io/File;"), __args), JniHandleOwnership.TransferLocalRef);
-                return __ret;
+                    return global::Java.Lang.Object.GetObject<Java.IO.File> (JNIEnv.CallNonvirtualObjectMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "createFileOnFirstUSBMassStorage", "(Ljava/lang/String;)Ljava/io/File;"), __args), JniHandleOwnership.TransferLocalRef);
             } finally {
-                JNIEnv.DeleteLocalRef (native_p0);
+                JNIEnv.DeleteLocalRef (native_fileName);
             }
         }
 
@@ -476,14 +472,13 @@ namespace Com.Torvemex {
         static IntPtr id_isUsbMassStorage_Landroid_hardware_usb_UsbDevice_;
         // Metadata.xml XPath method reference: path="/api/package[@name='com.torvemex']/class[@name='USBMgr']/method[@name='isUsbMassStorage' and count(parameter)=1 and parameter[1][@type='android.hardware.usb.UsbDevice']]"
         [Register ("isUsbMassStorage", "(Landroid/hardware/usb/UsbDevice;)Z", "")]
-        public static unsafe bool IsUsbMassStorage (Android.Hardware.Usb.UsbDevice p0)
+        public static unsafe bool IsUsbMassStorage (Android.Hardware.Usb.UsbDevice device)
         {
             if (id_isUsbMassStorage_Landroid_hardware_usb_UsbDevice_ == IntPtr.Zero)
                 id_isUsbMassStorage_Landroid_hardware_usb_UsbDevice_ = JNIEnv.GetStaticMethodID (class_ref, "isUsbMassStorage", "(Landroid/hardware/usb/UsbDevice;)Z");
             JValue* __args = stackalloc JValue [1];
-            __args [0] = new JValue (p0);
-            bool __ret = JNIEnv.CallStaticBooleanMethod  (class_ref, id_isUsbMassStorage_Landroid_hardware_usb_UsbDevice_, __args);
-            return __ret;
+            __args [0] = new JValue (device);
+            return JNIEnv.CallStaticBooleanMethod  (class_ref, id_isUsbMassStorage_Landroid_hardware_usb_UsbDevice_, __args);
         }
 
         /// <summary>
@@ -493,14 +488,13 @@ namespace Com.Torvemex {
         static IntPtr id_isUsbMassStorageEndpoint_Landroid_hardware_usb_UsbEndpoint_;
         // Metadata.xml XPath method reference: path="/api/package[@name='com.torvemex']/class[@name='USBMgr']/method[@name='isUsbMassStorageEndpoint' and count(parameter)=1 and parameter[1][@type='android.hardware.usb.UsbEndpoint']]"
         [Register ("isUsbMassStorageEndpoint", "(Landroid/hardware/usb/UsbEndpoint;)Z", "")]
-        public static unsafe bool IsUsbMassStorageEndpoint (Android.Hardware.Usb.UsbEndpoint p0)
+        public static unsafe bool IsUsbMassStorageEndpoint (Android.Hardware.Usb.UsbEndpoint endpoint)
         {
             if (id_isUsbMassStorageEndpoint_Landroid_hardware_usb_UsbEndpoint_ == IntPtr.Zero)
                 id_isUsbMassStorageEndpoint_Landroid_hardware_usb_UsbEndpoint_ = JNIEnv.GetStaticMethodID (class_ref, "isUsbMassStorageEndpoint", "(Landroid/hardware/usb/UsbEndpoint;)Z");
             JValue* __args = stackalloc JValue [1];
-            __args [0] = new JValue (p0);
-            bool __ret = JNIEnv.CallStaticBooleanMethod  (class_ref, id_isUsbMassStorageEndpoint_Landroid_hardware_usb_UsbEndpoint_, __args);
-            return __ret;
+            __args [0] = new JValue (endpoint);
+            return JNIEnv.CallStaticBooleanMethod  (class_ref, id_isUsbMassStorageEndpoint_Landroid_hardware_usb_UsbEndpoint_, __args);
         }
 
         static Delegate cb_readBuf;
@@ -573,22 +567,22 @@ namespace Com.Torvemex {
             return cb_selectDevice_I;
         }
 
-        static IntPtr n_SelectDevice_I (IntPtr jnienv, IntPtr native__this, int p0)
+        static IntPtr n_SelectDevice_I (IntPtr jnienv, IntPtr native__this, int vendorId)
         {
             global::Com.Torvemex.USBMgr __this = global::Java.Lang.Object.GetObject<global::Com.Torvemex.USBMgr> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
-            return JNIEnv.ToLocalJniHandle (__this.SelectDevice (p0));
+            return JNIEnv.ToLocalJniHandle (__this.SelectDevice (vendorId));
         }
 #pragma warning restore 0169
 
         static IntPtr id_selectDevice_I;
         // Metadata.xml XPath method reference: path="/api/package[@name='com.torvemex']/class[@name='USBMgr']/method[@name='selectDevice' and count(parameter)=1 and parameter[1][@type='int']]"
         [Register ("selectDevice", "(I)Landroid/hardware/usb/UsbDevice;", "GetSelectDevice_IHandler")]
-        public virtual unsafe Android.Hardware.Usb.UsbDevice SelectDevice (int p0)
+        public virtual unsafe Android.Hardware.Usb.UsbDevice SelectDevice (int vendorId)
         {
             if (id_selectDevice_I == IntPtr.Zero)
                 id_selectDevice_I = JNIEnv.GetMethodID (class_ref, "selectDevice", "(I)Landroid/hardware/usb/UsbDevice;");
             JValue* __args = stackalloc JValue [1];
-            __args [0] = new JValue (p0);
+            __args [0] = new JValue (vendorId);
             if (GetType () == ThresholdType)
                 return global::Java.Lang.Object.GetObject<Android.Hardware.Usb.UsbDevice> (JNIEnv.CallObjectMethod  (Handle, id_selectDevice_I, __args), JniHandleOwnership.TransferLocalRef);
             else
@@ -604,37 +598,34 @@ namespace Com.Torvemex {
             return cb_sendCmd_Ljava_lang_String_;
         }
 
-        static int n_SendCmd_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_p0)
+        static int n_SendCmd_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_cmd)
         {
             global::Com.Torvemex.USBMgr __this = global::Java.Lang.Object.GetObject<global::Com.Torvemex.USBMgr> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
             // The caller still owns the Java string, so it is only read here and not deleted.
-            string p0 = JNIEnv.GetString (native_p0, JniHandleOwnership.DoNotTransfer);
-            var __ret = __this.SendCmd (p0);
-            return __ret;
+            string cmd = JNIEnv.GetString (native_cmd, JniHandleOwnership.DoNotTransfer);
+            return __this.SendCmd (cmd);
         }
 #pragma warning restore 0169
 
         static IntPtr id_sendCmd_Ljava_lang_String_;
         // Metadata.xml XPath method reference: path="/api/package[@name='com.torvemex']/class[@name='USBMgr']/method[@name='sendCmd' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
         [Register ("sendCmd", "(Ljava/lang/String;)I", "GetSendCmd_Ljava_lang_String_Handler")]
-        public virtual unsafe int SendCmd (string p0)
+        public virtual unsafe int SendCmd (string cmd)
         {
             if (id_sendCmd_Ljava_lang_String_ == IntPtr.Zero)
                 id_sendCmd_Ljava_lang_String_ = JNIEnv.GetMethodID (class_ref, "sendCmd", "(Ljava/lang/String;)I");
             // This local string reference is deleted in finally, so it is released even if the
             // Java method throws.
-            IntPtr native_p0 = JNIEnv.NewString (p0);
+            IntPtr native_cmd = JNIEnv.NewString (cmd);
             try {
                 JValue* __args = stackalloc JValue [1];
-                __args [0] = new JValue (native_p0);
-                int __ret;
+                __args [0] = new JValue (native_cmd);
                 if (GetType () == ThresholdType)
-                    __ret = JNIEnv.CallIntMethod  (Handle, id_sendCmd_Ljava_lang_String_, __args);
+                    return JNIEnv.CallIntMethod  (Handle, id_sendCmd_Ljava_lang_String_, __args);
                 else
-                    __ret = JNIEnv.CallNonvirtualIntMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "sendCmd", "(Ljava/lang/String;)I"), __args);
-                return __ret;
+                    return JNIEnv.CallNonvirtualIntMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "sendCmd", "(Ljava/lang/String;)I"), __args);
             } finally {
-                JNIEnv.DeleteLocalRef (native_p0);
+                JNIEnv.DeleteLocalRef (native_cmd);
             }
         }
 
