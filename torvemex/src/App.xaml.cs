@@ -30,7 +30,7 @@ namespace torvemex
         public static factoryBtPage factorypageBt;
 
         // ローディング
-        public static LoadingPage aa;
+        public static LoadingPage loadingpage;
 
         /// <summary>
         /// The screen size is stored in statics before any page is built, so pages can read

@@ -184,10 +184,10 @@ namespace torvemex
 					while (true)
 					{
 						await Task.Delay(100);
-						byte[] data_ = m_ibt.readValueBLE();
-						if (data_ != null)
+						byte[] data = m_ibt.readValueBLE();
+						if (data != null)
 						{
-							m_delegateBt.OnRecivedBle(data_);
+							m_delegateBt.OnRecivedBle(data);
 						}
 					}
 				}
@@ -326,7 +326,7 @@ namespace torvemex
 
 		public static void SendBufferClassic(byte[] data)
 		{
-			m_ibt.writeValueClassic(data.ToArray(), data.Count());
+			m_ibt.writeValueClassic(data, data.Length);
 		}
 
 		/// <summary>

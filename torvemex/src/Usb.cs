@@ -13,26 +13,22 @@ namespace torvemex
 
         public static void init()
         {
-            var word = DependencyService.Get<IUsb>();
-            word.init();
+            DependencyService.Get<IUsb>().init();
         }
 
         public static List<string> GetDeviceList()
         {
-            var word = DependencyService.Get<IUsb>();
-            return word.GetDeviceList();
+            return DependencyService.Get<IUsb>().GetDeviceList();
         }
 
         public static void Open()
         {
-            var word = DependencyService.Get<IUsb>();
-            word.Open();
+            DependencyService.Get<IUsb>().Open();
         }
 
         public static void Close()
         {
-            var word = DependencyService.Get<IUsb>();
-            word.Close();
+            DependencyService.Get<IUsb>().Close();
         }
 
         public static bool SendCmd(string cmd)

@@ -24,43 +24,37 @@ namespace torvemex
             // Every wrapper here looks up the platform IUtil implementation on each call;
             // DependencyService.Get returns null when no implementation is registered, and the
             // next call would then throw.
-            var word = DependencyService.Get<IUtil>();
-            return word.NetworkStateType();
+            return DependencyService.Get<IUtil>().NetworkStateType();
         }
 
         //!< 画像処理
         public static string Buffer2Base64(byte[] buffer)
         {
-            var word = DependencyService.Get<IUtil>();
-            return word.Buffer2Base64(buffer);
+            return DependencyService.Get<IUtil>().Buffer2Base64(buffer);
         }
 
         //!< 画像処理
         public static byte[] Base642Buffer(string base64)
         {
-            var word = DependencyService.Get<IUtil>();
-            return word.Base642Buffer(base64);
+            return DependencyService.Get<IUtil>().Base642Buffer(base64);
         }
 
         //!< 画像のシェア
         public static void ShareImage(string text, string path)
         {
-            var word = DependencyService.Get<IUtil>();
-            word.ShareImage(text, path);
+            DependencyService.Get<IUtil>().ShareImage(text, path);
         }
 
         //!< アプリバージョン取得
         public static string AppVersionName()
         {
-            var word = DependencyService.Get<IUtil>();
-            return word.AppVersionName();
+            return DependencyService.Get<IUtil>().AppVersionName();
         }
 
         //!< アプリビルド番号取得
         public static string AppVersionCode()
         {
-            var word = DependencyService.Get<IUtil>();
-            return word.AppVersionCode();
+            return DependencyService.Get<IUtil>().AppVersionCode();
         }
 
         //!< ソーシャルプラグイン LINE
@@ -68,29 +62,25 @@ namespace torvemex
         {
             // The bool comes straight from the platform implementation; callers decide what to do
             // when the target app cannot be used.
-            var word = DependencyService.Get<IUtil>();
-            return word.UrlSchemeLine(text,path);
+            return DependencyService.Get<IUtil>().UrlSchemeLine(text,path);
         }
 
         //!< ソーシャルプラグイン Facebook
         public static bool UrlSchemeFB(string text, string path)
         {
-            var word = DependencyService.Get<IUtil>();
-            return word.UrlSchemeFB(text, path);
+            return DependencyService.Get<IUtil>().UrlSchemeFB(text, path);
         }
 
         //!< ソーシャルプラグイン Twitter
         public static bool UrlSchemeTW(string text, string path)
         {
-            var word = DependencyService.Get<IUtil>();
-            return word.UrlSchemeTW(text,path);
+            return DependencyService.Get<IUtil>().UrlSchemeTW(text,path);
         }
 
         //!< ソーシャルプラグイン ig
         public static bool UrlSchemeIG(string text, string path)
         {
-            var word = DependencyService.Get<IUtil>();
-            return word.UrlSchemeIG(text, path);
+            return DependencyService.Get<IUtil>().UrlSchemeIG(text, path);
         }
 
     }
