@@ -18,8 +18,7 @@ namespace torvemex.libs.view
 		private void setFontSizeCV(double size)
 		{
 			// Scales by screen width over 640: size 20 at width 480 gives 15.
-			double fsize = App.ScreenWidth / 640.0f * size;
-			this.FontSize = fsize;
+			this.FontSize = App.ScreenWidth / 640.0f * size;
 		}
 	}
 }

@@ -18,8 +18,7 @@ namespace torvemex.libs.view
 		/// </summary>
 		public void setFontSizeCV(double size)
 		{
-			double fsize = App.ScreenWidth / 640.0f * size;
-			this.FontSize = fsize;
+			this.FontSize = App.ScreenWidth / 640.0f * size;
 		}
 	}
 }

@@ -32,8 +32,7 @@ namespace torvemex.libs.view
 		private void setFontSizeCV(double size)
 		{
 			// Sizes assume a 640-wide screen: FontSizeCV 12 on a 320-wide screen gives 6.
-			double fsize = App.ScreenWidth / 640.0f * size;
-			this.FontSize = fsize;
+			this.FontSize = App.ScreenWidth / 640.0f * size;
 		}
 		public void GetSource() 
 		{

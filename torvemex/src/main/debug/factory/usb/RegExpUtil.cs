@@ -1,6 +1,6 @@
 using System.Text.RegularExpressions;
 
-namespace test
+namespace torvemex.src.main.debug.factory.usb
 {
     /// <summary>
     /// mf_test_fg (燃料ゲージ試験) の応答を行ごとに解析する。

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using test;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -1546,14 +1545,14 @@ namespace torvemex.src.main.debug.factory.usb
             INIT = 49,
         };
 
-        private void nf() {
+        private void InitFinished() {
             Application.Current.MainPage.DisplayAlert("USB", "初期化が成功・終了しました。", "OK");
             // The alert is not awaited, so the log entry is written before the user dismisses the
             // dialog.
             TempLog((int)CHECKINDEX.A7, true);
         }
 
-        private void ng() {
+        private void InitNotFinished() {
              Application.Current.MainPage.DisplayAlert("USB", "初期化がまだ終わっていません。", "OK");
              TempLog((int)CHECKINDEX.A7, false);
         }
