@@ -30,13 +30,13 @@ namespace torvemex.page.login
 		void onFocused(object sender,EventArgs e){
 			// The topmost modal page is the one moved. It slides up by a fifth of this view's
 			// height, so a 600-high view rises 120 over 250 ms.
-			int a = Application.Current.MainPage.Navigation.ModalStack.Count - 1;
-			Application.Current.MainPage.Navigation.ModalStack [a].TranslateTo (0, -this.Bounds.Height/5, 250, Easing.Linear);
+			int top = Application.Current.MainPage.Navigation.ModalStack.Count - 1;
+			Application.Current.MainPage.Navigation.ModalStack [top].TranslateTo (0, -this.Bounds.Height/5, 250, Easing.Linear);
 		}
 		void onUnFocused(object sender,EventArgs e){
-			int a = Application.Current.MainPage.Navigation.ModalStack.Count - 1;
+			int top = Application.Current.MainPage.Navigation.ModalStack.Count - 1;
 			// This returns the topmost modal page to its resting offset.
-			Application.Current.MainPage.Navigation.ModalStack [a].TranslateTo (0, 0, 250, Easing.Linear);
+			Application.Current.MainPage.Navigation.ModalStack [top].TranslateTo (0, 0, 250, Easing.Linear);
 		}
 		void onEmailCompted(object sender, EventArgs e){
 			var entry = (Entry)sender;

@@ -490,13 +490,13 @@ namespace torvemex.page.main
             {                
 
                 Dictionary<string,double> gps  = Geocoder.GeoLocations;
-                Dictionary<string,string> adss = Geocoder.GeoAdress;
+                Dictionary<string,string> geoAddress = Geocoder.GeoAdress;
                 // Location and place are written from the phone's current geocoder state at
                 // receive time, not from the camera.
                 if (gps != null && gps.LongCount() > 0)
                     ExifEdit.WriteLocation(path,gps["lat"],gps["lug"]);
-                if (adss != null)
-                    ExifEdit.WriteComment(path,adss["administrative_area_level_1"] + " " + adss["country"]);
+                if (geoAddress != null)
+                    ExifEdit.WriteComment(path,geoAddress["administrative_area_level_1"] + " " + geoAddress["country"]);
                 // The camera's date overrides the EXIF time only when different, then the file
                 // time is set to match.
                 if (date != null)
@@ -507,7 +507,7 @@ namespace torvemex.page.main
                 }
                 // With no location data at all, an empty comment and a 0,0 location are written so
                 // later reads find the tags present.
-                if (gps == null && adss == null)
+                if (gps == null && geoAddress == null)
                 {
                     ExifEdit.WriteComment(path,"");
                     ExifEdit.WriteLocation(path,0,0);
@@ -1021,8 +1021,8 @@ namespace torvemex.page.main
                     {
                          // A first address word longer than 11 characters is cut to 10; one of
                          // exactly 11 is kept whole.
-                         string prefe = adress_split[0].Length > 11 ? adress_split[0].Substring(0,10) : adress_split[0];
-                        photo.setLabelFilter(new filter.filterDate02(date_split[0] + "\n" + date_split[1] + "\n" + date_split[2].Substring(0,7) + "\n" + prefe));
+                         string prefecture = adress_split[0].Length > 11 ? adress_split[0].Substring(0,10) : adress_split[0];
+                        photo.setLabelFilter(new filter.filterDate02(date_split[0] + "\n" + date_split[1] + "\n" + date_split[2].Substring(0,7) + "\n" + prefecture));
                     }
                 }
                 else if(type == 2)
@@ -1208,7 +1208,7 @@ namespace torvemex.page.main
         //
         class CloudDelegate : TorvemexCloudDelegate
         {
-            public delegate void onSuccess(JsonResponceUser resutJson);
+            public delegate void onSuccess(JsonResponceUser resultJson);
             public delegate void onError();
             public event onSuccess OnUpdateSuccsess;
             public event onError OnUpdateError;
@@ -1259,7 +1259,7 @@ namespace torvemex.page.main
             }
             CloudDelegate handle = new CloudDelegate();
             TorvemexCloud.Delegate(handle);
-            handle.OnUpdateSuccsess += (JsonResponceUser resutJson) =>
+            handle.OnUpdateSuccsess += (JsonResponceUser resultJson) =>
             {
                 //アップロード成功時に一覧から削除
                 PhotoListRemove(type , json);
@@ -1267,9 +1267,9 @@ namespace torvemex.page.main
                 
                     // Feed posts with the photo link happen only for public uploads with a result;
                     // both the Facebook and Twitter flags post through loginFBView.
-                    if (resutJson != null && type)
+                    if (resultJson != null && type)
                     {
-                        var lpath = "https://photos.example/photo.php?photoid=" + resutJson.result.photoid;
+                        var lpath = "https://photos.example/photo.php?photoid=" + resultJson.result.photoid;
                         var lcomment = json.comment + " " + lpath + "   #Torvemex";
                         if(json.fb)
                         {

@@ -708,7 +708,7 @@ namespace torvemex.page.setting.profile
         }
 
 
-        private void FWUpdateSmdCmd(Dictionary<string, string> status, byte[] bin, string vl, string vc ){
+        private void FWUpdateSmdCmd(Dictionary<string, string> status, byte[] bin, string cameraVersion, string cloudVersion ){
 
             
             Device.BeginInvokeOnMainThread(async () =>
@@ -716,7 +716,7 @@ namespace torvemex.page.setting.profile
                 bool res = false;
                 // Example: with camera version "1.0" and cloud version "1.1" the dialog shows "FW
                 // : 1.0 -> 1.1".
-                string versionText = "FW : " + vl + " -> " + vc;
+                string versionText = "FW : " + cameraVersion + " -> " + cloudVersion;
                 if (m_FWSettingType == FW_SETTING_UPDATE){
 					res = await Application.Current.MainPage.DisplayAlert("FW", "Are you sure you want to update the FW of  your TORVEMEX? \n"+versionText, "OK", "CANCEL");
 
@@ -813,11 +813,11 @@ namespace torvemex.page.setting.profile
                 Bluetooth.SendCmdClassic(cmd);
                 await Task.Delay(100);
 
-                byte[] ba = Bluetooth.ReadClassic ();
+                byte[] reply = Bluetooth.ReadClassic ();
                 // The camera's reply is read as ASCII and success is taken only when it contains
                 // "pass"; any other reply, including an empty one, counts as failure and the
                 // reboot is not sent.
-                if( System.Text.Encoding.GetEncoding("ASCII").GetString (ba,0,ba.Length).Contains("pass")){
+                if( System.Text.Encoding.GetEncoding("ASCII").GetString (reply,0,reply.Length).Contains("pass")){
                     m_FWSettingType = FW_SETTING_CAMERAREBOOT;
                     Bluetooth.SendCmdClassic("reboot");
                     await Task.Delay(100);

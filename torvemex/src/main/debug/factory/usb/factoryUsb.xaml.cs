@@ -77,14 +77,14 @@ namespace torvemex.src.main.debug.factory.usb
                         if (Storage.write(new byte[0], disk[0] + @"/BC_NVRAM.CFG"))
                         {
                             //dfu ファイル書込み確認
-                            byte[] dfu_ = Storage.read(disk[0] + @"/BT121_FW.dfu");
+                            byte[] dfuRead = Storage.read(disk[0] + @"/BT121_FW.dfu");
 
                             //bin ファイル書込み確認
-                            byte[] bin_ = Storage.read(disk[0] + @"/BT121_FW.bin");
+                            byte[] binRead = Storage.read(disk[0] + @"/BT121_FW.bin");
 
                             // Both files are read back from the device disk. A null result and a
                             // zero-length result are both treated as a failed write.
-                            if (dfu_ == null || bin_ == null)
+                            if (dfuRead == null || binRead == null)
                             {
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
@@ -95,7 +95,7 @@ namespace torvemex.src.main.debug.factory.usb
                                 return;
                             }
 
-                            if (dfu_.Length == 0 || bin_.Length == 0)
+                            if (dfuRead.Length == 0 || binRead.Length == 0)
                             {
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
@@ -264,7 +264,6 @@ namespace torvemex.src.main.debug.factory.usb
                     await Task.Delay(100 * 1);
 
                     string[] fin = address.Split(' ');
-                    string[] fin2 = address.Split(':');
                     // The reply from get_btaddr is split on spaces, and the second field with its
                     // last character dropped becomes the address. A reply without one fails the step.
                     if (fin.Length < 2 || fin[1].Length == 0)
