@@ -41,7 +41,7 @@ namespace torvemex.Droid
             // Parsing then formatting with the same pattern normalizes the input; a string not
             // matching format makes Parse throw.
             var _date = sdf.Parse(timestamp);
-            var to = (sdf.Format(_date) as String);
+            var to = sdf.Format(_date);
 
             exif.SetAttribute(ExifInterface.TagDateTime, to);
             exif.SetAttribute(ExifInterface.TagDateTimeOriginal, to);

@@ -267,9 +267,9 @@ namespace torvemex.Droid
                     var exif2 = new ExifInterface(DirPath().Path);
                     exif2.SetAttribute(ExifInterface.TagOrientation, ExifInterface.OrientationNormal + "");
                     exif2.SaveAttributes();
-                    var bbb = ReadTempBuffer();
+                    var rotated = ReadTempBuffer();
                     RemoveTempBuffer();
-                   return bbb;
+                   return rotated;
                 }
             }
         }
