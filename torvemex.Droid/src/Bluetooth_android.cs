@@ -705,11 +705,6 @@ namespace torvemex.Droid
             /// </summary>
             public override void OnConnectionStateChange(BluetoothGatt gatt, GattStatus status, ProfileState newState)
             {
-                var name = gatt.Device.Name;
-
-                var d = m_bleDevices;
-                var k = m_bleDevices.Keys;
-
                 try {
                     PeripheralParams peripheral = m_bleDevices[gatt.Device.Address];
 
@@ -741,8 +736,6 @@ namespace torvemex.Droid
 
             public override void OnServicesDiscovered(BluetoothGatt gatt, GattStatus status)
             {
-                var name = gatt.Device.Name;
-
                 // This throws KeyNotFoundException if the address was never scanned. The null
                 // check below is reached only when the key exists with a null value.
                 m_bleDevices[gatt.Device.Address].peripheral = gatt;

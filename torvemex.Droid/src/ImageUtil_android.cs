@@ -151,9 +151,9 @@ namespace torvemex.Droid
         public byte[] Triming(byte[] data)
         {
             // Region decoding reads only the crop, avoiding a full-size bitmap.
-            var decorder = BitmapRegionDecoder.NewInstance(data, 0, data.Length, true);
+            var decoder = BitmapRegionDecoder.NewInstance(data, 0, data.Length, true);
 
-            var rect = new Android.Graphics.Rect(0, 0, decorder.Width, decorder.Height);//全体の幅高さ
+            var rect = new Android.Graphics.Rect(0, 0, decoder.Width, decoder.Height);//全体の幅高さ
             int side = 0;
             if (rect.Width() < rect.Height()) {
                 side = rect.Width();
@@ -169,8 +169,8 @@ namespace torvemex.Droid
             Android.Graphics.Rect trimRect = new Android.Graphics.Rect(0, 0, side, side);
             Android.Graphics.Point trimCenter = new Android.Graphics.Point(rect.Width() / 2 - trimRect.Width() / 2, rect.Height() / 2 - trimRect.Height() / 2);
             Android.Graphics.Rect trimCenterRect = new Android.Graphics.Rect(trimCenter.X, trimCenter.Y, trimCenter.X + trimRect.Width(), trimCenter.Y + trimRect.Height());
-            Bitmap srcImage = decorder.DecodeRegion(trimCenterRect, null);
-            decorder.Recycle();
+            Bitmap srcImage = decoder.DecodeRegion(trimCenterRect, null);
+            decoder.Recycle();
             using (MemoryStream stream = new MemoryStream())
             {
                 srcImage.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
@@ -184,7 +184,7 @@ namespace torvemex.Droid
         {
 
             // Type 0 returns the first image untouched; the second buffer is not decoded.
-            if (type == 0)
+            if (type == ImageUtil.BLEND_NONE)
             {
                 return data1;
 
@@ -207,17 +207,17 @@ namespace torvemex.Droid
             canvas.DrawBitmap(beforeimage, 0, 0, paint);
             // alpha is expected in 0..1; 0.5 gives paint alpha 127.
             paint.Alpha = (int)(alpha * 255); //重ねて貼るほうの画像の透明度を設定  
-            if (type == 1)
+            if (type == ImageUtil.BLEND_ADD)
             {
                 paint.SetXfermode(new Android.Graphics.PorterDuffXfermode(Android.Graphics.PorterDuff.Mode.Add));
 
             }
-            else if (type == 2)
+            else if (type == ImageUtil.BLEND_MULTIPLY)
             {
                 paint.SetXfermode(new Android.Graphics.PorterDuffXfermode(Android.Graphics.PorterDuff.Mode.Darken));
 
             }
-            else if (type == 3)
+            else if (type == ImageUtil.BLEND_COLORDODGE)
             {
                 paint.SetXfermode(new Android.Graphics.PorterDuffXfermode(Android.Graphics.PorterDuff.Mode.Screen));
 
@@ -275,7 +275,7 @@ namespace torvemex.Droid
         /// </summary>
         public byte[] BlendImage(byte[] data1, byte[] data2, int type, double alpha, double scale = 1f)
         {
-            if (type == 0)
+            if (type == ImageUtil.BLEND_NONE)
             {
                 return data1;
 
@@ -319,7 +319,7 @@ namespace torvemex.Droid
 
             var dstImage = new Mat(beforeSize, DepthType.Cv8U, 4);
             //通常
-            if (type == 1)
+            if (type == ImageUtil.BLEND_ADD)
             {
 
                 // Base at full weight plus layer times alpha, plus 1; results saturate at 255 in
@@ -327,7 +327,7 @@ namespace torvemex.Droid
                 CvInvoke.AddWeighted(beforeImageRGB, 1, layerimageRGBA, alpha, 1.0f, dstImage);
 
             }
-            else if (type == 2)
+            else if (type == ImageUtil.BLEND_MULTIPLY)
             {   ///CvInvokeを使うと、画像が巨大すぎて黒くなってしまう。。。
                 /// EmguCVのImageのOperatorで演算してもいいのだが、
                 /// https://stackoverflow.com/questions/8401843/opencv-blending-modes-vs-gimp-2-6
@@ -341,16 +341,16 @@ namespace torvemex.Droid
                 CvInvoke.Multiply(beforeImageRGB, layerimageRGBA, dstImage, 0.004 * alpha);
 
             }
-            else if (type == 3)
+            else if (type == ImageUtil.BLEND_COLORDODGE)
             {
                 CvInvoke.AddWeighted(beforeImageRGB, 1, layerimageRGBA, alpha, 1.0f, dstImage);
 
             }
-            else if (type == 4)
+            else if (type == ImageUtil.BLEND_NOMAL)
             {
                 dstImage = beforeImageRGB;
             }
-            else if (type == 5)
+            else if (type == ImageUtil.BLEND_TRANSFER)
             {
                 //まず、個々のチャンネルにかけて、一番影部分の調整をする。
                 Mat[] ret = beforeImageRGB.Split();
@@ -387,7 +387,7 @@ namespace torvemex.Droid
                 CvInvoke.CvtColor(dstImage, dstImage, ColorConversion.Hsv2Bgr);
 
             }
-            else if (type == 6)
+            else if (type == ImageUtil.BLEND_OVERLAY)
             {
 
                 beforeImageRGB.ConvertTo(beforeImageRGB, DepthType.Cv32F, 1.0 / 1.0);

@@ -293,14 +293,12 @@ namespace torvemex.Droid
                 fs = new FileStream(path, FileMode.Open);
                 ms = new MemoryStream();
                 var offset = 0;
-                var totalBytes = 0;
                 var data = new byte[2048];
                 // Reads in 2048-byte chunks until Read returns 0; the last zero-length write to ms
                 // adds nothing.
                 do
                 {
                     offset = fs.Read(data, 0, 2048);
-                    totalBytes += offset;
                     ms.Write(data, 0, offset);
                 } while (offset > 0);
                 // ファイル読み込み終了
@@ -348,8 +346,8 @@ namespace torvemex.Droid
             return true;
         }
         /// <summary>
-        /// Each path ends with a separator so callers can append a file name directly; MainBundle
-        /// and Temp give "", which makes names resolve relative to the process directory.
+        /// Each path ends with a separator so callers can append a file name directly; a value with
+        /// no case gives "", which makes names resolve relative to the process directory.
         /// </summary>
         public string getStoragePath(e_StoragePath path)
         {

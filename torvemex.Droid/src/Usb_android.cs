@@ -30,7 +30,7 @@ namespace torvemex.Droid
     public class Usb_android : BroadcastReceiver, IUsb, ActivityCompat.IOnRequestPermissionsResultCallback
     {
 
-        private static USBMgr m_usgMG;
+        private static USBMgr m_usbMgr;
         private static IList<UsbDeviceData> usbDeviceDataList;
         private static int PERMISSION_REQUEST_USB = 2;
         private static string ACTION_USB_PERMISSION = "com.android.example.USB_PERMISSION";
@@ -67,18 +67,15 @@ namespace torvemex.Droid
             }
             // The manager is created once per process on the application context, so it outlives
             // any single activity.
-            if (m_usgMG == null) { m_usgMG = new USBMgr(Application.Context); }
-            if (m_usgMG != null)
+            if (m_usbMgr == null) { m_usbMgr = new USBMgr(Application.Context); }
+            if (m_usbMgr != null)
             {
-                usbDeviceDataList = m_usgMG.DeviceDataList;
+                usbDeviceDataList = m_usbMgr.DeviceDataList;
             }
         }
 
         public List<string> GetDeviceList()
         {
-            // Built from the storage state string rather than a directory type and never used
-            // afterwards.
-            File rootDir = new File(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.ExternalStorageState), "test");
             StorageManager sm = (StorageManager)Application.Context.GetSystemService(Context.StorageService);
             // Reads the volume list through reflection on the storage manager; if a method is not
             // found the reflection call throws and no list is returned.
@@ -106,8 +103,6 @@ namespace torvemex.Droid
                 {
                     UsbDevice device = (UsbDevice)intent.GetParcelableExtra(UsbManager.ExtraDevice);
 
-                    string ACTION_USB_PERMISSION = "com.android.example.USB_PERMISSION";
-                    IntentFilter filter = new IntentFilter(ACTION_USB_PERMISSION);
                     PendingIntent pd = PendingIntent.GetBroadcast(context, 0, new Intent(ACTION_USB_PERMISSION), 0);
                     UsbManager manager = (UsbManager)context.GetSystemService(Context.UsbService);
                     // Only devices with this vendor id are acted on; other attached devices are
@@ -129,7 +124,7 @@ namespace torvemex.Droid
                 }
                 else if (intent.Action.Equals("android.hardware.usb.action.USB_DEVICE_DETACHED"))
                 {
-                    m_usgMG.CloseConnection();
+                    m_usbMgr.CloseConnection();
                     Toast.MakeText(context, "USBが解除されました", ToastLength.Long).Show();
                 }
             }
@@ -154,17 +149,17 @@ namespace torvemex.Droid
             int deviceVendorId = 1155;
             // Each command selects the first device with this vendor id, opens interface 0, sends,
             // then closes; no connection is kept between calls.
-            m_usgMG.SelectDevice(deviceVendorId);
-            m_usgMG.ConnectDevice(0);
-            if (m_usgMG.MConn != null)
+            m_usbMgr.SelectDevice(deviceVendorId);
+            m_usbMgr.ConnectDevice(0);
+            if (m_usbMgr.MConn != null)
             {
                 try
                 {
                     byte[] query = System.Text.Encoding.GetEncoding("ASCII").GetBytes(cmd);
                     // The command is sent as ASCII with a 100 ms timeout; characters outside ASCII
                     // are replaced by the encoder.
-                    m_usgMG.MConn.BulkTransfer(m_usgMG.EOut, query, query.Length, 100);
-                    m_usgMG.CloseConnection();
+                    m_usbMgr.MConn.BulkTransfer(m_usbMgr.EOut, query, query.Length, 100);
+                    m_usbMgr.CloseConnection();
 
                     return true;
                 }
@@ -185,25 +180,23 @@ namespace torvemex.Droid
         // buffered, reconnecting for every chunk.
         public byte[] ReadBuf()
         {
-            List<byte> ret_rec = new List<byte>();
+            List<byte> received = new List<byte>();
             while (true)
             {
                 int deviceVendorId = 1155;
-                m_usgMG.SelectDevice(deviceVendorId);
-                m_usgMG.ConnectDevice(0);
+                m_usbMgr.SelectDevice(deviceVendorId);
+                m_usbMgr.ConnectDevice(0);
                 // No device or no connection: what was read so far is returned.
-                if (m_usgMG.MConn == null) break;
+                if (m_usbMgr.MConn == null) break;
                 byte[] recv = new byte[1024];
-                int res = m_usgMG.MConn.BulkTransfer(m_usgMG.EIn, recv, recv.Length, 100);
+                int res = m_usbMgr.MConn.BulkTransfer(m_usbMgr.EIn, recv, recv.Length, 100);
                 // The size check runs before appending, so the result can reach up to 2048 bytes:
                 // for example 1000 then 1024 gives 2024.
-                if (res == -1 || ret_rec.Count > 1024) break;
-                ret_rec.AddRange(recv.Take(res));
-                m_usgMG.CloseConnection();
+                if (res == -1 || received.Count > 1024) break;
+                received.AddRange(recv.Take(res));
+                m_usbMgr.CloseConnection();
             }
-            byte[] ret = new byte[ret_rec.Count];
-            ret_rec.CopyTo(0, ret, 0, ret.Length);
-            return ret;
+            return received.ToArray();
         }
 
         void doRequest()

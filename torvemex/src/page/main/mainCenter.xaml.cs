@@ -360,7 +360,7 @@ namespace torvemex.page.main
                 // The photo is blended with its filter first, then the label buffer is blended on
                 // top with mode 6 at full alpha; the order makes the text cover the filter.
                 blendBuf = ImageUtil.BlendImage(photoBase.PhotoData, photoBase.FilterData, photoBase.FilterBlendType, photoBase.FilterBlendAlpha, 1);
-                blendBuf = ImageUtil.BlendImage(blendBuf, buffer, 6, 1, 1);
+                blendBuf = ImageUtil.BlendImage(blendBuf, buffer, ImageUtil.BLEND_OVERLAY, 1, 1);
 
                 // The last '/' segment of the source path becomes the saved file name.
                 string[] dir_split = photoBase.photoPath.Split('/');
@@ -991,28 +991,28 @@ namespace torvemex.page.main
                 {
                     photo.FilterData = photo.PhotoData;
                     photo.FilterBlendAlpha = 0.0;
-                    photo.FilterBlendType = 0;
+                    photo.FilterBlendType = ImageUtil.BLEND_NONE;
                     photo.setLabelFilter(new filter.filterNone());
                 }
                 else if(type == 0)
 				{
                     photo.FilterData = m_filterBuffer[0];
                     photo.FilterBlendAlpha = 1;
-                    photo.FilterBlendType = 2;
+                    photo.FilterBlendType = ImageUtil.BLEND_MULTIPLY;
                     photo.setLabelFilter(new filter.filterDate00(date + " "+ adress));
                 }
                 else if(type == 4)
 				{
                     photo.FilterData = m_filterBuffer[1];
                     photo.FilterBlendAlpha = 0.5;
-                    photo.FilterBlendType = 1;
+                    photo.FilterBlendType = ImageUtil.BLEND_ADD;
                     photo.setLabelFilter(new filter.filterDate01(date + "\n" + adress));
                 }
                 else if(type == 3)
                 {
                     photo.FilterData = photo.PhotoData;
                     photo.FilterBlendAlpha = 0.5;
-                    photo.FilterBlendType = 3;
+                    photo.FilterBlendType = ImageUtil.BLEND_COLORDODGE;
 
                     if(adress.Equals(""))
                     {
@@ -1029,7 +1029,7 @@ namespace torvemex.page.main
 				{
                     photo.FilterData = photo.PhotoData;
                     photo.FilterBlendAlpha = 0.5;
-                    photo.FilterBlendType = 5;
+                    photo.FilterBlendType = ImageUtil.BLEND_TRANSFER;
                     photo.setLabelFilter(new filter.filterDate03(date + "\n" + adress));
 
                 }
