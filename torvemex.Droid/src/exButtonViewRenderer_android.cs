@@ -47,7 +47,6 @@ namespace torvemex.Droid
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             base.OnElementPropertyChanged(sender, e);
-            var _View = (libs.view.exButtonView)Element;
         }
         public void setFontSizeCV(double size)
         {

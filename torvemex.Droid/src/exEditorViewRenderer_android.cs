@@ -46,9 +46,6 @@ namespace torvemex.Droid
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             base.OnElementPropertyChanged(sender, e);
-
-            // The element is cast but not used; an element of another type would throw here.
-            exEditorView elem = (exEditorView)Element;
         }
     }
 }

@@ -65,7 +65,6 @@ namespace torvemex.Droid
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             base.OnElementPropertyChanged(sender, e);
-            var _View = (libs.view.exWebView)Element;
         }
     }
 }
