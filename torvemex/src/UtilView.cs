@@ -3,17 +3,17 @@ namespace torvemex
 {
 	public class UtilView
 	{
-		private static AbsoluteLayout indiLyaout;
+		private static AbsoluteLayout indiLayout;
 		/// <summary>
 		/// Built lazily once and shared, so it can sit in only one parent layout at a time.
 		/// </summary>
-		public static AbsoluteLayout IndicatorLyaout{
+		public static AbsoluteLayout IndicatorLayout{
 			get{
-				if (indiLyaout == null){
-					indiLyaout = indicatorInit();
+				if (indiLayout == null){
+					indiLayout = indicatorInit();
 
 				}
-				return indiLyaout;
+				return indiLayout;
 			}
 		}
 
@@ -21,7 +21,7 @@ namespace torvemex
 		private static AbsoluteLayout indicatorInit()
 		{
 			// Alpha 136 of 255 dims the screen at roughly half opacity.
-			indiLyaout = new AbsoluteLayout
+			indiLayout = new AbsoluteLayout
 			{
 				BackgroundColor = Color.FromRgba(0, 0, 0, 136),
                 VerticalOptions = LayoutOptions.FillAndExpand,
@@ -36,15 +36,15 @@ namespace torvemex
 			};
 
 			//XY軸共に50%の位置に配置
-			AbsoluteLayout.SetLayoutFlags(indiLyaout, AbsoluteLayoutFlags.All);
+			AbsoluteLayout.SetLayoutFlags(indiLayout, AbsoluteLayoutFlags.All);
 			// Proportional bounds of 1,1 make the overlay cover its whole parent.
-			AbsoluteLayout.SetLayoutBounds(indiLyaout, new Rectangle(0.5, 0.5, 1, 1));
+			AbsoluteLayout.SetLayoutBounds(indiLayout, new Rectangle(0.5, 0.5, 1, 1));
 
 			//XY軸共に50%の位置に配置
 			AbsoluteLayout.SetLayoutFlags(indicator, AbsoluteLayoutFlags.All);
 			// The spinner takes half the width and height, centred.
 			AbsoluteLayout.SetLayoutBounds(indicator, new Rectangle(0.5, 0.5, 0.5, 0.5));
-			indiLyaout.Children.Add(indicator);
+			indiLayout.Children.Add(indicator);
 
 			// An empty tap handler makes the overlay swallow taps so controls beneath cannot be
 			// pressed while busy.
@@ -52,9 +52,9 @@ namespace torvemex
 			t.Tapped += (s, e) =>{
 				//下位レイヤーでのタップ操作を無効化する為に空処理を登録しておく
 			};
-			indiLyaout.GestureRecognizers.Add(t);
+			indiLayout.GestureRecognizers.Add(t);
 
-			return indiLyaout;
+			return indiLayout;
 		}
 	}
 }

@@ -23,7 +23,7 @@ public event onFailed OnFailed;
 		/// Built in code, not XAML, so LoginSnsAccount can add it to the layout for a request and
 		/// OnSucess can remove it again.
 		/// </summary>
-		AbsoluteLayout indicatorLyaout;
+		AbsoluteLayout indicatorLayout;
 		ActivityIndicator indicator;
 
 
@@ -34,7 +34,7 @@ public event onFailed OnFailed;
 		{
 			// Black at alpha 136 of 255 dims whatever the overlay covers to a little over half
 			// opacity.
-			indicatorLyaout = new AbsoluteLayout { BackgroundColor = Color.FromRgba( 0, 0, 0, 136 ), VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand };
+			indicatorLayout = new AbsoluteLayout { BackgroundColor = Color.FromRgba( 0, 0, 0, 136 ), VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand };
 			indicator = new ActivityIndicator { Color = Color.White, IsRunning = true, VerticalOptions = LayoutOptions.CenterAndExpand, HorizontalOptions = LayoutOptions.CenterAndExpand };
 
 
@@ -45,14 +45,14 @@ public event onFailed OnFailed;
 
 		void indicatorInit()
 		{
-			AbsoluteLayout.SetLayoutFlags( indicatorLyaout, AbsoluteLayoutFlags.All );
-			AbsoluteLayout.SetLayoutBounds( indicatorLyaout, new Rectangle( 0.5, 0.5, 1, 1 ) );
+			AbsoluteLayout.SetLayoutFlags( indicatorLayout, AbsoluteLayoutFlags.All );
+			AbsoluteLayout.SetLayoutBounds( indicatorLayout, new Rectangle( 0.5, 0.5, 1, 1 ) );
 
 			AbsoluteLayout.SetLayoutFlags( indicator, AbsoluteLayoutFlags.All );
 			// Proportional bounds: the spinner is half the overlay's width and height, centred.
 			// The overlay itself covers the whole layout.
 			AbsoluteLayout.SetLayoutBounds( indicator, new Rectangle( 0.5, 0.5, 0.5, 0.5 ) );
-			indicatorLyaout.Children.Add( indicator );
+			indicatorLayout.Children.Add( indicator );
 
 			TapGestureRecognizer gestureRecognizer = new TapGestureRecognizer();
 			// The empty handler swallows taps on the dim overlay, so controls underneath can't be
@@ -60,7 +60,7 @@ public event onFailed OnFailed;
 			gestureRecognizer.Tapped += ( s, e ) =>
 			{
 			};
-			indicatorLyaout.GestureRecognizers.Add( gestureRecognizer );
+			indicatorLayout.GestureRecognizers.Add( gestureRecognizer );
 		}
 
 		public void loginFB( AbsoluteLayout layoutParent )
@@ -147,7 +147,7 @@ public event onFailed OnFailed;
 		void LoginSnsAccount( string type, string id, string name, string token, byte[] icon )
 		{
 			Device.BeginInvokeOnMainThread( () => {
-				layout.Children.Add( indicatorLyaout );
+				layout.Children.Add( indicatorLayout );
 			} );
 
 			// The 100 ms wait gives the queued overlay add a chance to run before the request

@@ -269,12 +269,12 @@ namespace torvemex.page.main
                                 // itself runs on a worker.
                                 Device.BeginInvokeOnMainThread(async () =>
                                 {
-                                    layout_Center.Children.Add(UtilView.IndicatorLyaout);
+                                    layout_Center.Children.Add(UtilView.IndicatorLayout);
                                     await Task.Run(()=>{
                                         PhotoSave(photo,false);
                                     });
                                     await Task.Delay(250);
-                                    layout_Center.Children.Remove(UtilView.IndicatorLyaout);
+                                    layout_Center.Children.Remove(UtilView.IndicatorLayout);
                                 });
                                 icon_save.ScaleTo(1.2,250,Easing.Linear).ContinueWith((arg1)=>{
                                     icon_save.ScaleTo(1.0,250,Easing.Linear);
@@ -315,11 +315,11 @@ namespace torvemex.page.main
             photo.onActionSNS += (e_SnsType type) =>
             {
                 Device.BeginInvokeOnMainThread(async ()=>{
-                    layout_Center.Children.Add(UtilView.IndicatorLyaout);
+                    layout_Center.Children.Add(UtilView.IndicatorLayout);
                     await Task.Run(()=>{
                         PhotoSave(photo,false,type);
                     });
-                    layout_Center.Children.Remove(UtilView.IndicatorLyaout);
+                    layout_Center.Children.Remove(UtilView.IndicatorLayout);
                 });               
             };
             photo.OnActionFilter += (int type) =>
@@ -332,11 +332,11 @@ namespace torvemex.page.main
             photo.onActionShare += () =>
             {
                 Device.BeginInvokeOnMainThread( async()=>{
-                    layout_Center.Children.Add(UtilView.IndicatorLyaout);
+                    layout_Center.Children.Add(UtilView.IndicatorLayout);
                     await Task.Run(()=>{                    
                         PhotoSave(photo,false,e_SnsType.SHARE);
                     });
-                    layout_Center.Children.Remove(UtilView.IndicatorLyaout);
+                    layout_Center.Children.Remove(UtilView.IndicatorLayout);
                 });
                 
             };
@@ -768,7 +768,7 @@ namespace torvemex.page.main
                 if(layout_CenterPhoto.Children.Count <= 1 || invoke)
                 {
                     if(!invoke)
-                        layout_Center.Children.Add(UtilView.IndicatorLyaout);
+                        layout_Center.Children.Add(UtilView.IndicatorLayout);
                     objIndex();
                     // At most OBJECT_CONTENT cards are shown; each creation runs on a worker and
                     // is awaited so cards are added in order.
@@ -782,7 +782,7 @@ namespace torvemex.page.main
 				    PhotoActionSet(true);//アニメーション付きでオブジェクトとアクションを再設定する
                     if(!invoke){
                         await Task.Delay(1000);
-                        layout_Center.Children.Remove(UtilView.IndicatorLyaout);
+                        layout_Center.Children.Remove(UtilView.IndicatorLayout);
                     }
                 }else
                 {

@@ -88,9 +88,9 @@ namespace torvemex.page.setting
 					// When classname is given, a child already carrying that ClassId makes the
 					// call return without adding, so each named panel appears at most once.
 					if(classname != null) {
-						foreach (View chil in layout.Children)
+						foreach (View child in layout.Children)
 						{
-							var name = chil.ClassId;
+							var name = child.ClassId;
 							if(name != null && name.Equals(classname)) {
 								return;
 							}

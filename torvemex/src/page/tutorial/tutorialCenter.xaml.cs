@@ -328,7 +328,7 @@ namespace torvemex.page.tutorial
 
             thresholdCIC = SENCER_VAL;
 
-            indicatorLyaout = new AbsoluteLayout {
+            indicatorLayout = new AbsoluteLayout {
                 BackgroundColor = Color.FromRgba (0, 0, 0, 0x11),
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -471,7 +471,7 @@ namespace torvemex.page.tutorial
 
             thresholdCIC = SENCER_VAL;
 
-            indicatorLyaout = new AbsoluteLayout {
+            indicatorLayout = new AbsoluteLayout {
                 BackgroundColor = Color.FromRgba (0, 0, 0, 0x11),
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -741,7 +741,7 @@ namespace torvemex.page.tutorial
                     if (carousel.Position == 2) {
                         this.piaringBle ();
                         carousel.IsSwipingEnabled = false;
-                        this.indicatorLyaout.IsVisible = true;
+                        this.indicatorLayout.IsVisible = true;
                     }
                     if (carousel.Position == 3) {
                         Bluetooth.DisConnectClassic ();
@@ -858,7 +858,7 @@ namespace torvemex.page.tutorial
                     if (carousel.Position == 2) {
                         this.piaringBle ();
                         carousel.IsSwipingEnabled = false;
-                        this.indicatorLyaout.IsVisible = true;
+                        this.indicatorLayout.IsVisible = true;
                     }
                     if (carousel.Position == 3) {
                         Device.BeginInvokeOnMainThread (async () => {
@@ -946,7 +946,7 @@ namespace torvemex.page.tutorial
 
             this.initPlot ();
 
-            this.layout.Children.Add (this.indicatorLyaout);
+            this.layout.Children.Add (this.indicatorLayout);
 
             {
                 this.myCarousel.ChildrenReordered += (object sender, EventArgs e) => {
@@ -1246,7 +1246,7 @@ namespace torvemex.page.tutorial
                 // from Bluetooth callbacks on other threads.
                 this.myCarousel.Position = this.myCarousel.Position - 1;
                 this.myCarousel.IsSwipingEnabled = true;
-                this.indicatorLyaout.IsVisible = false;
+                this.indicatorLayout.IsVisible = false;
             });
         }
 
@@ -1256,27 +1256,27 @@ namespace torvemex.page.tutorial
             Device.BeginInvokeOnMainThread (() => {
                 this.myCarousel.Position = this.myCarousel.Position + 1;
                 this.myCarousel.IsSwipingEnabled = true;
-                this.indicatorLyaout.IsVisible = false;
+                this.indicatorLayout.IsVisible = false;
             });
         }
 
-        private AbsoluteLayout indicatorLyaout;
+        private AbsoluteLayout indicatorLayout;
         ActivityIndicator indicator;
 
         public void indicatorVisble (bool flg)
         {
-            this.indicatorLyaout.IsVisible = flg;
+            this.indicatorLayout.IsVisible = flg;
         }
 
         private void indicatorInit ()
         {
-            AbsoluteLayout.SetLayoutFlags (this.indicatorLyaout, AbsoluteLayoutFlags.All);
-            AbsoluteLayout.SetLayoutBounds (this.indicatorLyaout, new Rectangle (0.5, 0.5, 1.0, 1.0));
+            AbsoluteLayout.SetLayoutFlags (this.indicatorLayout, AbsoluteLayoutFlags.All);
+            AbsoluteLayout.SetLayoutBounds (this.indicatorLayout, new Rectangle (0.5, 0.5, 1.0, 1.0));
 
             AbsoluteLayout.SetLayoutFlags (this.indicator, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds (this.indicator, new Rectangle (0.5, 0.5, 0.5, 0.5));
 
-            this.indicatorLyaout.Children.Add (this.indicator);
+            this.indicatorLayout.Children.Add (this.indicator);
         }
 
         jsonBluetooth m_param;

@@ -44,14 +44,14 @@ namespace torvemex.page.main.view
 		public event fbProfile fbProfile;
 
 		private AbsoluteLayout parent;
-        private AbsoluteLayout indicatorLyaout;
+        private AbsoluteLayout indicatorLayout;
         private ActivityIndicator indicator;
 
 		public snsFBLogin(AbsoluteLayout view)
 		{
 			m_jsonFB = new jsonSNS();
 
-            indicatorLyaout = new AbsoluteLayout()
+            indicatorLayout = new AbsoluteLayout()
             {
                 BackgroundColor = Color.FromRgba(0, 0, 0, 136),
                 VerticalOptions = LayoutOptions.FillAndExpand,
@@ -104,18 +104,18 @@ namespace torvemex.page.main.view
         /// </summary>
         private void indicatorInit()
         {
-            AbsoluteLayout.SetLayoutFlags(indicatorLyaout, AbsoluteLayoutFlags.All);
-            AbsoluteLayout.SetLayoutBounds(indicatorLyaout, new Rectangle(0.5, 0.5, 1, 1));
+            AbsoluteLayout.SetLayoutFlags(indicatorLayout, AbsoluteLayoutFlags.All);
+            AbsoluteLayout.SetLayoutBounds(indicatorLayout, new Rectangle(0.5, 0.5, 1, 1));
 
             AbsoluteLayout.SetLayoutFlags(indicator, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(indicator, new Rectangle(0.5, 0.5, 0.5, 0.5));
-            indicatorLyaout.Children.Add(indicator);
+            indicatorLayout.Children.Add(indicator);
 
             var indicatorRecognizer = new TapGestureRecognizer();
             // The handler does nothing on purpose: attaching it lets the dimmed overlay swallow
             // taps so the controls beneath cannot be used while it is shown.
             indicatorRecognizer.Tapped += (s, e) => { return; };
-            indicatorLyaout.GestureRecognizers.Add(indicatorRecognizer);
+            indicatorLayout.GestureRecognizers.Add(indicatorRecognizer);
         }
 
 		/// <summary>
@@ -167,7 +167,7 @@ namespace torvemex.page.main.view
                             back.GestureRecognizers.Add(back_gesture);
 
                             parent.Children.Add(this);
-                            parent.Children.Add(indicatorLyaout);
+                            parent.Children.Add(indicatorLayout);
                         });
 
                     }
@@ -245,7 +245,7 @@ namespace torvemex.page.main.view
 					{
 						Device.BeginInvokeOnMainThread(() =>
 						{
-							parent.Children.Add(indicatorLyaout);
+							parent.Children.Add(indicatorLayout);
 						});    
 						// The profile fetch runs off the UI thread, so every change to parent's
 						// children is posted back to the main thread; fbSuccesed is raised only
@@ -262,7 +262,7 @@ namespace torvemex.page.main.view
 								isFbLogined = false;
 								Device.BeginInvokeOnMainThread(() =>
 								{
-									parent.Children.Remove(indicatorLyaout);
+									parent.Children.Remove(indicatorLayout);
 								});
 								fbFailed();
 								return;
@@ -275,7 +275,7 @@ namespace torvemex.page.main.view
 
 							Device.BeginInvokeOnMainThread(() =>
 							{
-								parent.Children.Remove(indicatorLyaout);
+								parent.Children.Remove(indicatorLayout);
 							});
 						};
 						System.Threading.Tasks.Task.Run(fbGet);
@@ -296,7 +296,7 @@ namespace torvemex.page.main.view
 
 			Device.BeginInvokeOnMainThread(() =>
 			{
-				parent.Children.Remove(indicatorLyaout);
+				parent.Children.Remove(indicatorLayout);
 			});
 		}
 		/// <summary>

@@ -557,7 +557,7 @@ namespace torvemex.page.setting.profile
             {
 				
 				//バックグラウンド
-				((AbsoluteLayout)Parent).Children.Add(UtilView.IndicatorLyaout);
+				((AbsoluteLayout)Parent).Children.Add(UtilView.IndicatorLayout);
 
             });
 
@@ -571,7 +571,7 @@ namespace torvemex.page.setting.profile
 		{
 			Device.BeginInvokeOnMainThread(() =>
 				{
-					((AbsoluteLayout)Parent).Children.Remove(UtilView.IndicatorLyaout);
+					((AbsoluteLayout)Parent).Children.Remove(UtilView.IndicatorLayout);
 				});
 			Bluetooth.DisConnectClassic();
 
@@ -1006,7 +1006,7 @@ namespace torvemex.page.setting.profile
             Device.BeginInvokeOnMainThread(() =>
             {
                 //バックグラウンド
-                ((AbsoluteLayout)Parent).Children.Add(UtilView.IndicatorLyaout);
+                ((AbsoluteLayout)Parent).Children.Add(UtilView.IndicatorLayout);
 
             });
 
@@ -1029,7 +1029,7 @@ namespace torvemex.page.setting.profile
 
 				Device.BeginInvokeOnMainThread(() =>
 				{
-					((AbsoluteLayout)Parent).Children.Remove(UtilView.IndicatorLyaout);
+					((AbsoluteLayout)Parent).Children.Remove(UtilView.IndicatorLayout);
 
 
 				});
