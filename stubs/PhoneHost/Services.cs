@@ -191,27 +191,27 @@ namespace PhoneHost
             }
         }
 
-        /// <summary>Blend types: 0 none, 1 add, 2 multiply, 3 screen, 4 the photo, 5 tone, 6 layer over.</summary>
+        /// <summary>Blend types (ImageUtil.BLEND_*): none, add, multiply, colour dodge as screen, the photo, tone, layer over.</summary>
         public byte[] BlendImage(byte[] data1, byte[] data2, int type, double alpha, double scale = 1.0)
         {
-            if (type == 0) return data1;
+            if (type == ImageUtil.BLEND_NONE) return data1;
             using (var photo = new MagickImage(data1))
             {
                 photo.Resize(new MagickGeometry((uint)(photo.Width * scale), (uint)(photo.Height * scale)) { IgnoreAspectRatio = true });
-                if (type == 5)
+                if (type == ImageUtil.BLEND_TRANSFER)
                 {
                     photo.Level(new Percentage(6), new Percentage(93));
                     photo.Modulate(new Percentage(100), new Percentage(70));
                     photo.GammaCorrect(1.4);
                 }
-                else if (type != 4)
+                else if (type != ImageUtil.BLEND_NOMAL)
                 {
                     using (var layer = new MagickImage(data2))
                     {
                         layer.Resize(new MagickGeometry(photo.Width, photo.Height) { IgnoreAspectRatio = true });
-                        if (type != 6) layer.Evaluate(Channels.Alpha, EvaluateOperator.Multiply, alpha);
-                        var op = type == 1 ? CompositeOperator.Plus : type == 2 ? CompositeOperator.Multiply
-                               : type == 3 ? CompositeOperator.Screen : CompositeOperator.Over;
+                        if (type != ImageUtil.BLEND_OVERLAY) layer.Evaluate(Channels.Alpha, EvaluateOperator.Multiply, alpha);
+                        var op = type == ImageUtil.BLEND_ADD ? CompositeOperator.Plus : type == ImageUtil.BLEND_MULTIPLY ? CompositeOperator.Multiply
+                               : type == ImageUtil.BLEND_COLORDODGE ? CompositeOperator.Screen : CompositeOperator.Over;
                         photo.Composite(layer, op, Channels.RGB);
                     }
                 }
